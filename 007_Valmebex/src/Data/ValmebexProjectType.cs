@@ -1,0 +1,9 @@
+namespace Valmebex.Data
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    internal class ValmebexProjectType
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using Xap.Foundation;
+using Xap.Foundation.Commands;
+using Xap.Foundation.Communications;
+
+namespace Xap.Application.ViewModels
+{
+}

@@ -1,0 +1,5 @@
+using Xap.Application.MVVM.Commands;
+
+namespace Xap.Application.ViewModels
+{
+}

@@ -1,0 +1,36 @@
+using Valmebex.Data;
+
+namespace Xap.Foundation.Commands.Fields
+{
+    /// <summary>
+    /// Stores the event type as one byte.
+    /// </summary>
+    public class FieldEventType : FieldUInt8
+    {
+        public new EventType Value
+        {
+            get
+            {
+                return (EventType)base.Value;
+            }
+            set
+            {
+                base.Value = (byte)value;
+            }
+        }
+
+        public new EventType OriginalValue
+        {
+            get
+            {
+                return (EventType)base.OriginalValue;
+            }
+            // The setter writes the current OriginalValue into Value and ignores the incoming
+            // value.
+            set
+            {
+                base.Value = (byte) OriginalValue;
+            }
+        }
+    }
+}

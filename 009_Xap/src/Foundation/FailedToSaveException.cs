@@ -1,0 +1,10 @@
+using System;
+
+namespace Xap.Foundation
+{
+    public class FailedToSaveException : System.Exception
+    {
+        public FailedToSaveException() { }
+
+    }
+}
