@@ -29,9 +29,9 @@ namespace Valmebex.ATSMS.Remote.Common
 			{
 				// The column is looked up by name. When no column matches, the getter returns
 				// false and the setter does nothing.
-				if (this.m_dgvMessages.Columns[Language.srLogger] != null)
+				if (this.m_dgvMessages.Columns["LoggerTypeColumn"] != null)
 				{
-					return this.m_dgvMessages.Columns[Language.srLogger].Visible;
+					return this.m_dgvMessages.Columns["LoggerTypeColumn"].Visible;
 				}
 
 				return false;
@@ -42,16 +42,16 @@ namespace Valmebex.ATSMS.Remote.Common
 			{
 				if (value == true)
 				{
-					if (this.m_dgvMessages.Columns[Language.srLogger] != null)
+					if (this.m_dgvMessages.Columns["LoggerTypeColumn"] != null)
 					{
-						this.m_dgvMessages.Columns[Language.srLogger].Visible = true;
+						this.m_dgvMessages.Columns["LoggerTypeColumn"].Visible = true;
 					}
 				}
 				else
 				{
-					if (this.m_dgvMessages.Columns[Language.srLogger] != null)
+					if (this.m_dgvMessages.Columns["LoggerTypeColumn"] != null)
 					{
-						this.m_dgvMessages.Columns[Language.srLogger].Visible = false;
+						this.m_dgvMessages.Columns["LoggerTypeColumn"].Visible = false;
 					}
 				}
 			}
