@@ -3,7 +3,6 @@ using System.IO;
 using System.Configuration;
 using Valmebex.Data;
 using Valmebex.Utilities;
-using XapDatabase.Sqlite.Model;
 
 namespace XapDatabase.Sqlite
 {
