@@ -182,7 +182,7 @@ namespace DalleRex.CommonData
 				DataUnitsEnum.DegreesCentigrade,
 				LoggingFunctionEnum.Temperature,
 				new UnitPair( DataUnitsEnum.DegreesFarenheit, c => ( c * 9 / 5 ) + 32, d => ( d - 32 ) * 5 / 9 ),
-				new UnitPair( DataUnitsEnum.DegreesKelvin, c => c + 274.16M, c => c - 274.16M )
+				new UnitPair( DataUnitsEnum.DegreesKelvin, c => c + 273.15M, c => c - 273.15M )
 			) );
 
 			unitGroups.Add( new UnitGroup(
@@ -400,7 +400,8 @@ namespace DalleRex.CommonData
 		/// </summary>
 		public DataUnitsType[] GetConvertableUnits()
 		{
-			return GetConvertableUnits( LoggingFunctionEnum.Unknown );
+			// The logging function is the one of the first unit group that holds these units.
+			return GetConvertableUnits( UnitGroups.Where( g => g.IsConvertable( m_eDataUnitsType ) ).Select( g => g.DataType ).DefaultIfEmpty( LoggingFunctionEnum.Unknown ).First() );
 		}
 
 		/// <summary>

@@ -266,30 +266,6 @@ namespace DalleRex.CommonData
 		NotAvaliable
 	}
 
-	public enum LoggingFunctionEnum
-	{
-		None,
-		Flow,
-		Pressure, 
-		Depth,	// pressure datalogger -> converted to depth because of water density
-		Volume,
-		Chlorine,
-		Colour,
-		Turbidity,
-		Temperature,
-		Rainfall,
-		Conductivity,
-		REDOX,
-		pH,
-		DissolvedOxygen,
-		Height,	// open channel portable flow -> true depth is combined with sensor/pipe invert
-		ChangeOfState, // New for Digital Event Recorder
-		Velocity, // new for .22
-		Energy,
-		Power,
-		Unknown
-	}
-
 	public enum enActivityMessage
 	{
 		AutoDialing,

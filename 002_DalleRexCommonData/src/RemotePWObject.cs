@@ -2,8 +2,6 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using DalleRex.CommonFileTransferData;
-using DalleRex.CommonClasses;
 #endregion
 
 namespace DalleRex.CommonData

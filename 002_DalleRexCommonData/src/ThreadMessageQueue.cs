@@ -61,6 +61,16 @@ namespace DalleRex.CommonData
         }
 
         /// <summary>
+        /// Drops every queued message.
+        /// </summary>
+        public void Clear()
+        {
+            System.Threading.Monitor.Enter(m_Queue);
+            m_Queue.Clear();
+            System.Threading.Monitor.Exit(m_Queue);
+        }
+
+        /// <summary>
         /// Put a message into the queue
         /// </summary>
         public void Put(T message)

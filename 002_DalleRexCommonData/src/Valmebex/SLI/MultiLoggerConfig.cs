@@ -1,8 +1,5 @@
 using System.Windows.Forms;
 
-using DalleRex.CommonClasses;
-using DalleRex.SystemServicesProvider;
-using DalleRex.CommonFileTransferData;
 using DalleRex.CommonData;
 
 namespace Valmebex.SLI

@@ -2,8 +2,6 @@ using System;
 using System.Xml;
 using System.IO.Ports;
 
-using DalleRex.SystemServicesProvider;
-using DalleRex.CommonFileTransferData;
 
 using DalleRex.CommonData;
 
