@@ -1,8 +1,6 @@
 using Xap.Foundation.Communications;
 using Xap.Foundation.Commands;
 using Xap.Foundation.Commands.Fields;
-using Xap.Foundation.Device;
-using Xap.Foundation.Parameters;
 
 namespace Xap.Foundation
 {

@@ -1,5 +1,5 @@
 using System;
-using XapDataBase;
+using XapDatabase;
 using Xap.Foundation.Commands.Fields;
 
 namespace Xap.Foundation
@@ -18,7 +18,7 @@ namespace Xap.Foundation
       Fields.Add(new FieldDateTime(FieldDateTime.DisplayType.LongTime));
       Fields.Add(new FieldFloat());
       Fields.Add(new FieldLong());
-      Fields.Add(new FieldTotaliserUnit(TimeInterval.SESSION));
+      Fields.Add(new FieldTotaliserUnit(0));
     }
 
     public TimeSpan MinTime

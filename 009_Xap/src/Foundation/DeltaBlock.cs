@@ -1,5 +1,4 @@
 using System;
-using Xap.Serialization;
 using Xap.Foundation.Commands.Fields;
 
 namespace Xap.Foundation

@@ -1,6 +1,5 @@
 using System;
-using Xap.Serialization;
-using XapDataBase;
+using XapDatabase;
 using Xap.Foundation.Commands.Fields;
 
 namespace Xap.Foundation

@@ -2,8 +2,6 @@ using System;
 using System.Linq.Expressions;
 
 using Xap.Foundation.Commands;
-using Xap.Foundation.Device;
-using Xap.Foundation.Parameters;
 
 
 namespace Xap.Foundation
@@ -78,6 +76,10 @@ namespace Xap.Foundation
         /// A pulses are on pin 1, B, active low enabling pulses, is on pin 3, ground is on pin 4.
         /// </summary>
         PulsesAInverseB = 6,
+        /// <summary>
+        /// A wet/dry sensor on A; the last type that may log events, and on A only.
+        /// </summary>
+        WET_DRY_TYPE = 7,
     }
 
     /// <summary>

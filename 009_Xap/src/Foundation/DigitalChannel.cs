@@ -318,7 +318,7 @@ namespace Xap.Foundation
 
             EventConfiguration _configuration = null;
             AlarmDescriptions _descriptions = null;
-            EventType
+            Valmebex.Data.EventType
                 sensorType =
                     DigitalCommand.
                         SensorType.
@@ -335,7 +335,7 @@ namespace Xap.Foundation
                     break;
                 case SubChannel.B:
                     _configuration = EventConfigSubChannelB;
-                    sensorType = DigitalCommand.SensorType.DigitalEventsA;
+                    sensorType = DigitalCommand.SensorType.DigitalEventsB;
                     _descriptions = SubAlarm.AlarmDescriptions;
                     break;
             }
@@ -351,13 +351,13 @@ namespace Xap.Foundation
             // When no event type is assigned, the default High and Low texts are left in place.
             switch (sensorType)
             {
-                case EventType.NONE:
+                case Valmebex.Data.EventType.None:
                     //Unassigned
                     break;
                 default:
                     switch (_configuration.EventType.Value)
                     {
-                        case EventType.LEVEL:
+                        case Valmebex.Data.EventType.LEVEL:
                             // For a level event the polarity decides which state counts as exposed
                             // and which as submerged.
                             if (_configuration.IsActiveOnHigh.Value == zero)
@@ -374,22 +374,22 @@ namespace Xap.Foundation
                             }
                             break;
                         // A tipping event has no distinct low state, so both states read the same.
-                        case EventType.PARTICLE:
+                        case Valmebex.Data.EventType.PARTICLE:
                             alarmMessageHigh = Language.ResourceManager.GetString("sAlarmMessage_Tipped", culture);
                             alarmMessageLow = Language.ResourceManager.GetString("sAlarmMessage_Tipped", culture);
                             break;
-                        case EventType.DIGITAL_INPUT:
+                        case Valmebex.Data.EventType.DIGITAL_INPUT:
                             if (_configuration.IsActiveOnHigh.Value == zero)
                             {
                                 //Reversed
                                 alarmMessageHigh = Language.ResourceManager.GetString("sAlarmMessage_Off", culture);
-                                alarmMessageLow = Language.ResourceManager.GetString("sAlarmMessage_On", culture);
+                                alarmMessageLow = Language.ResourceManager.GetString("AlarmMessage_On", culture);
                             }
                             else
                             {
                                 //Normal
                                 alarmMessageHigh = Language.ResourceManager.GetString("sAlarmMessage_Off", culture);
-                                alarmMessageLow = Language.ResourceManager.GetString("sAlarmMessage_On", culture);
+                                alarmMessageLow = Language.ResourceManager.GetString("AlarmMessage_On", culture);
                             }
                             break;
                         default:

@@ -37,13 +37,13 @@ namespace Xap.Foundation
 
         #region properties
         /// <summary>
-        /// Denotes whether the Float21 value is negative based on its exponent.
+        /// Denotes whether the Float21 value is negative based on its sign bit.
         /// </summary>
         public bool IsNegative
         {
             get
             {
-                return Exponent < 0;
+                return GetSign(m_Value) != 0;
             }
         }
 
@@ -194,9 +194,9 @@ namespace Xap.Foundation
             if (value.Length < 3)
                 throw new IndexOutOfRangeException("3 ASCII characters expected by Float21");
 
-            // Encoding.Default depends on the machine's code page, which decides the byte values
-            // read for characters above 127.
-            var bytes = System.Text.Encoding.Default.GetBytes(value);
+            // Latin-1 maps each character to the byte of the same code, which is what ToASCII
+            // produced; Encoding.Default follows the machine's code page (UTF-8 under Mono).
+            var bytes = System.Text.Encoding.GetEncoding(28591).GetBytes(value);
 
             var result = 0U;
             for (int i = 2; i >= 0; i--)

@@ -1,5 +1,3 @@
-using Xap.Foundation.Operation;
-using Xap.Foundation.Error;
 using Xap.Foundation.Communications;
 
 namespace Xap.Foundation

@@ -316,7 +316,7 @@ namespace Xap.Foundation
                 if (start <= day && day <= end)
                 {
                     paths.Add(devcont.CompletePath);
-                    totalSize += (uint)devcont.Size;
+                    totalSize += devcont.Size.Value;
                 }
             }
         }

@@ -1,4 +1,3 @@
-using Xap.Foundation.Utilities;
 
 namespace Xap.Foundation
 {

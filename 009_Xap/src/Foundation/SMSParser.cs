@@ -621,10 +621,8 @@ namespace Xap.Foundation
                 pressureMaxValue *= ((float)Math.Pow(2, pressureScalar));
                 pressureMinValue *= ((float)Math.Pow(2, pressureScalar));
 
-                var flowValues = DecodeCombinedFlowValues(arbData, 6, flowMaxValue, flowMinValue);
-                // The callees take their limits in the opposite order (min, max), so these
-                // arguments arrive swapped.
-                var pressureValues = DecodeCombinedPressureValues(arbData, pressureMaxValue, pressureMinValue);
+                var flowValues = DecodeCombinedFlowValues(arbData, 6, flowMinValue, flowMaxValue);
+                var pressureValues = DecodeCombinedPressureValues(arbData, pressureMinValue, pressureMaxValue);
 
                 // The copy throws if more values are decoded than the 96 slot array holds, and the
                 // method then returns false.
@@ -749,7 +747,7 @@ namespace Xap.Foundation
         private static readonly Regex _AlarmRegex = new Regex("d(?<type>.+)=(?<date>.+?),(?<time>.+?),(?<body>.+)");
 
 
-        internal static Alarm DecodeAlarm(string alarmString)
+        internal static Valmebex.Data.Alarm DecodeAlarm(string alarmString)
         {
             //parse the string into somewhere near a datetime object
             Match m = _AlarmRegex.Match(alarmString);
@@ -766,7 +764,7 @@ namespace Xap.Foundation
                             "ddMMyy HH:mm:ss",
                             CultureInfo.InvariantCulture.DateTimeFormat);
 
-                    var alarm = new Alarm() { Description = body, TimeStamp = recordedTime };
+                    var alarm = new Valmebex.Data.Alarm() { Description = body, TimeStamp = recordedTime };
 
                     return alarm;
                 }

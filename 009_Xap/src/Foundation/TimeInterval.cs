@@ -2,7 +2,7 @@ namespace Xap.Foundation
 {
     /// <summary>
     /// Members have no explicit values, so each value is its position: OFF 0, ONE_SEC 1, ONE_HOUR
-    /// 17, TWENTYFOUR_HOUR 24, FIVE_MS 25, FIVE_HUNDRED_MS 31. Inserting or moving a member changes
+    /// 17, TWENTYFOUR_HOUR 24, FIVE_MS 25, FIVE_HUNDRED_MS 31, SESSION 32. Inserting or moving a member changes
     /// the value of every member after it. Because the millisecond intervals follow the 24 hour
     /// entry, numeric order is not duration order, so comparing values does not compare lengths of
     /// time.
@@ -114,9 +114,9 @@ namespace Xap.Foundation
         [TimeIntervalDetails("4:0")]
         FOUR_HOUR,
         /// <summary>
-        /// 6:1
+        /// 6:0
         /// </summary>
-        [TimeIntervalDetails("6:1")]
+        [TimeIntervalDetails("6:0")]
         SIX_HOUR,
         /// <summary>
         ///  8:0
@@ -141,33 +141,37 @@ namespace Xap.Foundation
         /// <summary>
         /// 0:0:0.01
         /// </summary>
-        [TimeIntervalDetails("0:0:01")]
+        [TimeIntervalDetails("0:0:0.01")]
         TEN_MS,
         /// <summary>
         /// 0:0:0.02
         /// </summary>
-        [TimeIntervalDetails("0:0:02")]
+        [TimeIntervalDetails("0:0:0.02")]
         TWENTY_MS,
         /// <summary>
         /// 0:0.05
         /// </summary>
-        [TimeIntervalDetails("0:0:05")]
+        [TimeIntervalDetails("0:0:0.05")]
         FIFTY_MS,
         /// <summary>
         /// 0:0:0.1
         /// </summary>
-        [TimeIntervalDetails("0:0:1")]
+        [TimeIntervalDetails("0:0:0.1")]
         ONE_HUNDRED_MS,
         /// <summary>
         /// 0:0:0.2
         /// </summary>
-        [TimeIntervalDetails("0:0:2")]
+        [TimeIntervalDetails("0:0:0.2")]
         TWO_HUNDRED_MS,
         /// <summary>
         /// 0:0:0.5  
         /// </summary>
-        [TimeIntervalDetails("0:0:5")]
-        FIVE_HUNDRED_MS     // end - index #.31
+        [TimeIntervalDetails("0:0:0.5")]
+        FIVE_HUNDRED_MS,    // index #.31
+        /// <summary>
+        /// Logged per session rather than at an interval; it has no time span.
+        /// </summary>
+        SESSION             // end - index #.32
     }
 
 }

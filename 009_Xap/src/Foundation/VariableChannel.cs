@@ -1,5 +1,4 @@
 using System;
-using CommonData;
 using Valmebex.Data;
 using Xap.Foundation.Commands;
 using Xap.Foundation.Commands.Fields;
@@ -161,7 +160,7 @@ namespace Xap.Foundation
                 case SubChannel.A:
                     if (Index.IsDerived)
                     {
-                        result = SensorType.DigitalEventsA != EventType.None;
+                        result = SensorType.DigitalEventsA != Valmebex.Data.EventType.None;
                     }
                     else
                     {
@@ -171,7 +170,7 @@ namespace Xap.Foundation
                 case SubChannel.B:
                     if (Index.IsDerived)
                     {
-                        result = SensorType.DigitalEventsB != EventType.None;
+                        result = SensorType.DigitalEventsB != Valmebex.Data.EventType.None;
                     }
                     else
                     {

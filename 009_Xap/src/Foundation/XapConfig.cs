@@ -4,11 +4,8 @@ using System.Linq;
 using Xap.Foundation.Commands;
 using Xap.Foundation.Commands.Fields;
 using Xap.Foundation.DeviceCommands;
-using Valmebex.ViewModel;
 using Valmebex.Utilities;
 using System.IO.Ports;
-using Valmebex.USB;
-using Xap.Foundation.Utilities;
 
 namespace Xap.Foundation
 {
@@ -175,10 +172,11 @@ namespace Xap.Foundation
         public IEnumerable<XapCommand> GetCommands(CommandProviderArgs args)
         {
             // Commands are offered only in phase 0. Any other phase gets null, not an empty
-            // sequence.
+            // sequence. A channel's own phase 0 commands are already in GetAllCommands, so each
+            // command is offered once.
             if (args.Phase == 0)
             {
-                return GetAllCommands().Concat(Channels.SelectMany(p => p.GetCommands(args)));
+                return GetAllCommands().Concat(Channels.SelectMany(p => p.GetCommands(args))).Distinct();
             }
             return null;
         }

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Valmebex.USB;
 using Xap.Foundation;
 using Xap.Foundation.Commands;
 using Xap.Foundation.Commands.Fields;
 using Xap.Foundation.DeviceCommands;
 using Valmebex.Utilities;
-using Xap.Foundation.Utilities;
 
 namespace Xap.Foundation
 {

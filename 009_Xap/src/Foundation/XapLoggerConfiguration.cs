@@ -1,6 +1,3 @@
-using Xap.Foundation.Logger;
-using Xap.Foundation.Parameters;
-using Xap.Foundation.Error;
 using Xap.Foundation.Scripting;
 
 

@@ -130,7 +130,7 @@ namespace Xap.Foundation.Commands
                 {
                     if (Fields[i].Parse(splitString[i]) == false)
                     {
-                        throw new InvalidFormatException(this, strCommand, i);
+                        throw new InvalidFormatException(this, strCommand, i, null);
                     }
                 }
             }

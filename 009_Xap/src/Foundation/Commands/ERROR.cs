@@ -51,15 +51,16 @@ namespace Xap.Foundation.Commands
 
         private static Regex regex = new Regex("^[d#]ERROR");
 		/// <summary>
-		/// A reply containing "dERROR" counts as an error but leaves errorCommand null. A "#ERROR"
-		/// reply is parsed, and it counts as an error only if that parse does not throw.
+		/// A "dERROR" or "#ERROR" reply is parsed, from where "dERROR" starts if text precedes it, and
+		/// it counts as an error only if that parse does not throw.
 		/// </summary>
 		public static bool IsError(string response, out Error errorCommand)
 		{
 			errorCommand = null;
 
-			if (response.Contains("dERROR"))
-				return true;
+			int errorStart = response.IndexOf("dERROR");
+			if (errorStart > 0)
+				response = response.Substring(errorStart);
 
 			if (regex.IsMatch(response))
 			{

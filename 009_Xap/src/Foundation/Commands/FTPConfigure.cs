@@ -1,5 +1,4 @@
 using Xap.Foundation.Commands.Fields;
-using Valmebex.UIController;
 
 namespace Xap.Foundation.Commands {
     public class FTPConfigure : XapCommand {

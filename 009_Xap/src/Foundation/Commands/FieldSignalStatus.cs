@@ -1,6 +1,4 @@
 using Xap.Foundation.Commands.Fields;
-using Xap.Foundation.Commands.Fields.Validation;
-using Valmebex.UIController;
 
 namespace Xap.Foundation.Commands {
     /// <summary>

@@ -1,4 +1,3 @@
-using Valmebex.UIController;
 using System;
 using System.Linq;
 using System.Text;

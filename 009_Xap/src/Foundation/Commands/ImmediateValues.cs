@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xap.Foundation.Commands.Fields;
-using Xap.Foundation.Commands.Fields.Validation;
 using Valmebex.Data;
-using Valmebex.UIController;
 
 //public name space Xap.Foundation.Commands
 namespace Xap.Foundation.Commands

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Xap.Foundation.Commands.Fields;
-using Valmebex.EspedioNet.Data;
-using Valmebex.UIController;
 using Valmebex.Utilities;
 
 namespace Xap.Foundation.Commands

@@ -1,5 +1,4 @@
 using Xap.Foundation.Commands.Fields;
-using Xap.Foundation.Commands.Responses;
 
 namespace Xap.Foundation.Commands
 {

@@ -53,13 +53,12 @@ namespace Xap.Foundation.Commands
 
                 string strSignalValues= RemovePrefix(strCommand);
                 string[] strDataValues = this.SplitFields(strSignalValues);
+                signalresults.Clear();
 
                 // The first two split values are the date and time that the base parse puts in
                 // Fields[0] and Fields[1]. Every value after those is a signal sample.
                 for (int i = 2; i < strDataValues.Length; i++)
                 {
-                    // Samples are appended and never cleared, so parsing a second reply on the
-                    // same object adds to the earlier list.
                     signalresults.Add(new FieldSignal(strDataValues[i]));
 
                 }

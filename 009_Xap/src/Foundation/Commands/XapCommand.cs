@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml.Serialization;
-using XapDataBase;
+using XapDatabase;
 using System.Text.RegularExpressions;
 using Xap.Foundation.Commands.Fields;
 
@@ -10,8 +10,8 @@ namespace Xap.Foundation.Commands
 {
   public abstract class XapCommand : BaseCommand
   {
-    public const string SEND_PREFIX = "#";
-    public const string RECEIVE_PREFIX = "d";
+    public const string DefaultSendPrefix = "#";
+    public const string DefaultReceivePrefix = "d";
     public const char FieldDelimeter = ',';
     public const string CommandDelimeter = "=";
 
@@ -37,7 +37,7 @@ namespace Xap.Foundation.Commands
 
     private Regex m_SplitRegex;
 
-    public XapCommand(string strCommandPrefix, string strSendPrefix = SEND_PREFIX, string strReceivePrefix = RECEIVE_PREFIX)
+    public XapCommand(string strCommandPrefix, string strSendPrefix = DefaultSendPrefix, string strReceivePrefix = DefaultReceivePrefix)
     {
       // Splits on commas not preceded by '$', so "$," stays inside a field. For example "a$,b,c"
       // gives "a$,b" and "c".

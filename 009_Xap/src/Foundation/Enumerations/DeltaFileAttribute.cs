@@ -1,11 +1,7 @@
 using System.IO;
 
-using Xap.Foundation.Utilities;
-using Xap.Foundation.Utilities.Extensions;
 using Xap.Foundation.Communications;
 using Xap.Foundation.Commands;
-using Xap.Foundation.Device;
-using Xap.Foundation.Responses;
 
 namespace Xap.Foundation.Enumerations
 {

@@ -1,6 +1,4 @@
 using Xap.Foundation.Communications;
-using Xap.Foundation.Device;
-using Xap.Foundation.Operation;
 
 using Xap.Foundation.Commands.Fields;
 using Xap.Foundation.Commands;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 namespace Xap.Foundation.Commands.Fields
 {
@@ -37,15 +38,13 @@ namespace Xap.Foundation.Commands.Fields
         /// <returns>The viewable representation of the string</returns>
         public static string RemoveEscapedCharacters(string a_strValue)
         {
-            string temp = a_strValue;
-            // Dollar is replaced first, so "$$," becomes "$," rather than a comma, and the order
-            // of the list below matters.
-            foreach (EscapeSequenceItem escapeTag in LoggerEscapeSequences)
+            // One pass from left to right, so the "$" an escaped dollar leaves is never read as the
+            // start of another sequence: "$$," becomes "$," rather than a comma.
+            return Regex.Replace(a_strValue, @"\$.", m =>
             {
-                temp = temp.Replace(escapeTag.Escaped, escapeTag.Viewable);
-            }
-
-            return temp;
+                EscapeSequenceItem escapeTag = LoggerEscapeSequences.Find(e => e.Escaped == m.Value);
+                return escapeTag != null ? escapeTag.Viewable : m.Value;
+            }, RegexOptions.Singleline);
         }
 
         /// <summary>

@@ -430,7 +430,7 @@ public abstract class FieldBase : INotifyPropertyChanged, IXmlSerializable
 		if (ValueChanged != null)
 		{
 			ValueChanged(this, new ValueChangedEventsArgs<object>
-				(this, newValue, oldValue, m_IsParsing));
+				(this, oldValue, newValue, m_IsParsing));
 		}
 
 		OnValueChanged(newValue, oldValue, m_IsParsing);
@@ -450,7 +450,7 @@ public abstract class FieldBase : INotifyPropertyChanged, IXmlSerializable
 		bool retValue = OnValueChanging(newValue, oldValue, isParsing);
 
 		ValueChangingEventsArgs<object> e = new
-			ValueChangingEventsArgs<object>(this, newValue, oldValue, isParsing);
+			ValueChangingEventsArgs<object>(this, oldValue, newValue, isParsing);
 		if (ValueChanging != null)
 		{
 			ValueChanging(this, e);

@@ -7,11 +7,11 @@ namespace Xap.Foundation.Commands.Fields
     /// </summary>
     public class FieldEventType : FieldUInt8
     {
-        public new EventType Value
+        public new Valmebex.Data.EventType Value
         {
             get
             {
-                return (EventType)base.Value;
+                return (Valmebex.Data.EventType)base.Value;
             }
             set
             {
@@ -19,11 +19,11 @@ namespace Xap.Foundation.Commands.Fields
             }
         }
 
-        public new EventType OriginalValue
+        public new Valmebex.Data.EventType OriginalValue
         {
             get
             {
-                return (EventType)base.OriginalValue;
+                return (Valmebex.Data.EventType)base.OriginalValue;
             }
             // The setter writes the current OriginalValue into Value and ignores the incoming
             // value.

@@ -1,6 +1,3 @@
-using Valmebex.EspedioNet.Foundation;
-using Xap.Foundation.Commands.Fields.Validation;
-using Valmebex.UIController;
 
 namespace Xap.Foundation.Commands.Fields
 {

@@ -2,15 +2,13 @@ using System;
 
 namespace Xap.Foundation.Commands.Fields
 {
-	/// <summary>
-	/// The constructor ignores its argument, so NewValue is always null.
-	/// </summary>
 	public class FieldValidationArgs
 	{
 		public object NewValue { get; private set; }
 
 		public FieldValidationArgs(object newValue)
 		{
+			NewValue = newValue;
 		}
 	}
 

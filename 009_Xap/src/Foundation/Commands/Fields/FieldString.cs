@@ -1,4 +1,3 @@
-using Valmebex.UIController;
 
 namespace Xap.Foundation.Commands.Fields
 {

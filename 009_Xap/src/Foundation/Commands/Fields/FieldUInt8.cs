@@ -1,7 +1,5 @@
 using System;
 using System.Globalization;
-using Xap.Foundation.Commands.Fields.Validation;
-using Valmebex.UIController;
 
 namespace Xap.Foundation.Commands.Fields
 {

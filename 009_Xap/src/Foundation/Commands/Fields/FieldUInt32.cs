@@ -1,0 +1,40 @@
+using System;
+using System.Globalization;
+
+namespace Xap.Foundation.Commands.Fields
+{
+    public class FieldUInt32 : Field<UInt32>
+    {
+        public FieldUInt32(UInt32 value)
+        {
+            Value = value;
+            AcceptChanges();
+        }
+
+        public FieldUInt32() : this(0) { }
+
+        protected override bool OnHasChanges()
+        {
+            return !(Value == OriginalValue);
+        }
+
+        protected override string OnToString()
+        {
+            return Value.ToString(DeviceCulture.Instance.NumberFormat);
+        }
+
+        /// <summary>
+        /// Text that is not an integer in range leaves Value unchanged and returns false.
+        /// </summary>
+        protected override bool OnParse(string strField)
+        {
+            UInt32 validatedField;
+            if (UInt32.TryParse(strField, NumberStyles.Integer, DeviceCulture.Instance.NumberFormat, out validatedField))
+            {
+                Value = validatedField;
+                return true;
+            }
+            return false;
+        }
+    }
+}

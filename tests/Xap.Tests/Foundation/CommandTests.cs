@@ -1,0 +1,126 @@
+using System;
+using Xap.Foundation;
+using Xap.Foundation.Commands;
+using Xap.Foundation.Commands.Fields;
+using Xunit;
+
+namespace Xap.Tests.Foundation
+{
+    public class CommandTests
+    {
+        [Fact]
+        public void ChannelConfigurationRoundTripsThroughItsReply()
+        {
+            var sent = new AnalogueChannelConfiguration(2);
+            sent.Enabled.Value = true;
+            sent.SampleInterval.Value = TimeInterval.TEN_SEC;
+            sent.LogInterval.Value = TimeInterval.FIFTEEN_MIN;
+            sent.SMSDataInterval.Value = TimeInterval.SIX_HOUR;
+            sent.UserOffset.Value = -1.25f;
+            sent.ParameterP1.Value = 10.5f;
+            sent.Units.Value = Valmebex.Data.UnitsEnum.Bar;
+            string command = sent.ToString(CommandFormat.ForceAll);
+            Assert.StartsWith("#ACC2=1,", command);
+            Assert.Contains(",5,14,0,21,-1.25,", command);
+
+            var received = new AnalogueChannelConfiguration(2);
+            received.Parse("d" + command.Substring(1));
+
+            Assert.True(received.Enabled.Value);
+            Assert.Equal(TimeInterval.TEN_SEC, received.SampleInterval.Value);
+            Assert.Equal(TimeInterval.FIFTEEN_MIN, received.LogInterval.Value);
+            Assert.Equal(TimeInterval.SIX_HOUR, received.SMSDataInterval.Value);
+            Assert.Equal(-1.25f, received.UserOffset.Value);
+            Assert.Equal(10.5f, received.ParameterP1.Value);
+            Assert.Equal(Valmebex.Data.UnitsEnum.Bar, received.Units.Value);
+            Assert.False(received.HasChanges);
+        }
+
+        [Fact]
+        public void ChangesOnlyWritesJustTheEditedFields()
+        {
+            var cmd = new AnalogueChannelConfiguration(1);
+            cmd.AcceptChanges();
+            cmd.LogInterval.Value = TimeInterval.ONE_HOUR;
+            Assert.Equal("#ACC1=,,,,,17" + new string(',', 13), cmd.ToString(CommandFormat.ChangesOnly));
+            Assert.Equal("#ACC1", cmd.ToString(CommandFormat.Query));
+        }
+
+        [Fact]
+        public void ErrorReplyIsParsedIntoAnError()
+        {
+            Error error;
+            Assert.True(Error.IsError("\r\ndERROR=18,ACC1,6", out error));
+            Assert.NotNull(error);
+            Assert.Equal(ErrorCode.UNRECOGNISED_COMMAND, error.ErrorType.Value);
+            Assert.Equal("ACC1", error.ErrorPrefix.Value);
+            Assert.Equal(6, error.CharacterNumber.Value);
+
+            Assert.False(Error.IsError("dACC1=1,0", out error));
+            Assert.Null(error);
+            Assert.False(Error.IsError("dERROR=xx,ACC1,6", out error));
+        }
+
+        [Fact]
+        public void ReplyWithWrongPrefixOrBadFieldThrows()
+        {
+            var cmd = new AnalogueChannelConfiguration(1);
+            cmd.Parse("dACC1=1,,,,,17");
+            Assert.Throws<WrongPrefixException>(() => cmd.Parse("dACC3=0,,,,,9"));
+            Assert.True(cmd.Enabled.Value);
+            Assert.Equal(TimeInterval.ONE_HOUR, cmd.LogInterval.Value);
+
+            var ex = Assert.Throws<InvalidFormatException>(() => cmd.Parse("dACC1=1,,,,,99"));
+            Assert.Equal(5, ex.FieldIndex);
+            Assert.False(cmd.TryParse("dACC1=1,,,,x"));
+        }
+
+        [Fact]
+        public void FieldsReportOldAndNewValuesAndValidateTheNewOne()
+        {
+            object validated = null;
+            var field = new FieldString("old", (s, a) => { validated = a.NewValue; return true; });
+            object oldValue = null, newValue = null;
+            ((FieldBase)field).ValueChanged += (s, e) => { oldValue = e.OldValue; newValue = e.NewValue; };
+
+            field.Value = "new";
+
+            Assert.Equal("old", oldValue);
+            Assert.Equal("new", newValue);
+            Assert.Equal("new", validated);
+        }
+
+        [Fact]
+        public void EscapedTextIsRestoredInOnePass()
+        {
+            Assert.Equal("a$,b", EscapeSequence.RemoveEscapedCharacters("a$$,b"));
+            Assert.Equal("$0", EscapeSequence.RemoveEscapedCharacters("$$0"));
+            string text = "x,$y\r\nz";
+            Assert.Equal(text, EscapeSequence.RemoveEscapedCharacters(EscapeSequence.AddEscapedCharacters(text)));
+        }
+
+        [Fact]
+        public void TimeIntervalsGiveTheirDurations()
+        {
+            Assert.Equal(TimeSpan.FromHours(6), TimeInterval.SIX_HOUR.ToTimeSpan());
+            Assert.Equal(TimeSpan.FromMilliseconds(10), TimeInterval.TEN_MS.ToTimeSpan());
+            Assert.Equal(TimeSpan.FromMilliseconds(500), TimeInterval.FIVE_HUNDRED_MS.ToTimeSpan());
+            Assert.Equal(TimeSpan.FromDays(1), TimeInterval.TWENTYFOUR_HOUR.ToTimeSpan());
+        }
+
+        [Fact]
+        public void SignalResultsHoldOnlyTheLastReply()
+        {
+            var results = new SignalStrengthResults("#", "d");
+            results.Parse("dSIGRES=100912,15:07:34,20,N,30");
+            results.Parse("dSIGRES=100912,15:08:34,24,N");
+
+            Assert.Equal(2, results.SignalResults.Count);
+            Assert.True(results.SignalResults[0].IsRegistered);
+            Assert.Equal(24, results.SignalResults[0].SignalValue);
+            Assert.False(results.SignalResults[1].IsRegistered);
+            Assert.Equal(12f, results.Percentage);
+            Assert.Equal(new TimeSpan(15, 8, 34), results.StartTime.Value.TimeOfDay);
+        }
+    }
+}
