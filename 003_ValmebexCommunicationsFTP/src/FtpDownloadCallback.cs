@@ -67,7 +67,6 @@ namespace Valmebex.Communications.FTP
 			{
 				if (null != this.m_FindFilesDelegate)
 				{
-					System.Threading.Thread.CurrentThread.Name = "Find Ftp Files For : " + this.m_strSerialNumber;
 					// FilesToDownload stays null if no delegate is set, so readers must read it
 					// only after DoneEvent is signalled and must handle null.
 					m_filesToDownload = m_FindFilesDelegate(m_FtpClient, this.m_strLoggerType, this.m_strSerialNumber, this.m_dtMin, this.m_dtMax);

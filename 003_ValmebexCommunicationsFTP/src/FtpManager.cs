@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading;
+using static Valmebex.Communications.FTP.ZallaTix;
 
 namespace Valmebex.Communications.FTP
 {
@@ -301,7 +302,7 @@ namespace Valmebex.Communications.FTP
 		public bool ForceNewDataCheck(FtpClientSettings ftpClientSettings, out bool isRunning)
 		{
 			isRunning = false;
-			foreach (FtpTimer timer in m_FtpDownload.FtpClientSettings)
+			foreach (FtpTimer timer in m_FtpDownload.FtpTimers)
 			{
 				if (timer.FtpSetup.Equals(ftpClientSettings))
 				{

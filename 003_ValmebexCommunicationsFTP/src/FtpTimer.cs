@@ -13,6 +13,7 @@ namespace Valmebex.Communications.FTP {
 
         public bool IsRunning {
             get { return m_Running; }
+            internal set { m_Running = value; }
         }
         public TimeSpan Interval {
             get { return m_tsInterval; }
@@ -33,10 +34,10 @@ namespace Valmebex.Communications.FTP {
         }
 
         /// <summary>
-        /// Passing -1 disables the timer; the result is also stored as the running flag.
+        /// Passing -1 disables the timer; Restart clears the running flag.
         /// </summary>
         public bool Stop() {
-            return m_Running = this.Restart(-1);
+            return this.Restart(-1);
         }
 
         public bool Start() {

@@ -2,6 +2,7 @@ using Valmebex.Communications.FTP.Http;
 using DalleRex.CommonData;
 using System;
 using System.Collections.Generic;
+using static Valmebex.Communications.FTP.ZallaTix;
 
 namespace Valmebex.Communications.FTP
 {

@@ -41,6 +41,12 @@ namespace Valmebex.Communications.FTP {
             }
         }
         
+        internal static string srDoesntConformToFTP {
+            get { 
+                return ResourceManager.GetString("srDoesntConformToFTP", resourceCulture);
+            }
+        }
+        
         internal static string srErrorOccuredOnAutoDownload {
             get { 
                 return ResourceManager.GetString("srErrorOccuredOnAutoDownload", resourceCulture);
