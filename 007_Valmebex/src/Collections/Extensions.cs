@@ -36,7 +36,7 @@ namespace Valmebex.Collections
 
                     for (int i=0;i<newItems.Count();i++)
                     {
-                        destination.Insert(e.NewStartingIndex, newItems[0]);
+                        destination.Insert(e.NewStartingIndex + i, newItems[i]);
                     }
                     break;
 

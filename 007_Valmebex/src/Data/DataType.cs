@@ -5,6 +5,7 @@ using System.Text;
 using System.Resources;
 using System.Reflection;
 using Valmebex.Data;
+using Valmebex.Utilities;
 
 namespace Valmebex.Data
 {
@@ -52,12 +53,12 @@ namespace Valmebex.Data
          /// </summary>
          private static String GetDescription(DataTypeEnum value, CultureInfo culture)
          {
-             var resourceText = Language.ResourceManager.GetString(String.Format("sDatatype_{0}", value.ToString()), culture);
+             var resourceText = Language.ResourceManager.GetString(String.Format("sDatatype_{0}", AttributeHelper.GetEnumName(value)), culture);
              // A missing or empty resource yields the upper-cased enum name in angle brackets, for
              // example "<PH>", so callers never get null.
              if(String.IsNullOrEmpty(resourceText))
              {
-                 return "<"+value.ToString().ToUpper()+">";
+                 return "<"+AttributeHelper.GetEnumName(value).ToUpper()+">";
              }
              else
              {

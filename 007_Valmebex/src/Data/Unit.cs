@@ -173,7 +173,7 @@ namespace Valmebex.Data
 
             // Each factor is the number of target units in one base unit; for example, 1
             // LitresPerSecond equals 60 LitresPerMinute.
-            unitGroups.Add(new UnitGroup(UnitsEnum.LitresPerSecond, DataTypeEnum.Flow, new UnitPair[]{
+            var flowList = new UnitPair[]{
                 new UnitPair(UnitsEnum.LitresPerMinute, 60m),
                 new UnitPair(UnitsEnum.LitresPerHour, 3600m),
                 new UnitPair(UnitsEnum.CubicMetresPerSecond, 0.001m),
@@ -188,11 +188,13 @@ namespace Valmebex.Data
                 new UnitPair(UnitsEnum.CubicFeetPerMinute, 2.11888m),
                 new UnitPair(UnitsEnum.CubicFeetPerHour, 127.1328m),
                 new UnitPair(UnitsEnum.CubicFeetPerDay, 3051.1872m),
-             }));
+             };
+            unitGroups.Add(new UnitGroup(UnitsEnum.LitresPerSecond, DataTypeEnum.Flow, flowList));
+            unitGroups.Add(new UnitGroup(UnitsEnum.LitresPerSecond, DataTypeEnum.FlowMeter, flowList));
 
-            // One shared list serves Height, Depth and Pressure, all based on Metres, so pressure
-            // units convert through a metres equivalent. For example, 1 Metres maps to 98.0584
-            // MilliBar.
+            // One shared list serves Height, Depth, Pressure and the other lengths and levels, all
+            // based on Metres, so pressure units convert through a metres equivalent. For example,
+            // 1 Metres maps to 98.0584 MilliBar.
             var distanceList = new UnitPair[]{
                 new UnitPair(UnitsEnum.MilliMetres, 1000m), 
                 new UnitPair(UnitsEnum.Feet, 3.2808399m),
@@ -204,19 +206,25 @@ namespace Valmebex.Data
                 new UnitPair(UnitsEnum.Kilopascals, 9.804139432m),
                 new UnitPair(UnitsEnum.Megapascals, 0.009804139432m),
                 new UnitPair(UnitsEnum.KilogramsPerCentimetreSquared, 0.099997246m),
+                new UnitPair(UnitsEnum.Pascal, 9804.139432m),
                 };
 
             unitGroups.Add(new UnitGroup(UnitsEnum.Metres, DataTypeEnum.Height, distanceList));
             unitGroups.Add(new UnitGroup(UnitsEnum.Metres, DataTypeEnum.Depth, distanceList));
             unitGroups.Add(new UnitGroup(UnitsEnum.Metres, DataTypeEnum.Pressure, distanceList));
+            unitGroups.Add(new UnitGroup(UnitsEnum.Metres, DataTypeEnum.SignedPressure, distanceList));
+            unitGroups.Add(new UnitGroup(UnitsEnum.Metres, DataTypeEnum.WATERLEVEL, distanceList));
+            unitGroups.Add(new UnitGroup(UnitsEnum.Metres, DataTypeEnum.PipeDiameter, distanceList));
 
-                unitGroups.Add(new UnitGroup(UnitsEnum.CubicMetres, DataTypeEnum.Volume,  new UnitPair[]{
+                var volumeList = new UnitPair[]{
                 new UnitPair(UnitsEnum.Litres, 1000m),
-                
+                new UnitPair(UnitsEnum.Kilolitre, 1m),
                 new UnitPair(UnitsEnum.CubicFeet, 35.3146667m),
                 new UnitPair(UnitsEnum.USGallons, 264.172052m),                
                 new UnitPair(UnitsEnum.USMegaGallons, 0.000264172052m)
-             }));
+             };
+            unitGroups.Add(new UnitGroup(UnitsEnum.CubicMetres, DataTypeEnum.Volume, volumeList));
+            unitGroups.Add(new UnitGroup(UnitsEnum.CubicMetres, DataTypeEnum.Totals, volumeList));
 
             unitGroups.Add(new UnitGroup(UnitsEnum.MilliMetresPerHour, DataTypeEnum.Rainfall, new UnitPair[]{
                 new UnitPair(UnitsEnum.MilliMetresPerSecond, 0.000277777778m),
@@ -241,7 +249,9 @@ namespace Valmebex.Data
             unitGroups.Add(new UnitGroup(UnitsEnum.MilliGramsPerLitre, DataTypeEnum.Chlorine, new UnitPair[] { }));
             unitGroups.Add(new UnitGroup(UnitsEnum.MilliGramsPerLitre, DataTypeEnum.DissolvedOxygen, new UnitPair[] { }));
 
-            unitGroups.Add(new UnitGroup(UnitsEnum.Volts, DataTypeEnum.REDOX, new UnitPair[] { }));
+            unitGroups.Add(new UnitGroup(UnitsEnum.Volts, DataTypeEnum.REDOX, new UnitPair[] {
+                new UnitPair(UnitsEnum.MilliVolt, 1000),
+            }));
 
             unitGroups.Add(new UnitGroup(UnitsEnum.MicroSiemens, DataTypeEnum.Conductivity, new UnitPair[] { 
                 new UnitPair(UnitsEnum.MilliSiemens, 1000),
@@ -254,12 +264,16 @@ namespace Valmebex.Data
                     (p)=> { return p * 9 / 5 + 32; },
                     (p)=> { return (p - 32) * 5 / 9; }),
                 new UnitPair(UnitsEnum.DegreesKelvin, 
-                    (p)=> { return p + 274.16m; },
-                    (p)=> { return p - 274.16m; }),
+                    (p)=> { return p + 273.15m; },
+                    (p)=> { return p - 273.15m; }),
             }));           
 
             unitGroups.Add(new UnitGroup(UnitsEnum.MilliJoulesPerCentimetreSquared, DataTypeEnum.UVEnergy, new UnitPair[] { }));
             unitGroups.Add(new UnitGroup(UnitsEnum.MilliWattsPerCentimetreSquared, DataTypeEnum.UVIntensity, new UnitPair[] { }));
+
+            // Pulse and event counts have no other units.
+            unitGroups.Add(new UnitGroup(UnitsEnum.Pulse, DataTypeEnum.Pulse, new UnitPair[] { }));
+            unitGroups.Add(new UnitGroup(UnitsEnum.Event, DataTypeEnum.Event, new UnitPair[] { }));
 
             // Conversion searches groups in this order and uses the first one holding both units,
             // so groups sharing units must be listed with this in mind.
@@ -474,11 +488,11 @@ namespace Valmebex.Data
         public static string GetDescription(UnitsEnum eDataUnits, CultureInfo culture)
         {
             var resource = Language.ResourceManager.GetString(
-                string.Format("sUnit_{0}", eDataUnits.ToString()),
+                string.Format("sUnit_{0}", AttributeHelper.GetEnumName(eDataUnits)),
                 culture);
 
             return resource == null ?
-                "<" + eDataUnits.ToString() + ">" : 
+                "<" + AttributeHelper.GetEnumName(eDataUnits) + ">" : 
                 resource;
         }
 

@@ -17,10 +17,23 @@ namespace Valmebex.Utilities
         public static T GetEnumValueAttribute<T>(Enum enumValue) where T : Attribute
         {
             return enumValue.GetType()
-                .GetField(enumValue.ToString())
+                .GetField(GetEnumName(enumValue))
                 .GetCustomAttributes(typeof(T), true)
                 .OfType<T>()
                 .FirstOrDefault();
         }        
+
+        /// <summary>
+        /// The name a value is declared under first; ToString may give any of the names that
+        /// share the value.
+        /// </summary>
+        internal static string GetEnumName(Enum enumValue)
+        {
+            return enumValue.GetType().GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Where(f => f.GetValue(null).Equals(enumValue))
+                .Select(f => f.Name)
+                .DefaultIfEmpty(enumValue.ToString())
+                .First();
+        }
     }
 }
