@@ -3,10 +3,9 @@ namespace Xap
     using Valmebex.Data;
     using Valmebex.MVVM;
     using Valmebex.Utilities;
-    using Navigator = XapDesktop.Navigation.Navigator;
+    using Navigator = Xap.Application.Nav;
     using System.Collections.Generic;
     using Xap.Application.Pages;
-    using Xap.Application.SensorStore;
     using Xap.Application;
 
 

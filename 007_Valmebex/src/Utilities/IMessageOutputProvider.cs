@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Valmebex.Utilities
 {
@@ -8,6 +9,10 @@ namespace Valmebex.Utilities
     public interface IMessageOutputProvider
     {
         event EventHandler<MessageOutputEventArgs> MessagePosted;
+
+        bool CanProvideHistory { get; }
+
+        IEnumerable<string> GetLogHistory(int count);
     }
 
     /// <summary>

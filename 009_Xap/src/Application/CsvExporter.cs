@@ -7,7 +7,7 @@ using System.IO;
 using System.Linq;
 using Xap.Foundation;
 
-namespace Xap.Application
+namespace Xap.Application.Utility
 {
     /// <summary>
     /// Writes a view as CSV: a date range block, a site block, a channel list, then one row per
@@ -221,14 +221,14 @@ namespace Xap.Application
                     val = string.Format(invariantCul.NumberFormat, "{0}", value);
                 }
 
-                // Replaces a quote with itself, so the value is unchanged.
-                val = val.Replace("\"", "\"");
+                // Each quote is doubled, e.g. 5" becomes 5"".
+                val = val.Replace("\"", "\"\"");
 
                 char[] CHARACTERS_THAT_MUST_BE_QUOTED = { ',', '"', '\n', '\r' };
                 if (val.Any(CHARACTERS_THAT_MUST_BE_QUOTED.Contains))
                 {
-                    // Formats the value unchanged; no quotes are added around it.
-                    val = string.Format("{0}", val);
+                    // Wrapped in quotes, so a comma or line break stays inside the field.
+                    val = string.Format("\"{0}\"", val);
                     return val;
 
                 }

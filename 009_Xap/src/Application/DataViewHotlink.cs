@@ -5,8 +5,8 @@ using Valmebex.Utilities;
 using System;
 using System.Linq;
 using System.Threading;
-using Xap.Application.Helpers;
 using Xap.Application.Pages;
+using Xap.Foundation;
 
 namespace Xap.Application
 {
@@ -80,13 +80,13 @@ namespace Xap.Application
         {
             var sb = new System.Text.StringBuilder();
             //Get the site's name by obtaining the first logging function's parent site ID
-            if (view.IncludedLoggingFunctions.Select(l => l.ParentSite.ID).Distinct().Count() > 1)// make sure that all logging functions are part of the same site
+            if (view.IncludedLoggingFunctions.Select(l => l.ParentSiteID).Distinct().Count() > 1)// make sure that all logging functions are part of the same site
                 sb.AppendLine(Xap.Properties.Resources.sManySites);
             else
                 using (var db = Database.GetNewAdapter())
                 {
-                    // The ParentSite.ID access above already throws when a ParentSite is null, so
-                    // this load only helps if that check is changed.
+                    // The site check above reads ParentSiteID, so a function whose ParentSite is
+                    // not loaded yet gets it here.
                     if (view.IncludedLoggingFunctions[0].ParentSite == null)
                     {
                         view.IncludedLoggingFunctions[0].ParentSite = db.GetSiteFromID(view.IncludedLoggingFunctions[0].ParentSiteID);

@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using Nav;
+using Nav = Xap.Application.Nav;
 
 using Xap.Foundation;
 using Xap.Foundation.Commands;

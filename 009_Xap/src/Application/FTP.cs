@@ -6,7 +6,7 @@ using System.Threading;
 using Valmebex.Communications.FTP;
 using Valmebex.Communications.FTP.Storage;
 
-using Xap.Application.Settings;
+using Xap.Foundation.Commands;
 
 using Xap.Foundation;
 
@@ -272,11 +272,13 @@ namespace Xap.Application
             List<byte> bytes = new List<byte>();
             bytes.AddRange(ByteMessage);
 
-            // BytesToString advances i past each line, so every pass of the loop handles one
-            // CR/LF-separated alarm line.
+            // BytesToString leaves i on the line's terminator, so the '\n' of a CR/LF pair reads as
+            // an empty line, which is skipped.
             for (int i = 0; i < bytes.Count; i++)
             {
-                string alarmString = DeltaFile.BytesToString(bytes, ref i, '\r', '\n');
+                string alarmString = DeltaFile.BytesToString(bytes, ref i, new char[] { '\r', '\n' });
+                if (alarmString.Length == 0)
+                    continue;
 
                 SaveAlarmDataString(alarmString, alarmTypePrefix, site, context);
             }
@@ -287,7 +289,7 @@ namespace Xap.Application
             AlarmMessage alarmCommand = new AlarmMessage(alarmTypePrefix);
             alarmCommand.Parse(alarmString, true);
 
-            Alarm alarm = new Alarm() { ParentSiteID = site.ID, TimeStamp = alarmCommand.AlarmDateTime, Description = alarmCommand.AlarmString };
+            Valmebex.Data.Alarm alarm = new Valmebex.Data.Alarm() { ParentSiteID = site.ID, TimeStamp = alarmCommand.AlarmDateTime, Description = alarmCommand.AlarmString };
             // NewAlarm is posted only after the alarm has been saved, so listeners can read it
             // back from the database.
             if (context.SaveItem(alarm))

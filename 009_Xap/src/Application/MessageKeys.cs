@@ -1,5 +1,4 @@
 using Xap.Foundation.Communications;
-using Xap.Foundation.Logger;
 
 namespace Xap.Application
 {

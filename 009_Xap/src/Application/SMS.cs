@@ -340,22 +340,22 @@ namespace Xap.Application
             Log.Message(TAG, string.Format("Creating new logging function {0} {1} {2} {3}.",
                 message.Interval,
                 message.ChannelUnits,
-                ReadingsTypeEnum.Normalised,
+                ReadingsTypeEnum.Total,
                 message.ChannelType
                 ));
             totaliserFunction = new LoggingFunction(
               message.ChannelType,
               message.ChannelUnits,
               message.ChannelNumber.ToString(),
-              ReadingsTypeEnum.Normalised)
+              ReadingsTypeEnum.Total)
             {
               ParentSite = site
             };
-            if (context.SaveItem(loggingFunction, true))
+            if (context.SaveItem(totaliserFunction, true))
             {
               Mediator.PostMessage(
                 MessageKeys.NewData,
-                new EventArgs.NewDataEventArgs() { LoggingFunction = loggingFunction });
+                new EventArgs.NewDataEventArgs() { LoggingFunction = totaliserFunction });
             }
             else
             {

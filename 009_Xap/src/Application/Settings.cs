@@ -14,7 +14,6 @@ namespace Xap.Application
     using Valmebex.Utilities;
     using Xap.Properties;
     using Xap.Foundation;
-    using Valmebex.Data.Charting;
 
     [Serializable]
     public class Settings

@@ -471,8 +471,8 @@ namespace Xap.Application
             DeviceHotlinks.Add(deviceHotlink);
 
             // display the device connected page
-            CurrentPage = new ViewDevicePage(ShellView.Context, e.Device as XapDevice);
-            Nav.Service.NavigateTo(CurrentPage, true);
+            var devicePage = new ViewDevicePage(ShellView.Context, e.Device as XapDevice);
+            Nav.Service.NavigateTo(devicePage, true);
         }
 
         /// <summary>

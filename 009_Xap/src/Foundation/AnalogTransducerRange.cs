@@ -50,10 +50,10 @@ namespace Xap.Foundation
             get { return m_DisplayString; }
         }
         /// <summary>
-        /// Defaults to 75 degrees Celsius on sensor slot 0.
+        /// Defaults to 75 pascals on sensor slot 0.
         /// </summary>
         public AnalogTransducerRange()
-            : this(75, 0, UnitsEnum.DegC)
+            : this(75, 0, UnitsEnum.Pascal)
         {
 
         }
@@ -84,7 +84,7 @@ namespace Xap.Foundation
             // This shows up to ten decimals with trailing zeros dropped, so 75.50 prints as "75.5"
             // followed by the unit abbreviation.
             m_DisplayString = String.Format("{0:0.##########} {1}",
-                Unit.ConvertUnits(Value, UnitsEnum.DegC, DisplayUnits), new Unit(DisplayUnits).Abbreviation);
+                Unit.ConvertUnits(Value, UnitsEnum.Pascal, DisplayUnits), new Unit(DisplayUnits).Abbreviation);
             NotifyPropertyChanged("DisplayString");
         }
 

@@ -17,7 +17,7 @@ namespace Xap.Foundation
         public bool? UseVoltageDoubler { get; set; }
         public FlowSensor FlowType { get; set; }
         public DigitalSensorType SensorType { get; set; }
-        public EventType EventType { get; set; }
+        public Valmebex.Data.EventType EventType { get; set; }
         public bool? CombineFlows { get; set; }
         public DataTypeEnum? DataType { get; set; }
         public bool? PoweredContinuously { get; set; }

@@ -76,6 +76,20 @@ namespace Xap.Foundation
         public event EventHandler<MessageOutputEventArgs> MessagePosted;
 
         /// <summary>
+        /// The device keeps no history of its output; only messages posted from now on are seen.
+        /// </summary>
+        public bool CanProvideHistory {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Returns no lines, see <see cref="CanProvideHistory"/>.
+        /// </summary>
+        public IEnumerable<string> GetLogHistory(int count) {
+            return new string[0];
+        }
+
+        /// <summary>
         /// Gets or sets the logger information.
         /// </summary>
         /// <value></value>
@@ -106,13 +120,13 @@ namespace Xap.Foundation
         private DateTime m_LastCommsActivity = DateTime.Now;
         private static uint total = 0;
         /// <summary>
-        /// Subscribes to the USB device's disconnect and activity events. Only disconnects are
-        /// forwarded, and the reconnect handler is not attached here.
+        /// Subscribes to the USB device's disconnect, reconnect and activity events.
         /// </summary>
         public XapDevice(USBDevice device)
         {
             m_Device = device;
             m_Device.Disconnected += new USBDevice.DisconnectedDelegate(m_Device_Disconnected);
+            m_Device.Reconnected += new USBDevice.ReconnectedDelegate(m_Device_Reconnected);
             m_Device.Activity += new USBDevice.ForwardMessageDelegate(m_Device_Activity);
         }
 
@@ -172,7 +186,7 @@ namespace Xap.Foundation
 
                             // An error reply from the device also counts as a matching response,
                             // so the loop stops retrying. In that case the DeviceErrorException is
-                            // only stored on commResponse and is not thrown here.
+                            // stored on commResponse and thrown after the loop.
                             ProcessResponse(response, commResponse);
                             if (commResponse.GotMatchingResponse)
                             {
@@ -191,6 +205,10 @@ namespace Xap.Foundation
                                 throw new XapCommandException("Timed out.", new TimeoutException(String.Format("Command send timed out ({0}) with {1} retries.", COMMAND_TIMEOUT.TotalMilliseconds, retries)));
                             }
                             throw new DisconnectedException(this);
+                        }
+                        if (commResponse.Exception is DeviceErrorException)
+                        {
+                            throw commResponse.Exception;
                         }
 
                         // Pass false to parse the response into the command without committing it,

@@ -329,6 +329,15 @@ namespace Xap.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to XAP Desktop.
+        /// </summary>
+        public static string sApp_WindowTitle {
+            get {
+                return ResourceManager.GetString("sApp_WindowTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Attach Logger To Site.
         /// </summary>
         public static string sAttachLogger {

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Valmebex.CommonStuff;
 using Xunit;
 
-namespace Xap.Tests.Valmebex
+namespace Xap.Tests.ValmebexLibrary
 {
     /// <summary>
     /// Job 14: the Valmebex WinForms controls, run under Xvfb.
@@ -87,14 +87,14 @@ namespace Xap.Tests.Valmebex
                 int selected = 0;
                 list.Selected += (s, e) => selected++;
                 list.Items[1].Selected = true;
-                Application.DoEvents();
+                System.Windows.Forms.Application.DoEvents();
                 Assert.True(selected > 0);
 
                 new Thread(() => new UIUpdater().SetText(label, "Site 2 selected")).Start();
                 var until = DateTime.Now.AddSeconds(10);
                 while (label.Text != "Site 2 selected" && DateTime.Now < until)
                 {
-                    Application.DoEvents();
+                    System.Windows.Forms.Application.DoEvents();
                     Thread.Sleep(10);
                 }
                 Assert.Equal("Site 2 selected", label.Text);

@@ -3,7 +3,7 @@ using System.Globalization;
 using Valmebex.Data;
 using Xunit;
 
-namespace Xap.Tests.Valmebex
+namespace Xap.Tests.ValmebexLibrary
 {
     /// <summary>
     /// Job 17 (Valmebex.Data): data types, readings types and their texts.

@@ -4,7 +4,7 @@ using System.Linq;
 using Valmebex.Data;
 using Xunit;
 
-namespace Xap.Tests.Valmebex
+namespace Xap.Tests.ValmebexLibrary
 {
     /// <summary>
     /// Job 17 (Valmebex.Data): unit conversions, unit names and parsing.

@@ -10,7 +10,7 @@ using Valmebex.Threading;
 using Valmebex.Utilities;
 using Xunit;
 
-namespace Xap.Tests.Valmebex
+namespace Xap.Tests.ValmebexLibrary
 {
     /// <summary>
     /// The helpers the program rests on: log history, shared data, list mirroring, coroutines.

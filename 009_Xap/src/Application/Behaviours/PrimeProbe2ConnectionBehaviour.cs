@@ -5,7 +5,6 @@ using System.Windows.Threading;
 using Xap.Foundation;
 using Xap.Foundation.Commands;
 using Valmebex.MVVM;
-using Valmebex.MVVM.Tools;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Interop;
 using Xap.Application.Pages;

@@ -1,7 +1,4 @@
-using Valmebex.Controls;
 using Valmebex.Data;
-using Valmebex.Data.Observer;
-using Valmebex.Foundation.Log;
 using Valmebex.MVVM;
 using System;
 using System.Collections.Generic;
@@ -11,8 +8,6 @@ using System.Windows;
 using Xap.Application;
 using Xap.Application.Pages;
 using Xap.Properties;
-using Xap.Serialization;
-using Xap.Application.Controls;
 using Xap.Application.ViewModels;
 using System.Threading.Tasks;
 using System.Threading;
@@ -175,7 +170,7 @@ namespace Xap.Application.Pages {
         /// Keeps StartTimes/EndTimes holding one span per selected logging function, so the
         /// suggested custom range covers every selected channel's recorded data.
         /// </summary>
-        private void l_Logfuncselected(object sender, EventArgs e) {
+        private void l_Logfuncselected(object sender, System.EventArgs e) {
             var S = (LoggingFunctionViewmodel)sender;
 
             if (S != null) {

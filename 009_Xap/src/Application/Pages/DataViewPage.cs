@@ -16,7 +16,7 @@ using System.Threading.Tasks;
 
 namespace Xap.Application.Pages
 {
-    public class DataViewPage : Xap.Application.ViewModels.Page
+    public class DataViewPage : Page
     {
         public ChartViewModel ChartViewModel
         {
@@ -340,11 +340,11 @@ namespace Xap.Application.Pages
                     if (!Xap.Application.Utility.CsvExporter.CsvExport(this.ResolvedDataView,
                         Pages.SelectMany(page => page.Values), path))
                     {
-                        DialogViewModel.ShowDialog(Xap.Properties.Resources.sExportDialog_DisplayName,
+                        DialogViewModel.ShowDialog(Xap.Properties.Resources.sDataView_ExportButtonText,
                         Xap.Properties.Resources.sExportDialog_ErrorMessage, null);
                     }
+                    IsBusy = false;
                 });
-                IsBusy = false;
             }
         }
 

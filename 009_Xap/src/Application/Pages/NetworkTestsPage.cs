@@ -7,7 +7,6 @@ using Valmebex.MVVM.Messaging;
 using Xap.Foundation;
 using System.Threading;
 using Xap.Foundation.Commands;
-using Xap.Foundation.Utilities;
 using System.Windows;
 
 namespace Xap.Application.Pages
@@ -848,7 +847,7 @@ namespace Xap.Application.Pages
             TimeSpan remainingTime = TimeSpan.FromSeconds(totalDelay.TotalSeconds);
             #endregion
 
-            SignalStrengthTest test = new SignalStrengthTest();
+            SignalStrengthTest test = new SignalStrengthTest(XapCommand.DefaultSendPrefix, XapCommand.DefaultReceivePrefix);
             CommissioningMode commInSig = new CommissioningMode();
             #region Takes the pump out of commissioning mode.
             // The device is taken out of commissioning mode before the signal test command is
@@ -939,7 +938,7 @@ namespace Xap.Application.Pages
         /// Display the results of a signal strength test.
         /// </summary>
         private void GetSignalTestResults() {
-            SignalStrengthResults SigTestResults = new SignalStrengthResults();
+            SignalStrengthResults SigTestResults = new SignalStrengthResults(XapCommand.DefaultSendPrefix, XapCommand.DefaultReceivePrefix);
 
             try {
                 _device.SendCommand(SigTestResults, CommandFormat.Query, true);
@@ -949,7 +948,7 @@ namespace Xap.Application.Pages
                 // stays false.
                 TestResults = new SignalResults(SigTestResults);
 
-                HomeNetwork HomeNet = new HomeNetwork();
+                HomeNetwork HomeNet = new HomeNetwork(XapCommand.DefaultSendPrefix, XapCommand.DefaultReceivePrefix);
 
                 _device.SendCommand(HomeNet, CommandFormat.Normal, true);
 

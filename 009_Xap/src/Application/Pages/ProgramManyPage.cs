@@ -229,7 +229,7 @@ namespace Xap.Application.Pages
                     name.SiteName.Value = vm.Device.LoggerInformation.SerialNumber.Value.ToString();
                     
                     // Program Logger
-                    config.ProgramTo(vm.Device, programGPS: false, pauseAtEnd: true);
+                    config.ProgramTo(vm.Device, changesOnly: false, preserveUniqueFields: true);
 
                     // Sent after ProgramTo, in this order: name, then clock, then logging window.
                     vm.Device.SendCommand(name, CommandFormat.Normal, true);
@@ -262,7 +262,7 @@ namespace Xap.Application.Pages
                });
         }
 
-        private void xapDevice_Disconnected(object sender, EventArgs e)
+        private void xapDevice_Disconnected(object sender, System.EventArgs e)
         {
             // A sender that is not an XapDevice gives null, which matches no row.
             XapDevice device = sender as XapDevice;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Xap.Application.Services;
 using Xap.Application.ViewModels;
 using Xap.Foundation;
 using Xap.Foundation.Commands;
@@ -210,7 +209,7 @@ namespace Xap.Application.Pages
         }
 
 
-        private void xapDevice_Disconnected(object sender, EventArgs e)
+        private void xapDevice_Disconnected(object sender, System.EventArgs e)
         {
             var xapDevice = sender as XapDevice;
             var vm = Devices.FirstOrDefault(p => p.Device == xapDevice);
@@ -299,7 +298,7 @@ namespace Xap.Application.Pages
                         data.CustomDateRange = range;
                         vm.CurrentDataView = data;
                         
-                        vm.State = LoggerProcessState.Successful;
+                        vm.State = LoggerProcessState.Success;
                     }
                     else
                     {

@@ -269,8 +269,6 @@ namespace Xap.Application.Pages
 
             Settings.Current.UseSMS = UseSMS;
             Settings.Current.SMS.Host = SMSHostUri;
-            // Overwritten further down by DefaultPortNumber, so the value from the default-port
-            // field is the one kept.
             Settings.Current.SMS.Port = SMSPort;
 
             Settings.Current.UseFTP = UseFTP;
@@ -292,8 +290,6 @@ namespace Xap.Application.Pages
             Settings.Current.DefaultHostNumber = DefaultHostNumber;
             Settings.Current.DefaultTransferByFTP = DefaultToFTP;
 
-            Settings.Current.SMS.Port = DefaultPortNumber;
-
             // The default server is stored by value, so LoadSettings has to find it again by
             // matching all three fields.
             if (DefaultFTPConnection != null)
@@ -308,6 +304,8 @@ namespace Xap.Application.Pages
             {
                 Settings.Current.DefaultFTPConnection = null;
             }
+
+            Settings.Save();
 
             // Posted only after every value is written, so listeners read a complete set of
             // settings.

@@ -13,7 +13,6 @@ namespace Xap.Application.Pages {
     using Xap.Application.Pages.Programming;
     using Xap.Application.ViewModels;
     using Xap.Foundation;
-    using Valmebex.Utilities.Threading;
 
     public class ViewDevicePage : BaseDevicePage
     {

@@ -40,7 +40,7 @@ namespace Xap.Application.ViewModels
             {
                 m_SelectedCalibrationUnit = value;
                 if (this.UnitChanged != null)
-                    this.UnitChanged(this, EventArgs.Empty);
+                    this.UnitChanged(this, System.EventArgs.Empty);
                 OnPropertyChanged(() => this.SelectedCalibrationUnit);
             }
         }

@@ -7,7 +7,6 @@ using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using Valmebex.Data;
-using Valmebex.Data.Charting;
 using Valmebex.MVVM;
 using Valmebex.Utilities;
 using System.Windows.Media;
@@ -53,7 +52,7 @@ namespace Xap.Application.ViewModels
                     {
                         item.IsVisible = value;
                     }
-                    SeriesWithGaps[0].PlotModel.RefreshPlot(false);
+                    SeriesWithGaps[0].PlotModel.InvalidatePlot(false);
                 }
 
                 m_IsVisible = value;
@@ -140,18 +139,6 @@ namespace Xap.Application.ViewModels
         #region Constructor
 
         /// <summary>
-        /// This constructor creates no units selector and no series list, so IsVisible, SetUnits
-        /// and loading data cannot be used on an instance built with it.
-        /// </summary>
-        public ChartDataSeriesViewModel(LoggingFunction func, Unit displayUnit, DateTimeAxisCalculator dateAxisProvider, SynchronizationContext context)
-        {
-            DisplayUnit = displayUnit;
-            LoggingFunction = func;
-            
-            LoggingFnUnitDB = func.UnitsIndex;
-        }
-
-        /// <summary>
         /// New chart Constructor for OxyPlot..
         /// </summary>
         public ChartDataSeriesViewModel(LoggingFunction func, Unit displayUnit, SynchronizationContext context)
@@ -167,7 +154,6 @@ namespace Xap.Application.ViewModels
                 MarkerType = MarkerType.None,
                 CanTrackerInterpolatePoints = false,
                 Title = string.Format(func.Description),
-                Smooth = false,
                 TrackerFormatString = "{2} ,{4}",
             };
             SeriesWithGaps.Add(ls);
@@ -224,7 +210,7 @@ namespace Xap.Application.ViewModels
             }
         }
 
-        void UnitsSelector_SelectedUnitChanged(object sender, EventArgs e)
+        void UnitsSelector_SelectedUnitChanged(object sender, System.EventArgs e)
         {
             ConvertMaxAndMin();
         }
@@ -242,7 +228,7 @@ namespace Xap.Application.ViewModels
                 {
                     decimal val3;
                     Unit.TryConvertUnits((decimal)series.Points[j].Y, LoggingFunction.UnitsIndex, UnitsSelector.SelectedUnits, out val3);
-                    series.Points[j].Y = (double)val3;
+                    series.Points[j] = new DataPoint(series.Points[j].X, (double)val3);
                 }
             }
         }
@@ -291,8 +277,7 @@ namespace Xap.Application.ViewModels
                             CanTrackerInterpolatePoints = false,
 
                             Color = (OxyColor.FromArgb(Color.A, Color.R, Color.G, Color.B)),
-                            Smooth = false,
-                            TrackerFormatString = "{2} , {4}",
+                                        TrackerFormatString = "{2} , {4}",
                         };
                         SeriesWithGaps.Add(ls2);
                     }

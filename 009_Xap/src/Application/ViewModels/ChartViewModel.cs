@@ -12,9 +12,6 @@ using Valmebex.Data;
 using Valmebex.MVVM;
 using Valmebex.MVVM.Messaging;
 using Valmebex.Utilities;
-using XapDesktop.Debug;
-using Xap.Application.Chart;
-using Xap.Application.DataModel;
 
 namespace Xap.Application.ViewModels
 {
@@ -351,7 +348,7 @@ namespace Xap.Application.ViewModels
             // change.
             ax.Zoom(ser.Min.Value, ser.Max.Value);
             
-            PlotModel.PlotControl.RefreshPlot(false);
+            PlotModel.InvalidatePlot(false);
 
             if (UnitsChanged != null)
                 UnitsChanged(ser);                  // Updates the Df and Frequency units of the ImmediateReadings param
@@ -374,7 +371,7 @@ namespace Xap.Application.ViewModels
             PlotModel.Axes.Add(m_SelectedAxes);
             // Refresh is called with false; this reads as a repaint without updating the series
             // data.
-            plotModel.PlotControl.RefreshPlot(false);
+            plotModel.InvalidatePlot(false);
         }
 
         #endregion

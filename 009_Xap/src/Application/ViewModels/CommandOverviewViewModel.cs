@@ -5,7 +5,6 @@ using System.Windows.Data;
 using Valmebex.MVVM;
 using Xap.Foundation;
 using Xap.Foundation.Commands;
-using Xap.Application.Sensors;
 using Xap;
 using System.Threading;
 

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Windows.Media;
-using CommonData;
 using Valmebex.MVVM;
 using Valmebex.MVVM.Messaging;
 using Valmebex.Utilities;
@@ -257,13 +256,13 @@ namespace Xap.Application.ViewModels {
 			// UpdateValuesAsync never touch the device or the collections at the same time.
 			locker.EnterWriteLock();
 
-			// The first successful pass reads the config from the logger. IsPopulated is set only
-			// once a whole pass succeeds, so a failed pass repopulates on the next tick.
-			if (!IsPopulated) {
-				IsBusy = true;
-				Populate();
-			}
 			try {
+				// The first successful pass reads the config from the logger. IsPopulated is set only
+				// once a whole pass succeeds, so a failed pass repopulates on the next tick.
+				if (!IsPopulated) {
+					IsBusy = true;
+					Populate();
+				}
 				// Edits made on screen are written to the logger before the new readings are
 				// taken, so the readings reflect the new settings.
 				ProgramChanges();

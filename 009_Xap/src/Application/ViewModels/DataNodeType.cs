@@ -1,15 +1,8 @@
-using Xap.Application.MVVM.ViewModels;
-using Xap.Application.Model.Data;
 using Xap.Application.Extensions;
 
-using Xap.Foundation.Logger;
 using Xap.Foundation.Commands;
-using Xap.Foundation.Parameters;
-using Xap.Foundation.Download;
 
-using Xap.Data.Charting.OxyPlot;
 using OxyPlot;
-using Xap.Data;
 
 namespace Xap.Application.ViewModels
 {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Documents;
 using Valmebex.MVVM;
-using Xap.Application.Pages.Data;
 namespace Xap.Application.ViewModels {
 	/// <summary>
 	/// Represents a node within the download data tree view

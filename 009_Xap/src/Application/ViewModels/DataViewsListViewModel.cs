@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using Valmebex.Data;
 using Valmebex.MVVM;
 using Valmebex.Utilities;
-using Nav = XapDesktop.Navigation.Navigator;
+using Nav = Xap.Application.Nav;
 using Xap.Application.Pages;
 
 namespace Xap.Application.ViewModels

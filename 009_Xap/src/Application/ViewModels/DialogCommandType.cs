@@ -1,4 +1,3 @@
-using Xap.Application.MVVM.ViewModels;
 using Xap.Foundation.Enumerations;
 
 namespace Xap.Application.ViewModels

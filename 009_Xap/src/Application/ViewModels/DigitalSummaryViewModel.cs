@@ -4,11 +4,8 @@ using System.Collections.Specialized;
 using System.Threading;
 using Valmebex.MVVM;
 using Xap.Application.Pages.Programming;
-using Xap.Application.SensorStore;
-using Xap.Debug;
 using Xap.Foundation;
 using Xap.Foundation.Commands;
-using Xap.Foundation.Sensors;
 
 namespace Xap.Application.ViewModels
 {

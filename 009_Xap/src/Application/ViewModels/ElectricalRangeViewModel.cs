@@ -2,18 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Xap.Application.Operations;
-using Xap.Application.Services;
-using Xap.Data;
-using Xap.Data.Members;
 using Xap.Foundation;
-using Xap.Foundation.Commands.Stages;
-using Xap.Foundation.Operations;
-using Xap.Foundation.Persistence;
 using Valmebex.Data;
-using Valmebex.EasyMVVM;
 using Valmebex.MVVM;
-using Valmebex.MVVM.Services;
 
 namespace Xap.Application.ViewModels
 {

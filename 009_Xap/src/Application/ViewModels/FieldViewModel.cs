@@ -1,10 +1,6 @@
 using System;
-using Xap.Application.DataViews.Operations;
 using Xap.Foundation.Commands.Fields;
-using Valmebex.EasyMVVM;
 using Valmebex.MVVM;
-using Valmebex.MVVM.Services;
-using Xap.Foundation.Storage;
 
 namespace Xap.Application.ViewModels
 {

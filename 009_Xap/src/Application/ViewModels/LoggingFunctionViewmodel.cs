@@ -2,7 +2,6 @@ using System;
 using Valmebex.MVVM;
 using Valmebex.Data;
 using OxyPlot;
-using Valmebex.Data.Charting;
 using OxyPlot.Series;
 using OxyPlot.Axes;
 using System.ComponentModel;
@@ -42,7 +41,7 @@ namespace Xap.Application.ViewModels
 
     public void OnLogfuncselected() {
         if (Logfuncselected != null)
-            Logfuncselected(this, EventArgs.Empty);
+            Logfuncselected(this, System.EventArgs.Empty);
     }
   }
 }

@@ -194,12 +194,10 @@ namespace Xap.Application.ViewModels
 		public PhysicalRangeViewModel()
 		{
 			PhysicalRangeBounds = new AnalogueSensorRangeBounds();
-			// Chained assignment sets both to -10000: the outer minimum starts at -10000 and the
-			// inner maximum starts at the same value.
-			PhysicalRangeBounds.InnerMaximum = PhysicalRangeBounds.Minimum = -10000;
-			// Likewise the outer maximum and the inner minimum both start at 10000, until
+			// Outer limits are fixed at -10000..10000; the inner limits start equal to them until
 			// AdjustRangeBounds moves the inner pair.
-			PhysicalRangeBounds.InnerMinimum = PhysicalRangeBounds.Maximum = 10000;
+			PhysicalRangeBounds.InnerMinimum = PhysicalRangeBounds.Minimum = -10000;
+			PhysicalRangeBounds.InnerMaximum = PhysicalRangeBounds.Maximum = 10000;
 		}
 
 		/// <summary>

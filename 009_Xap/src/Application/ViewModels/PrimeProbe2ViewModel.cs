@@ -5,7 +5,6 @@ using System.Windows;
 using Valmebex.Data;
 using Valmebex.MVVM;
 using Xap.Foundation;
-using Xap.Foundation.Device.Configuration;
 using Xap.Foundation.Communications;
 using System;
 using Xap.Properties;
@@ -532,7 +531,7 @@ namespace Xap.Application.ViewModels
         /// Always converts from the stored mm/s value, so switching units back and forth does not
         /// accumulate error.
         /// </summary>
-        void CutOffUnitsSelector_SelectedUnitChanged(object sender, EventArgs e)
+        void CutOffUnitsSelector_SelectedUnitChanged(object sender, System.EventArgs e)
         {
             var senderObject = (UnitsViewModel)sender;
             ZeroCutOff = Unit.ConvertUnits(m_ZeroCutOffInMillimetresPerSec, UnitsEnum.MillimetresPerSecond, senderObject.SelectedUnits);
@@ -542,7 +541,7 @@ namespace Xap.Application.ViewModels
         /// Reassigning PipeDiameter also recomputes flow and profiling factors for the converted
         /// value.
         /// </summary>
-        void m_PipeUnitsSelector_SelectedUnitChanged(object sender, EventArgs e)
+        void m_PipeUnitsSelector_SelectedUnitChanged(object sender, System.EventArgs e)
         {
             var senderObject = (UnitsViewModel)sender;
             PipeDiameter = Unit.ConvertUnits(m_pipeDiameterInMilliMeters, UnitsEnum.Millimetre, senderObject.SelectedUnits);
@@ -559,14 +558,14 @@ namespace Xap.Application.ViewModels
         /// <summary>
         /// Flow is kept in litres per second and only converted for display.
         /// </summary>
-        void FlowUnitsSelector_SelectedUnitChanged(object sender, EventArgs e)
+        void FlowUnitsSelector_SelectedUnitChanged(object sender, System.EventArgs e)
         {
             var senderObject = (UnitsViewModel)sender;
             Flow = Unit.ConvertUnits(m_FlowInLitresPerSec, UnitsEnum.LitresPerSecond, senderObject.SelectedUnits);
 
         }
 
-        void VelocityUnitsSelector_SelectedUnitChanged(object sender, EventArgs e)
+        void VelocityUnitsSelector_SelectedUnitChanged(object sender, System.EventArgs e)
         {
             var senderObject = (UnitsViewModel)sender;
             Velocity = Unit.ConvertUnits(m_VelocityInMetresPerSec, UnitsEnum.MetresPerSecond, senderObject.SelectedUnits);

@@ -1,4 +1,3 @@
-using Xap.Application.MVVM.Commands;
 
 namespace Xap.Application.ViewModels
 {

@@ -80,7 +80,7 @@ namespace Xap.Application.ViewModels
 				m_SelectedUnits = value;
 				if (SelectedUnitChanged != null && !m_DeferUpdateEvents)
 				{
-					SelectedUnitChanged(this, EventArgs.Empty);
+					SelectedUnitChanged(this, System.EventArgs.Empty);
 				}
 				OnPropertyChanged(() => SelectedUnits);
 			}
@@ -158,11 +158,11 @@ namespace Xap.Application.ViewModels
 			// Notify subscribers of the change in units.
 			if (SelectedDataTypeChanged != null)
 			{
-				SelectedDataTypeChanged(this, EventArgs.Empty);
+				SelectedDataTypeChanged(this, System.EventArgs.Empty);
 			}
 			if (SelectedUnitChanged != null)
 			{
-				SelectedUnitChanged(this, EventArgs.Empty);
+				SelectedUnitChanged(this, System.EventArgs.Empty);
 			}
 		}
 
@@ -200,7 +200,7 @@ namespace Xap.Application.ViewModels
 
 	}
 
-	public class FilterEventArgs<T> : EventArgs
+	public class FilterEventArgs<T> : System.EventArgs
 	{
 		public Boolean Accepted { get; set; }
 

@@ -171,7 +171,7 @@ namespace Xap.Application.ViewModels
 		{
 			this.SetOutput();
 		}
-		void m_Command_HasChangesChanged(object sender, EventArgs e)
+		void m_Command_HasChangesChanged(object sender, System.EventArgs e)
 		{
 			this.SetOutput();
 		}

@@ -1,8 +1,8 @@
 using Valmebex.Data;
 using Xap.Application.ViewModels;
-using Xap.Application.ViewModels.InsertionPoint;
-using Xap.Application.ViewModels.Mode;
-using Xap.Application.ViewModels.Output;
+using static Xap.Application.ViewModels.InsertionPoint;
+using static Xap.Application.ViewModels.Mode;
+using static Xap.Application.ViewModels.Output;
 
 namespace Xap.Foundation.Communications
 {

@@ -11,8 +11,8 @@ namespace Xap.Foundation.Communications
     using Valmebex.Data;
     using Valmebex.Utilities;
     using Xap.Application;
-    using Xap.Application.ViewModels.Mode;
-    using Xap.Application.ViewModels.Output;
+    using static Xap.Application.ViewModels.Mode;
+    using static Xap.Application.ViewModels.Output;
 
     #endregion
 
@@ -31,6 +31,8 @@ namespace Xap.Foundation.Communications
         public string SerialNumber { get; set; }
 
         private System.Timers.Timer m_Timer;
+
+        private const double CONNECTION_CHECK_INTERVAL = 5000;
 
         private EventHandler m_Disconnected;
 
@@ -78,8 +80,29 @@ namespace Xap.Foundation.Communications
             m_Device = new PrimeProbeModule(comPort);
         }
 
+        /// <summary>
+        /// Starts checking every CONNECTION_CHECK_INTERVAL ms that the module still answers; a module
+        /// that does not, or a PrimeProbe removed from the PC, raises Disconnected.
+        /// </summary>
         public void CheckDeviceConnectedTimerTrigger()
         {
+            if (m_Timer == null)
+            {
+                PrimeProbeModule.DeviceRemoved += PrimeProbeModule_DeviceRemoved;
+                m_Timer = new System.Timers.Timer(CONNECTION_CHECK_INTERVAL);
+                m_Timer.Elapsed += m_Timer_Elapsed;
+            }
+            m_Timer.Start();
+        }
+
+        void PrimeProbeModule_DeviceRemoved(object sender, SerialDeviceEventArgs e)
+        {
+            PrimeProbeModule.DeviceRemoved -= PrimeProbeModule_DeviceRemoved;
+            m_Timer.Stop();
+            if (m_Disconnected != null)
+            {
+                m_Disconnected(this, EventArgs.Empty);
+            }
         }
 
         void m_Timer_Elapsed(object sender, ElapsedEventArgs e)

@@ -8,6 +8,7 @@ using Xap.Foundation;
 using Xap.Foundation.Commands;
 using Xap.Properties;
 using Valmebex.MVVM.Messaging;
+using Alarm = Xap.Foundation.Alarm;
 
 namespace Xap.Application.Pages.Programming
 {
@@ -371,7 +372,7 @@ namespace Xap.Application.Pages.Programming
         private NullableBoolList GetAlarmMask(bool isClear)
         {
             bool smsNumberEnabled = !string.IsNullOrEmpty(Config.SMSConfiguration.AlarmNumber1.Value) 
-                                    || !string.IsNullOrEmpty(Config.SMSConfiguration.AlarmNumber1.Value);
+                                    || !string.IsNullOrEmpty(Config.SMSConfiguration.AlarmNumber2.Value);
 
             var isFTPEnabled = Config.ModemPowerSchedule.IsFTPEnabled.Value.Value;
             var hasModem = Config.LoggerInformation.HasModem.Value.Value;

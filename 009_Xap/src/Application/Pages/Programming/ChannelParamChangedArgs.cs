@@ -8,7 +8,7 @@ namespace Xap.Application.Pages.Programming
     /// DeviceSerial lets receivers ignore messages meant for other loggers, as OnDataUnitChanged
     /// does.
     /// </summary>
-    public class ConfigChangedArgs : EventArgs
+    public class ConfigChangedArgs : System.EventArgs
     {
         /// <summary>
         /// Serial number of the device whose config has been changed.

@@ -12,6 +12,7 @@ using Xap.Foundation.Commands.Fields;
 using Xap.Foundation.Commands;
 using Xap.Properties;
 using Xap.Application.ViewModels;
+using EventType = Valmebex.Data.EventType;
 
 
 namespace Xap.Application.Pages.Programming
@@ -872,7 +873,7 @@ namespace Xap.Application.Pages.Programming
             }
         }
 
-        void UnitsSelector_SelectedDataTypeChanged(object sender, EventArgs e)
+        void UnitsSelector_SelectedDataTypeChanged(object sender, System.EventArgs e)
         {
             RefreshCalibrationUnits();
             NotifyTypeBOfChanges();
@@ -1271,7 +1272,7 @@ namespace Xap.Application.Pages.Programming
             }
             else
             {
-                channel.DigitalCommand.MinMaxSampleInterval.Value = channel.DigitalCommand.SampleInterval.Value = TimeInterval.Minutes_5;
+                channel.DigitalCommand.MinMaxSampleInterval.Value = channel.DigitalCommand.SampleInterval.Value = TimeInterval.FIVE_MIN;
 
      
             }

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Valmebex.MVVM;
 using Xap.Foundation;
 using System.Windows.Controls;
-using Valmebex.MVVM.Converters;
 
 namespace Xap.Application.Pages.Programming
 {

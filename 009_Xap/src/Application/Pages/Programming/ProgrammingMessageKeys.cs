@@ -1,10 +1,6 @@
-using Xap.Application.MVVM.ViewModels;
-using Xap.Application.MVVM;
 
-using Xap.Foundation.ViewModels;
 using Xap.Foundation.Commands;
 using Xap.Foundation.Commands.Fields;
-using Xap.Foundation.Device;
 
 namespace Xap.Application.Pages.Programming
 {

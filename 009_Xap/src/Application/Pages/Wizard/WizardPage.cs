@@ -60,11 +60,12 @@ namespace Xap.Application.Pages.Wizard
         var children = Children.ToList();
 
         if (m_CurrentChild != null)
-          index = Math.Max(0, children.IndexOf(m_CurrentChild));
+          index = Math.Max(0, children.IndexOf(m_CurrentChild) + 1);
 
-        if (index < children.Count - 1)
+        if (index < children.Count)
         {
-          Nav.Service.NavigateTo(children[index], true);
+          m_CurrentChild = children[index];
+          Nav.Service.NavigateTo(m_CurrentChild, true);
           return;
         }
       }

@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Valmebex.Data;
+
+namespace Xap.Tests.App
+{
+    /// <summary>
+    /// An IDBAdapter that holds nothing and records what is saved; Database.GetNewAdapter hands it
+    /// out as the remote adapter while Install is in force.
+    /// </summary>
+    internal sealed class FakeDatabase : RealProxy, IDisposable
+    {
+        public readonly List<object> Saved = new List<object>();
+
+        private static readonly FieldInfo s_Remote = typeof(Xap.Foundation.Database).GetField("m_RemoteAdapter", BindingFlags.NonPublic | BindingFlags.Static);
+
+        public FakeDatabase() : base(typeof(IDBAdapter))
+        {
+        }
+
+        public IDBAdapter Adapter
+        {
+            get { return (IDBAdapter)GetTransparentProxy(); }
+        }
+
+        public FakeDatabase Install()
+        {
+            s_Remote.SetValue(null, Adapter);
+            Xap.Foundation.Database.UseRemoteDatabase = true;
+            return this;
+        }
+
+        public void Dispose()
+        {
+            Xap.Foundation.Database.UseRemoteDatabase = false;
+            s_Remote.SetValue(null, null);
+        }
+
+        public override IMessage Invoke(IMessage msg)
+        {
+            var call = (IMethodCallMessage)msg;
+            var returnType = ((MethodInfo)call.MethodBase).ReturnType;
+            object result = null;
+            if (call.MethodName == "SaveItem")
+            {
+                Saved.Add(call.Args[0]);
+                result = true;
+            }
+            else if (returnType.IsGenericType && returnType.GetGenericTypeDefinition() == typeof(List<>))
+                result = Activator.CreateInstance(returnType);
+            else if (returnType.IsValueType && returnType != typeof(void))
+                result = Activator.CreateInstance(returnType);
+            return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+        }
+    }
+}

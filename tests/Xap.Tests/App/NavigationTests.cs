@@ -1,0 +1,102 @@
+using System.Threading;
+using Xap.Application;
+using Xap.Application.Pages;
+using Xunit;
+
+namespace Xap.Tests.App
+{
+    [Collection("App")]
+    public class NavigationTests
+    {
+        private sealed class View : IShellView
+        {
+            public SynchronizationContext Context
+            {
+                get { return null; }
+            }
+
+            public void Close()
+            {
+            }
+        }
+
+        private sealed class TestedPage : Page
+        {
+            public bool Allowed = true;
+            public int Shown, Left;
+
+            public override bool PreNavigate()
+            {
+                return Allowed;
+            }
+
+            public override void OnNavigateTo()
+            {
+                Shown++;
+            }
+
+            public override void OnNavigateAway()
+            {
+                Left++;
+            }
+        }
+
+        [Fact]
+        public void ShellFollowsForwardAndBackNavigation()
+        {
+            var shell = new Shell(new View());
+            try
+            {
+                TestedPage a = new TestedPage(), b = new TestedPage(), c = new TestedPage();
+                Nav.Service.ClearHistory();
+
+                Nav.Service.NavigateTo(a, true);
+                Nav.Service.NavigateTo(b, true);
+                Assert.Same(b, shell.CurrentPage);
+                Assert.Same(a, shell.PreviousPage);
+                Assert.Equal(1, a.Left);
+                Assert.True(shell.NavigateBackCommand.CanExecute(null));
+
+                // A page not kept in the history is left out when going back.
+                Nav.Service.NavigateTo(c);
+                shell.NavigateBackCommand.Execute(null);
+                Assert.Same(b, shell.CurrentPage);
+                Assert.Equal(2, b.Shown);
+
+                shell.NavigateBackCommand.Execute(null);
+                Assert.Same(a, shell.CurrentPage);
+                Assert.Same(a, Nav.Service.CurrentItem);
+                Assert.False(Nav.Service.HasHistory);
+            }
+            finally
+            {
+                shell.Close();
+            }
+        }
+
+        [Fact]
+        public void ClearedHistoryAndRefusingPagesStopNavigation()
+        {
+            var shell = new Shell(new View());
+            try
+            {
+                TestedPage a = new TestedPage(), b = new TestedPage(), refusing = new TestedPage { Allowed = false };
+                Nav.Service.NavigateTo(a, true);
+                Nav.Service.ClearHistory();
+                Nav.Service.NavigateTo(b, true);
+                Assert.False(Nav.Service.HasHistory);
+
+                Nav.Service.NavigateBack();
+                Nav.Service.NavigateTo(refusing, true);
+
+                Assert.Same(b, shell.CurrentPage);
+                Assert.Equal(0, refusing.Shown);
+                Assert.False(Nav.Service.HasHistory);
+            }
+            finally
+            {
+                shell.Close();
+            }
+        }
+    }
+}
