@@ -3,8 +3,8 @@ using System.Xml;
 namespace DalleRex.CommonData
 {
 	/// <summary>
-	/// Common logger configuration. Each logger family writes its own section (named by
-	/// GetCustomSectionName) under the element it is saved into.
+	/// Common logger configuration. Each logger family names its own section
+	/// (GetCustomSectionName) and writes and reads that section's attributes.
 	/// </summary>
 	public abstract class LoggerConfig
 	{
@@ -15,28 +15,6 @@ namespace DalleRex.CommonData
 		protected abstract void SaveXMLLoggerConfigSection(XmlElement objXMLElement);
 
 		protected abstract void LoadXMLLoggerConfigSection(XmlElement objXMLElement);
-
-		public void SaveXML(XmlElement objParentElement)
-		{
-			XmlElement section = objParentElement.OwnerDocument.CreateElement(GetCustomSectionName());
-			section.SetAttribute("SiteName", SiteName);
-			SaveXMLLoggerConfigSection(section);
-			objParentElement.AppendChild(section);
-		}
-
-		/// <summary>
-		/// Returns false, leaving the configuration as it was, when the element holds no section
-		/// for this logger family.
-		/// </summary>
-		public bool LoadXML(XmlElement objParentElement)
-		{
-			XmlElement section = objParentElement[GetCustomSectionName()];
-			if (section == null)
-				return false;
-			SiteName = GetXMLAttributeString(section, "SiteName", "");
-			LoadXMLLoggerConfigSection(section);
-			return true;
-		}
 
 		public static string GetXMLAttributeString(XmlElement objXMLElement, string strName, string strDefault)
 		{

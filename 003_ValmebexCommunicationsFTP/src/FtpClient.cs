@@ -48,7 +48,7 @@ namespace Valmebex.Communications.FTP
 			m_Settings = a_Settings;
 		}
 
-		public FtpClientSettings Settings
+		internal FtpClientSettings Settings
 		{
 			get { return m_Settings; }
 		}
@@ -205,11 +205,6 @@ namespace Valmebex.Communications.FTP
 		public bool Delete(string a_strPath)
 		{
 			return Run(() => Execute(new DELE(a_strPath)));
-		}
-
-		public bool Move(string a_strFrom, string a_strTo)
-		{
-			return Run(() => Execute(new RNFR(a_strFrom)) && Execute(new RNTO(a_strTo)));
 		}
 
 		/// <summary>

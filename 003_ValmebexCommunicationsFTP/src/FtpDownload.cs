@@ -123,7 +123,7 @@ namespace Valmebex.Communications.FTP
 
 		private void CheckServer(HttpFtpClientSettings a_Settings)
 		{
-			FireMessageLog(a_Settings, FtpClient.MessageState.Info, string.Format("{0} {1}", Language.srStartCheckingServer, a_Settings.ServerName));
+			client_MessageLog(a_Settings, FtpClient.MessageState.Info, DateTime.Now, string.Format("{0} {1}", Language.srStartCheckingServer, a_Settings.ServerName));
 			FtpOverHttpClient client = new FtpOverHttpClient(a_Settings);
 			client.MessageLog += client_MessageLog;
 			try
@@ -185,7 +185,8 @@ namespace Valmebex.Communications.FTP
 
 		/// <summary>
 		/// The logger files in /a_strLoggerType/a_strSerialNumber/, each given the folder's
-		/// Details.txt (site details) when there is one. Every file is taken whatever its date.
+		/// Details.txt (site details) when there is one. The date range is not applied: the one
+		/// search FtpDownload runs, the automatic check, asks for every file (MinValue to MaxValue).
 		/// </summary>
 		private List<ZallaTixStorage> FindFiles(FtpOverHttpClient client, string a_strLoggerType, string a_strSerialNumber, DateTime a_dtMin, DateTime a_dtMax)
 		{
@@ -258,12 +259,6 @@ namespace Valmebex.Communications.FTP
 		{
 			if (ErrorOccurred != null)
 				ErrorOccurred(this, FtpMessage.CreateError(a_strMessage, ex, a_Settings));
-		}
-
-		private void FireMessageLog(FtpClientSettings a_Settings, FtpClient.MessageState a_State, string a_strMessage)
-		{
-			if (MessageLog != null)
-				MessageLog(MessageLogSession.DownloadAuto, a_Settings, a_State, DateTime.Now, a_strMessage);
 		}
 
 		private void client_MessageLog(FtpClientSettings settings, FtpClient.MessageState state, DateTime dt, string message)

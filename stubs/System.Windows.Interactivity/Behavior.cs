@@ -1,7 +1,6 @@
 // Stand-in for System.Windows.Interactivity (Blend SDK; neither it nor Microsoft.Xaml.Behaviors.Wpf is
 // served by a registry): a behaviour attached to one element, and the Interaction.Behaviors attached
 // collection through which XAML (or code) attaches behaviours to an element.
-using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 
@@ -12,32 +11,18 @@ namespace System.Windows.Interactivity
     /// </summary>
     public abstract class Behavior
     {
-        private readonly Type m_AssociatedType;
-
-        internal Behavior(Type associatedType)
-        {
-            m_AssociatedType = associatedType;
-        }
-
         /// <summary>
         /// The element the behaviour is attached to, or null.
         /// </summary>
         protected DependencyObject AssociatedObjectBase { get; private set; }
 
-        public void Attach(DependencyObject dependencyObject)
+        internal void Attach(DependencyObject dependencyObject)
         {
-            if (dependencyObject == AssociatedObjectBase)
-                return;
-            if (AssociatedObjectBase != null)
-                throw new InvalidOperationException("The behaviour is already attached to another element.");
-            if (dependencyObject != null && !m_AssociatedType.IsInstanceOfType(dependencyObject))
-                throw new InvalidOperationException("The behaviour cannot be attached to a " + dependencyObject.GetType().Name + ".");
-
             AssociatedObjectBase = dependencyObject;
             OnAttached();
         }
 
-        public void Detach()
+        internal void Detach()
         {
             if (AssociatedObjectBase == null)
                 return;
@@ -65,11 +50,6 @@ namespace System.Windows.Interactivity
     /// </summary>
     public abstract class Behavior<T> : Behavior where T : DependencyObject
     {
-        protected Behavior()
-            : base(typeof(T))
-        {
-        }
-
         protected T AssociatedObject
         {
             get { return (T)AssociatedObjectBase; }

@@ -11,8 +11,8 @@ namespace Valmebex.Data
         Flow = 1,
         FlowRate = Flow,
         Pressure = 2,
-        // The analogue channels' default type.
-        Average = Pressure,
+        // Settings' default analogue type: the settings page takes one of its units at once, so
+        // it must have some; it takes Pressure's.
         AccumulatedSeconds = Pressure,
         Depth = 3,
         Volume = 4,
@@ -30,7 +30,8 @@ namespace Valmebex.Data
         UVEnergy = 16,
         UVIntensity = 17,
         FlowMeter = 18,
-        // The digital channels' type (the totaliser units list it).
+        // Settings' only digital type: a digital channel counts a flow meter (SMSParser), and the
+        // settings page needs the totaliser units, which list FlowMeter, for it.
         NoSensor = FlowMeter,
         Totals = 19,
         Pulse = 20,
@@ -42,5 +43,7 @@ namespace Valmebex.Data
         PipeDiameter = 26,
         AnaOutput = 27,
         DigOutput = 28,
+        // The analogue channels' default type; CanSMSMessagesCompress pairs it with mGy/h.
+        Average = 29,
     }
 }

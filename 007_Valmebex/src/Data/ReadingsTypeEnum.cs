@@ -2,13 +2,13 @@ namespace Valmebex.Data
 {
     /// <summary>
     /// How the readings of a logging function were formed. Where several names mean the same
-    /// kind they share one value: the plain logged reading is Average.
+    /// kind they share one value: the logged interval reading (from SMS or a logger's files) is
+    /// Average, so both land in one function and show as Average.
     /// </summary>
     public enum ReadingsTypeEnum
     {
         Average = 0,
         Normalised = Average,
-        Instantaneous = Average,
         Clear = Average,
         Min = 1,
         Max = 2,
@@ -19,5 +19,6 @@ namespace Valmebex.Data
         Comparison = 5,
         Comparision = Comparison,
         Unknown = 6,
+        Instantaneous = 7,
     }
 }

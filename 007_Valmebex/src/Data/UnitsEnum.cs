@@ -20,7 +20,6 @@ namespace Valmebex.Data
         m3_per_hour = CubicMetresPerHour,
         [UnitDetails("m")] Metres = 4,
         METRE = Metres,
-        BottleDepth = Metres,
         [UnitDetails("bar")] Bar = 5,
         [UnitDetails("mm")] MilliMetres = 6,
         Millimetre = MilliMetres,
@@ -101,5 +100,6 @@ namespace Valmebex.Data
         [UnitDetails("PCAL")] PCAL = 57,
         [UnitDetails("")] Electrical = 58,
         [UnitDetails("EU")] ElectronicUnits = 59,
+        [UnitDetails("")] BottleDepth = 60,
     }
 }

@@ -342,15 +342,12 @@ namespace Xap.Application
         /// </summary>
         private static void Restart()
         {
-            // Does nothing until Start has created a client, so a settings change before that, or
-            // with FTP disabled, does not start polling.
-            if (client != null)
-            {
-                Log.Message(TAG, "Restarting FTP.");
+            // Start polls only when FTP is enabled, so a change that turns FTP on starts polling
+            // and one that turns it off leaves it stopped.
+            Log.Message(TAG, "Restarting FTP.");
 
-                Stop();
-                Start();
-            }
+            Stop();
+            Start();
         }
 
         /// <summary>
@@ -361,8 +358,7 @@ namespace Xap.Application
             if (client != null)
             {
                 client.Shutdown();
-                // NewFileReceived stays attached and client is not cleared, so a later Restart
-                // still sees a non-null client.
+                // NewFileReceived stays attached to the stopped client; Start builds a new one.
                 client.ErrorOccurred -= client_ErrorOccurred;
             }
         }

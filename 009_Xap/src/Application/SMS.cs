@@ -112,8 +112,9 @@ namespace Xap.Application
     }
 
     /// <summary>
-    /// The one-second pause sits between releasing and recreating remote objects; exceptions are
-    /// logged, not rethrown, so a settings change never fails because of SMS.
+    /// The one-second pause sits between releasing and recreating remote objects; the client is
+    /// dropped so Start builds one for the current host and port. Exceptions are logged, not
+    /// rethrown, so a settings change never fails because of SMS.
     /// </summary>
     public static void Restart()
     {
@@ -121,6 +122,9 @@ namespace Xap.Application
       try
       {
         Stop();
+        padlock.EnterWriteLock();
+        client = null;
+        padlock.ExitWriteLock();
         System.Threading.Thread.Sleep(1000);
         Start();
       }

@@ -495,8 +495,8 @@ namespace Xap.Application
         public void PrimeProbeDisconnected(PrimeProbeConnectionEventArgs e)
         {
             // Matches on serial number, so only the first hotlink with that serial is closed.
-            // Every entry must have a non-null PrimeProbeDevice, or this lookup throws.
-            DeviceHotlink hlink = DeviceHotlinks.FirstOrDefault(p => p.PrimeProbeDevice.SerialNumber == e.Device.SerialNumber);
+            // Logger hotlinks have no PrimeProbeDevice and never match.
+            DeviceHotlink hlink = DeviceHotlinks.FirstOrDefault(p => p.PrimeProbeDevice?.SerialNumber == e.Device.SerialNumber);
             if (hlink != null)
                 hlink.Close();
         }

@@ -5,7 +5,7 @@ using System;
 namespace Xap.Foundation
 {
     /// <summary>
-    /// Value is held in degrees Celsius, and only the label is converted into DisplayUnits.
+    /// Value is held in pascals, and only the label is converted into DisplayUnits.
     /// </summary>
     public class AnalogTransducerRange : INotifyPropertyChanged
     {

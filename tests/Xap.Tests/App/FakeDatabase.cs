@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
@@ -8,8 +9,9 @@ using Valmebex.Data;
 namespace Xap.Tests.App
 {
     /// <summary>
-    /// An IDBAdapter that holds nothing and records what is saved; Database.GetNewAdapter hands it
-    /// out as the remote adapter while Install is in force.
+    /// An IDBAdapter that records what is saved; a list asked for holds the saved items of its type,
+    /// anything else asked for is empty. Database.GetNewAdapter hands it out as the remote adapter
+    /// while Install is in force.
     /// </summary>
     internal sealed class FakeDatabase : RealProxy, IDisposable
     {
@@ -46,11 +48,21 @@ namespace Xap.Tests.App
             object result = null;
             if (call.MethodName == "SaveItem")
             {
-                Saved.Add(call.Args[0]);
+                lock (Saved)
+                    Saved.Add(call.Args[0]);
                 result = true;
             }
             else if (returnType.IsGenericType && returnType.GetGenericTypeDefinition() == typeof(List<>))
-                result = Activator.CreateInstance(returnType);
+            {
+                var list = (IList)Activator.CreateInstance(returnType);
+                object[] saved;
+                lock (Saved)
+                    saved = Saved.ToArray();
+                foreach (var item in saved)
+                    if (returnType.GetGenericArguments()[0].IsInstanceOfType(item))
+                        list.Add(item);
+                result = list;
+            }
             else if (returnType.IsValueType && returnType != typeof(void))
                 result = Activator.CreateInstance(returnType);
             return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
+using Valmebex.Data;
 using Xap.Application;
 using Xap.Application.Pages;
 using Xunit;
@@ -96,6 +99,30 @@ namespace Xap.Tests.App
             finally
             {
                 shell.Close();
+            }
+        }
+
+        [Fact]
+        public void ShellListsTheNewestFiveDataViewsThatHaveFunctions()
+        {
+            using (var db = new FakeDatabase().Install())
+            {
+                for (int id = 1; id <= 8; id++)
+                    db.Saved.Add(new DView { ID = id, IncludedLoggingFunctions = id == 8 ? new List<LoggingFunction>()
+                        : new List<LoggingFunction> { new LoggingFunction(DataTypeEnum.Pressure, UnitsEnum.Metres, "1", ReadingsTypeEnum.Normalised) } });
+
+                var shell = new Shell(new View());
+                try
+                {
+                    for (int i = 0; i < 100 && (shell.IsGettingDataViews || shell.DataViewHotlinks.Count < 5); i++)
+                        Thread.Sleep(100);
+
+                    Assert.Equal(new long[] { 7, 6, 5, 4, 3 }, shell.DataViewHotlinks.Select(h => h.DataView.ID));
+                }
+                finally
+                {
+                    shell.Close();
+                }
             }
         }
     }

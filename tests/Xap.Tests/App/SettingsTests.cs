@@ -1,5 +1,14 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Xml.Serialization;
+using ATSMSGateway;
+using Valmebex.ATSMS.Remote.SMS;
+using Valmebex.Data;
 using Valmebex.Utilities;
 using Xap.Application;
 using Xap.Application.Pages;
@@ -33,6 +42,13 @@ namespace Xap.Tests.App
             Settings.Current.UseSMS = Settings.Current.UseFTP = false;
         }
 
+        private static string Serialise(XmlSerializer xs, object settings)
+        {
+            var w = new StringWriter();
+            xs.Serialize(w, settings);
+            return w.ToString();
+        }
+
         [Fact]
         public void FirstLoadWritesTheDefaultsButKeepsTheCurrentValues()
         {
@@ -42,6 +58,10 @@ namespace Xap.Tests.App
 
             Assert.Equal(Xap.Properties.Resources.Settings, File.ReadAllBytes(m_File));
             Assert.True(Settings.Current.UseFTP);
+            // The default file holds the built-in values.
+            var xs = new XmlSerializer(typeof(Settings));
+            string built = Serialise(xs, new Settings());
+            Assert.Equal(built, Serialise(xs, xs.Deserialize(new MemoryStream(Xap.Properties.Resources.Settings))));
 
             Settings.Load();
             Assert.False(Settings.Current.UseFTP);
@@ -67,15 +87,49 @@ namespace Xap.Tests.App
         }
 
         [Fact]
-        public void SettingsPageAcceptSavesTheSmsPort()
+        public void AcceptSavesTheSettingsAndRestartsSmsOnTheNewGateway()
         {
-            var page = new SettingsPage(null) { SMSPort = 9001, DefaultPortNumber = 1234, UseSMS = false };
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            string messages = Path.GetTempFileName();
+            File.Delete(messages);
+            new Gateway(messages).Add(ATSMSMessage.MessageType.Inbox, new[] { new ATSMSMessage("+4475", "dALARM=100912,15:07:34,High pressure, A1", "XiLog") { Status = ATSMSMessage.MessageStatus.Received } });
+            // The gateway stand-in runs as a program of its own: its server object's name is one per process.
+            var gateway = Process.Start(new ProcessStartInfo("mono", string.Format("ATSMSGateway.exe {0} \"{1}\"", port, messages))
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory
+            });
+            gateway.StandardOutput.ReadLine();
 
-            page.AcceptCommand.Execute(null);
+            using (var db = new FakeDatabase().Install())
+            {
+                try
+                {
+                    // SMS holds a client for the old address, as after the program's start.
+                    SMS.Stop();
+                    var page = new SettingsPage(null) { UseSMS = true, SMSHostUri = "localhost", SMSPort = port, DefaultPortNumber = 1234 };
+
+                    page.AcceptCommand.Execute(null);
+                    for (int i = 0; i < 100 && db.Saved.Count < 2; i++)
+                        Thread.Sleep(100);
+
+                    Assert.Equal("High pressure, A1", Assert.IsType<Alarm>(db.Saved.Last()).Description);
+                }
+                finally
+                {
+                    SMS.Stop();
+                    gateway.Kill();
+                    File.Delete(messages);
+                }
+            }
             Settings.Current.SMS.Port = 1;
             Settings.Load();
-
-            Assert.Equal(9001, Settings.Current.SMS.Port);
+            Assert.Equal(port, Settings.Current.SMS.Port);
         }
     }
 }

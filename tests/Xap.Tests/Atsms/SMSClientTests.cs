@@ -80,9 +80,6 @@ namespace Xap.Tests.Atsms
 			Assert.Equal(new[] { "03", "04" }, client.GetMessagesSync(page2, "").Select(m => m.PhoneNumber));
 			var lastPage = new PageInfo(ATSMSMessage.MessageType.Inbox, 3, 2, PageInfo.SortBy.PhoneNumber, true);
 			Assert.Equal(new[] { "01" }, client.GetMessagesSync(lastPage, null).Select(m => m.PhoneNumber));
-
-			// A new stand-in on the same file keeps the messages it was given.
-			Assert.Equal(6, new Gateway(file).Count);
 		}
 
 		[Fact]

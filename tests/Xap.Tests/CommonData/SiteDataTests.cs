@@ -1,9 +1,7 @@
-using System;
 using System.Globalization;
 using System.Threading;
 using System.Xml;
 using DalleRex.CommonData;
-using Valmebex.SLI;
 using Xunit;
 
 namespace Xap.Tests.CommonData
@@ -30,21 +28,6 @@ namespace Xap.Tests.CommonData
                 Thread.CurrentThread.CurrentCulture = saved;
             }
             Assert.Null(ValmebexPoint.OnLoad(new XmlDocument()));
-        }
-
-        [Fact]
-        public void SliConfigTakesOnlySitesAndKeepsItsSiteId()
-        {
-            SLILoggerConfig config = new SLILoggerConfig(new PWObject(ObjectType.Site, "Reservoir", null)) { SiteID = "S42" };
-            XmlDocument doc = new XmlDocument();
-            doc.AppendChild(doc.CreateElement("Config"));
-            config.SaveXML(doc.DocumentElement);
-
-            SLILoggerConfig loaded = new SLILoggerConfig();
-            Assert.True(loaded.LoadXML(doc.DocumentElement));
-            Assert.Equal("Reservoir", loaded.SiteName);
-            Assert.Equal("S42", loaded.SiteID);
-            Assert.Throws<Exception>(() => new SLILoggerConfig(new PWObject(ObjectType.Group, "North", null)));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xap.Foundation;
 using Xap.Foundation.Commands;
 using Xap.Foundation.Commands.Fields;
@@ -73,6 +74,20 @@ namespace Xap.Tests.Foundation
             var ex = Assert.Throws<InvalidFormatException>(() => cmd.Parse("dACC1=1,,,,,99"));
             Assert.Equal(5, ex.FieldIndex);
             Assert.False(cmd.TryParse("dACC1=1,,,,x"));
+        }
+
+        [Fact]
+        public void DigitalInputOnSubChannelBGetsOnAndOffAlarmTexts()
+        {
+            var channel = new DigitalChannel(new ChannelIndex(1, ChannelType.Digital));
+            channel.DigitalCommand.SensorType.DigitalEventsB = Valmebex.Data.EventType.RisingEdge;
+            channel.EventConfigSubChannelB.EventType.Value = Valmebex.Data.EventType.DIGITAL_INPUT;
+
+            var descriptions = channel.GetAlarmDescriptionCommands().Cast<AlarmDescriptions>().ToArray();
+
+            Assert.Equal("Low", descriptions[0].LowStateDescription.Value);
+            Assert.Equal("Off", descriptions[1].HighStateDescription.Value);
+            Assert.Equal("On", descriptions[1].LowStateDescription.Value);
         }
 
         [Fact]

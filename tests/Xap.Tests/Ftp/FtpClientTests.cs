@@ -39,9 +39,8 @@ namespace Xap.Tests.Ftp
 
                 Assert.True(client.Retrieve(file));
                 Assert.Equal("hello", new StreamReader(file.Cache).ReadToEnd());
-                Assert.True(client.Move(file.FullPath, folder + "/g.TXT"));
+                Assert.True(client.Delete(file.FullPath));
                 Assert.False(client.Delete(file.FullPath));
-                Assert.True(client.Delete(folder + "/g.TXT"));
             }
             finally
             {

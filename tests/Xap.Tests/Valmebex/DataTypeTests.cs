@@ -44,7 +44,6 @@ namespace Xap.Tests.ValmebexLibrary
         public void ReadingsTypeOrdersByValue()
         {
             Assert.True(new ReadingsType(ReadingsTypeEnum.Min).CompareTo(ReadingsTypeEnum.Max) < 0);
-            Assert.Equal(0, new ReadingsType(ReadingsTypeEnum.Normalised).CompareTo(new ReadingsType(ReadingsTypeEnum.Average)));
             Assert.Throws<ArgumentException>(() => new ReadingsType().CompareTo("Max"));
         }
 

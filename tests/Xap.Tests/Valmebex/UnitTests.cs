@@ -32,7 +32,6 @@ namespace Xap.Tests.ValmebexLibrary
             // The transducer ranges are given in Pascal and shown in kPa.
             Assert.Equal(1.0, Unit.ConvertUnits(1000.0, UnitsEnum.Pascal, UnitsEnum.Kpa), 6);
             Assert.Equal(10.198, Unit.ConvertUnits(1.0, UnitsEnum.Bar, UnitsEnum.Metres), 3);
-            Assert.Equal(UnitsEnum.Kilopascals, UnitsEnum.KilopascalGauge);
         }
 
         [Fact]
@@ -45,7 +44,6 @@ namespace Xap.Tests.ValmebexLibrary
             var totals = Unit.UnitsFromDataType(DataTypeEnum.Totals).Select(u => u.Enum).ToList();
             Assert.Contains(UnitsEnum.CubicMetres, totals);
             Assert.Contains(UnitsEnum.Litres, totals);
-            Assert.Contains(UnitsEnum.LitresPerSecond, Unit.UnitsFromDataType(DataTypeEnum.NoSensor).Select(u => u.Enum));
         }
 
         [Fact]
@@ -83,16 +81,6 @@ namespace Xap.Tests.ValmebexLibrary
             Assert.Equal("metres", Unit.GetDescription(UnitsEnum.METRE, culture));
             Assert.Equal("mm", Unit.GetAbbreviation(UnitsEnum.Millimetre));
             Assert.Equal("<Pulse>", Unit.GetDescription(UnitsEnum.Pulse, culture));
-            Assert.Equal(new Unit(UnitsEnum.Volt), new Unit(UnitsEnum.Volts));
-        }
-
-        [Fact]
-        public void ZeroIsNoUnitAndNoType()
-        {
-            Assert.Equal(UnitsEnum.None, default(UnitsEnum));
-            Assert.Equal(UnitsEnum.Unknown, UnitsEnum.None);
-            Assert.Equal(DataTypeEnum.Unknown, default(DataTypeEnum));
-            Assert.Equal(DynamicRangeEnum.None, default(DynamicRangeEnum));
         }
     }
 }

@@ -107,17 +107,19 @@ namespace Xap.Tests.ValmebexLibrary
         [Fact]
         public void ConfigFileKeepsValuesAcrossInstances()
         {
+            // Values of this run, so what an earlier run left in the file cannot pass for them.
+            var total = Environment.TickCount & 0xFFFF;
             var section = "XapTests/Network1";
             var config = new ConfigFile();
             Assert.Equal(7, config.GetInteger(section, "NeverSet", 7));
-            config.SetString(section, "Total", "4");
-            config.SetBoolean(section, "Enabled", true);
-            config.SetTime(section, "Interval", TimeSpan.FromMinutes(90));
+            config.SetString(section, "Total", total.ToString());
+            config.SetBoolean(section, "Enabled", total % 2 == 0);
+            config.SetTime(section, "Interval", TimeSpan.FromMinutes(total));
 
             var again = new ConfigFile();
-            Assert.Equal(4, again.GetInteger(section, "Total", 0));
-            Assert.True(again.GetBoolean(section, "Enabled", false));
-            Assert.Equal(TimeSpan.FromMinutes(90), again.GetTime(section, "Interval", TimeSpan.Zero));
+            Assert.Equal(total, again.GetInteger(section, "Total", -1));
+            Assert.Equal(total % 2 == 0, again.GetBoolean(section, "Enabled", total % 2 != 0));
+            Assert.Equal(TimeSpan.FromMinutes(total), again.GetTime(section, "Interval", TimeSpan.Zero));
             Assert.Equal("x", again.GetString(section, "Missing", "x"));
             Assert.Null(again.GetXMLChildNodes(section + "/None"));
         }
@@ -126,19 +128,20 @@ namespace Xap.Tests.ValmebexLibrary
         public void ConfigFileStoresElementsOfASection()
         {
             var section = "XapTestsServers";
+            var secret = "s3cret" + Guid.NewGuid().ToString("N");
             var config = new ConfigFile();
             var servers = config.CreateElement(section);
             servers.RemoveAll();
             var server = servers.OwnerDocument.CreateElement("Server");
-            server.SetAttribute("Password", ConfigFile.Encrypt("s3cret"));
+            server.SetAttribute("Password", ConfigFile.Encrypt(secret));
             servers.AppendChild(server);
             config.SetXMLElement(servers);
 
             var nodes = new ConfigFile().GetXMLChildNodes(section);
             Assert.Equal(1, nodes.Count);
             var stored = nodes[0].Attributes.GetNamedItem("Password").Value;
-            Assert.NotEqual("s3cret", stored);
-            Assert.Equal("s3cret", ConfigFile.Decrypt(stored));
+            Assert.NotEqual(secret, stored);
+            Assert.Equal(secret, ConfigFile.Decrypt(stored));
         }
     }
 }

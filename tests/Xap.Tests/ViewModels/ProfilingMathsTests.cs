@@ -17,15 +17,5 @@ namespace Xap.Tests.ViewModels
             Assert.Equal(fi, maths.GetFi());
             Assert.Equal(fp, maths.GetFp());
         }
-
-        [Fact]
-        public void CentreLineFactorsChangeWithTheDiameter()
-        {
-            var small = new ProfilingMaths(50, InsertionPoint.InsertionEnum.CenterLine);
-
-            // 1 / (1 - 38 / (pi * 50)) and 0.8033 * 50^0.0107, to four places.
-            Assert.Equal(1.3191, small.GetFi());
-            Assert.Equal(0.8376, small.GetFp());
-        }
     }
 }

@@ -47,6 +47,7 @@ namespace Xap.Tests.ViewModels
             var vm = new ElectricalRangeViewModel();
             vm.FilterSensorTypes += (s, e) => e.Accepted = e.Item != AnalogueSensorTypes.NoSensor;
             vm.FillAnalogueChannelTypes();
+            vm.SelectSensorType(AnalogueSensorTypes.Voltage0To10);
 
             vm.SelectSensorType(AnalogueSensorTypes.NoSensor);
 

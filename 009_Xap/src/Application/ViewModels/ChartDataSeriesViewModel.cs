@@ -277,7 +277,7 @@ namespace Xap.Application.ViewModels
                             CanTrackerInterpolatePoints = false,
 
                             Color = (OxyColor.FromArgb(Color.A, Color.R, Color.G, Color.B)),
-                                        TrackerFormatString = "{2} , {4}",
+                            TrackerFormatString = "{2} , {4}",
                         };
                         SeriesWithGaps.Add(ls2);
                     }

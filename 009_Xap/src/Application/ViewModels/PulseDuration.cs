@@ -8,8 +8,6 @@ namespace Xap.Application.ViewModels
     /// </summary>
     public class PulseDuration : ViewModel
     {
-        public int Index { get { return m_Index; } }
-
         public int Duration { get { return m_Duration; } }
 
         public string Units
@@ -18,9 +16,11 @@ namespace Xap.Application.ViewModels
             set { m_Units = value; OnPropertyChanged(() => Units); }
         }
 
+        /// <summary>
+        /// The index is the entry's place in the probe's list, which the list's order already holds.
+        /// </summary>
         public PulseDuration(int index, int duration, string units)
         {
-            m_Index = index;
             m_Duration = duration;
             m_Units = units;
         }
@@ -30,7 +30,6 @@ namespace Xap.Application.ViewModels
             return string.Format("{0} {1}", m_Duration, m_Units);
         }
 
-        int m_Index;
         int m_Duration;
         string m_Units;
     }

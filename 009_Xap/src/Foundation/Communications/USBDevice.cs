@@ -14,7 +14,7 @@ namespace Xap.Foundation.Communications
         /// <summary>
         /// The logger's terminal prompt.
         /// </summary>
-        public const string PROMPT = "Um>";
+        private const string PROMPT = "Um>";
 
         /// <summary>
         /// Size of one bulk transfer.

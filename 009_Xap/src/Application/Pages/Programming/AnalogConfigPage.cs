@@ -100,7 +100,9 @@ namespace Xap.Application.Pages.Programming
             SetFloat(command.ParameterE1, ElectricalRange.ElectricalRange1);
             SetFloat(command.ParameterP0, PhysicalRange.PhysicalRange0);
             SetFloat(command.ParameterP1, PhysicalRange.PhysicalRange1);
-            SetFloat(command.UserOffset, (decimal)UserOffset);
+            // Read from the field as a double, so it goes back unchanged; an offset never set holds
+            // float.MinValue, which no decimal can carry.
+            command.UserOffset.Value = (float)UserOffset;
             m_Config.AnalogueBoostTime.BoostTime.Value = BoostTime.BoostTime;
 
             SetIntervals(Channel, SelectedLoggingInterval, Device.LoggerInformation.HasModem.Value.Value);

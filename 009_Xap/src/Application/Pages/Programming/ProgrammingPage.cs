@@ -22,11 +22,11 @@ namespace Xap.Application.Pages.Programming
         private readonly SynchronizationContext m_Context;
         private ChannelDetailViewModel m_SelectedChannel;
 
-        public XapConfig Config { get; private set; }
+        private XapConfig Config { get; set; }
 
         public ContextCollection<EnableChannelViewModel> Channels { get; private set; }
 
-        public ContextCollection<ChannelDetailViewModel> ChannelDetails { get; private set; }
+        private ContextCollection<ChannelDetailViewModel> ChannelDetails { get; set; }
 
         /// <summary>
         /// The channel whose configure button was pressed last.

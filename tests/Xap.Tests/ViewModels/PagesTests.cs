@@ -1,0 +1,105 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Threading;
+using Valmebex.Data;
+using Xap.Application.Pages;
+using Xap.Application.Pages.Programming;
+using Xap.Foundation;
+using Xap.Foundation.Commands.Fields;
+using Xap.Foundation.Communications;
+using Xap.Tests.Device;
+using Xunit;
+
+namespace Xap.Tests.ViewModels
+{
+    // With the App tests: both hand Database a remote adapter of their own.
+    [Collection("App")]
+    public class PagesTests
+    {
+        /// <summary>A database that only knows its version; Database hands it out as the remote adapter.</summary>
+        sealed class VersionedDatabase : RealProxy
+        {
+            public VersionedDatabase() : base(typeof(IDBAdapter)) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object result = call.MethodName == "GetDatabaseVersion" ? new Version(3, 1) : null;
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+                Thread.Sleep(50);
+        }
+
+        // About (job 13): the program's version at once, the database's when the page is shown.
+        [Fact]
+        public void AboutPageShowsTheProgramAndDatabaseVersions()
+        {
+            var remote = typeof(Xap.Foundation.Database).GetField("m_RemoteAdapter", BindingFlags.NonPublic | BindingFlags.Static);
+            remote.SetValue(null, new VersionedDatabase().GetTransparentProxy());
+            Xap.Foundation.Database.UseRemoteDatabase = true;
+            try
+            {
+                var page = new AboutPage(new SynchronizationContext());
+                Assert.Equal(typeof(AboutPage).Assembly.GetName().Version.ToString(), page.ApplicationVersion);
+
+                page.OnNavigateTo();
+                WaitFor(() => page.DatabaseVersion != null);
+
+                Assert.Equal("3.1", page.DatabaseVersion);
+            }
+            finally
+            {
+                Xap.Foundation.Database.UseRemoteDatabase = false;
+                remote.SetValue(null, null);
+            }
+        }
+
+        // Programming (job 8): the analogue channel page writes its edits into the channel's
+        // command; 15-minute logging samples every 5 minutes and, with a modem, sends SMS data
+        // every 15.
+        [Fact]
+        public void AnalogueChannelPageAppliesItsSettingsToTheChannel()
+        {
+            var device = new XapDevice(new USBDevice(ScriptedUSB.Terminal(cmd => null)));
+            device.LoggerInformation.HasModem.Value = true;
+            var channel = new AnalogueChannel(new FieldAnalogChannelDescriptor(), new ChannelIndex(1, ChannelType.Analogue), 0);
+            var page = new AnalogConfigPage(channel, ChannelConfigPage.GetAllLogIntervals(), device, new XapConfig());
+            page.Populate();
+
+            page.IsEnabled = true;
+            page.SelectedLoggingInterval = TimeInterval.FIFTEEN_MIN;
+            page.PhysicalRange.PhysicalRange1 = 20;
+            page.ApplySettings();
+
+            var command = channel.AnalogueCommand;
+            Assert.True(command.Enabled.Value);
+            Assert.Equal(20f, command.ParameterP1.Value);
+            Assert.Equal(TimeInterval.FIFTEEN_MIN, command.LogInterval.Value);
+            Assert.Equal(TimeInterval.FIVE_MIN, command.SampleInterval.Value);
+            Assert.Equal(TimeInterval.FIFTEEN_MIN, command.SMSDataInterval.Value);
+        }
+
+        // Network tests (job 9): the results of the logger's last network test, one row per network.
+        [Fact]
+        public void NetworkTestResultsListEachNetworkTheLoggerFound()
+        {
+            var pipe = ScriptedUSB.Terminal(cmd => cmd.StartsWith("#NWRES")
+                ? "dNWRES=F,100912,15:07:34,Vodafone UK,75,3,O2 - UK,40,1\r\nUm> " : null);
+            var page = new NetworkTestsPage(new SynchronizationContext(), new XapDevice(new USBDevice(pipe)));
+
+            page.GetNetTestResults.Execute(null);
+            WaitFor(() => page.HaveResults);
+
+            Assert.True(page.HaveResults);
+            Assert.Equal(new[] { "Vodafone UK 75(3)", "O2 - UK 40(1)" }, page.Results.Select(r => r.ToString()));
+        }
+    }
+}
