@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
@@ -10,8 +11,9 @@ namespace Xap.Tests.App
 {
     /// <summary>
     /// An IDBAdapter that records what is saved; a list asked for holds the saved items of its type,
-    /// anything else asked for is empty. Database.GetNewAdapter hands it out as the remote adapter
-    /// while Install is in force.
+    /// a site by ID, a site's functions and a function's readings and their dates come from the
+    /// saved items (functions saved alone or in a saved site), anything else asked for is empty.
+    /// Database.GetNewAdapter hands it out as the remote adapter while Install is in force.
     /// </summary>
     internal sealed class FakeDatabase : RealProxy, IDisposable
     {
@@ -52,6 +54,21 @@ namespace Xap.Tests.App
                     Saved.Add(call.Args[0]);
                 result = true;
             }
+            else if (call.MethodName == "GetSiteFromID")
+                lock (Saved)
+                    result = Saved.OfType<Site>().FirstOrDefault(s => s.ID == (long)call.Args[0]);
+            else if (call.MethodName == "GetLoggingFunctions" && call.Args[0] is Site)
+            {
+                var site = (Site)call.Args[0];
+                site.SiteLoggingFunctions = Functions().Where(f => f.ParentSiteID == site.ID).ToList();
+                result = true;
+            }
+            else if (call.MethodName == "GetDataList" || call.MethodName == "GetMinAndMaxDates")
+            {
+                var data = Functions().Where(f => f.ID == (long)call.Args[0]).SelectMany(f => f.DataList ?? new List<Data>()).ToList();
+                result = call.MethodName == "GetDataList" ? (object)data
+                    : data.Count == 0 ? null : new DateRange(data.Min(d => d.Timestamp), data.Max(d => d.Timestamp));
+            }
             else if (returnType.IsGenericType && returnType.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(returnType);
@@ -66,6 +83,13 @@ namespace Xap.Tests.App
             else if (returnType.IsValueType && returnType != typeof(void))
                 result = Activator.CreateInstance(returnType);
             return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+        }
+
+        private List<LoggingFunction> Functions()
+        {
+            lock (Saved)
+                return Saved.OfType<LoggingFunction>().Concat(Saved.OfType<Site>().SelectMany(s => s.SiteLoggingFunctions ?? new List<LoggingFunction>()))
+                    .Distinct().ToList();
         }
     }
 }

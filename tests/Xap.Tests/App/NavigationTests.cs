@@ -11,7 +11,7 @@ namespace Xap.Tests.App
     [Collection("App")]
     public class NavigationTests
     {
-        private sealed class View : IShellView
+        internal sealed class View : IShellView
         {
             public SynchronizationContext Context
             {

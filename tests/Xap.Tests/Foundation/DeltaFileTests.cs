@@ -9,7 +9,7 @@ namespace Xap.Tests.Foundation
     public class DeltaFileTests
     {
         // A delta value is written 7 bits a byte, lowest group first: 0-63 as 0x30+, 64-127 as 0xB0+.
-        private static void AddValue(List<byte> bytes, uint value, int count)
+        internal static void AddValue(List<byte> bytes, uint value, int count)
         {
             for (int i = 0; i < count; i++)
             {
@@ -18,7 +18,7 @@ namespace Xap.Tests.Foundation
             }
         }
 
-        private static void AddLine(List<byte> bytes, string text)
+        internal static void AddLine(List<byte> bytes, string text)
         {
             bytes.AddRange(Encoding.ASCII.GetBytes(text + "\r\n"));
         }

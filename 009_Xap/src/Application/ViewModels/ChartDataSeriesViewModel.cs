@@ -7,6 +7,7 @@ using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using Valmebex.Data;
+using Valmebex.Data.Charting;
 using Valmebex.MVVM;
 using Valmebex.Utilities;
 using System.Windows.Media;
@@ -137,6 +138,18 @@ namespace Xap.Application.ViewModels
         #endregion
 
         #region Constructor
+
+        /// <summary>
+        /// This constructor creates no units selector and no series list, so IsVisible, SetUnits
+        /// and loading data cannot be used on an instance built with it.
+        /// </summary>
+        public ChartDataSeriesViewModel(LoggingFunction func, Unit displayUnit, DateTimeAxisCalculator dateAxisProvider, SynchronizationContext context)
+        {
+            DisplayUnit = displayUnit;
+            LoggingFunction = func;
+            
+            LoggingFnUnitDB = func.UnitsIndex;
+        }
 
         /// <summary>
         /// New chart Constructor for OxyPlot..

@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Valmebex.Data;
+using Xap.Application;
+using Xap.Application.Pages;
+using Xap.Application.Utility;
+using Xap.Application.ViewModels;
+using Xap.Foundation;
+using Xap.Foundation.Communications;
+using Xap.Tests.Device;
+using Xap.Tests.Foundation;
+using Xunit;
+
+namespace Xap.Tests.App
+{
+    [Collection("App")]
+    public class DataViewJobsTests
+    {
+        static readonly DateTime First = new DateTime(2012, 9, 10, 12, 0, 0), Last = new DateTime(2012, 9, 11, 12, 0, 0);
+
+        static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+                Thread.Sleep(50);
+        }
+
+        // Create data view (job 3): the shell's create page lists the sites, a site's functions, and
+        // a chosen function's reading dates; View data posts the view as new (the shell lists it
+        // first) and saves it. The data view page it then opens needs WPF (its chart's colours), so
+        // under Mono that last step throws and is not checked.
+        [Fact]
+        public void ChosenFunctionBecomesASavedAndPostedDataView()
+        {
+            var site = new Site("Reservoir", "Xap") { ID = 4 };
+            var flow = new LoggingFunction(DataTypeEnum.FlowMeter, UnitsEnum.LitresPerSecond, "A1", ReadingsTypeEnum.Normalised) { ID = 9, ParentSite = site };
+            flow.AddData(new double?[] { 1, 2 }, new[] { First, Last });
+            using (var db = new FakeDatabase().Install())
+            {
+                db.Saved.Add(site);
+                db.Saved.Add(flow);
+                var shell = new Shell(new NavigationTests.View());
+                try
+                {
+                    shell.CreateDataViewCommand.Command.Execute(null);
+                    var page = Assert.IsType<CreateDataViewPage>(shell.CurrentPage);
+                    WaitFor(() => page.Sites.Any());
+
+                    page.SelectedSite = Assert.Single(page.Sites);
+                    Assert.Single(page.LoggingFunctions).IsSelected = true;
+                    Record.Exception(() => page.ViewDataCommand.Execute(null));
+
+                    var view = Assert.Single(db.Saved.OfType<DView>());
+                    Assert.Same(flow, Assert.Single(view.IncludedLoggingFunctions));
+                    Assert.Equal(new[] { First, Last }, new[] { view.DataStart, view.DataEnd });
+                    Assert.Same(view, shell.DataViewHotlinks[0].DataView);
+                }
+                finally
+                {
+                    shell.Close();
+                }
+            }
+        }
+
+        // CSV export (job 5): the data view page hands the exporter its view and its table rows;
+        // the file holds the dates, the site, the functions with units and one row per timestamp.
+        [Fact]
+        public void DataViewExportsItsRowsToACsvFile()
+        {
+            var site = new Site("Reservoir", "Xap") { ID = 4 };
+            var pressure = new LoggingFunction(DataTypeEnum.Pressure, UnitsEnum.Metres, "A1", ReadingsTypeEnum.Normalised) { ParentSite = site };
+            var view = new DView { DataStart = First, DataEnd = Last, IncludedLoggingFunctions = new List<LoggingFunction> { pressure } };
+            var rows = new[] { new TimeValue { Timestamp = First, Values = new double?[] { 1.5 } }, new TimeValue { Timestamp = Last, Values = new double?[] { null } } };
+            string path = Path.GetTempFileName();
+            using (var db = new FakeDatabase().Install())
+            {
+                db.Saved.Add(site);
+                try
+                {
+                    Assert.True(CsvExporter.CsvExport(view, rows, path));
+                    Assert.Equal(new[] { "Start Date,End Date,", "10/09/2012 12:00:00,11/09/2012 12:00:00,", "", "Site name,", "Reservoir,", "",
+                        "Logging Function Name,Units,", "Average Pressure A1,m,", "", "", "Time,Average Pressure A1,",
+                        "10/09/2012 12:00:00,1.5,", "11/09/2012 12:00:00,," }, File.ReadAllLines(path));
+                }
+                finally
+                {
+                    File.Delete(path);
+                }
+            }
+        }
+
+        // Read back (job 7): the read-many page lists a connected logger and reads it: the daily
+        // delta files found under LOGDATA are read, their readings saved with the logger's site,
+        // and the row offers a data view over them.
+        [Fact]
+        public void ReadBackSavesTheLoggersDeltaFileReadingsForADataView()
+        {
+            var bytes = new List<byte>();
+            DeltaFileTests.AddLine(bytes, "!A1,100912,12:00:00,13,2,5");
+            DeltaFileTests.AddValue(bytes, DeltaFile.EncodeToFloat21(1.5f), 3);
+            DeltaFileTests.AddValue(bytes, DeltaFile.EncodeToFloat21(2.25f), 3);
+            string file = USBDevice.Encoding.GetString(bytes.ToArray()) + "\r\n";
+            const string dir = " 10/09/12,12:00:00 0 10";
+            var listings = new Dictionary<string, string>
+            {
+                { @"\", "LOGDATA" + dir }, { @"\LOGDATA", "DAILY" + dir }, { @"LOGDATA\DAILY", "2012" + dir },
+                { @"LOGDATA\DAILY\2012", "09" + dir }, { @"LOGDATA\DAILY\2012\09", "A1-1009.TXT 10/09/12,12:20:00 " + file.Length + " 20" },
+            };
+            var pipe = ScriptedUSB.Terminal(cmd => cmd.StartsWith("#dir=") ? "dDIR\r\n" + listings[cmd.Substring(5)] + "\r\nUm> "
+                : cmd == "#LOG" ? "dLOG=100912,12:00,311299,12:59,0\r\nUm> "
+                : cmd == "#NAME" ? "dNAME=Reservoir 3\r\nUm> "
+                : cmd == "#frd=HOST.TXT" ? "dFRD=HOST.TXT,0\r\n\0\r\nUm> "
+                : cmd == @"#frd=LOGDATA\DAILY\2012\09\A1-1009.TXT" ? "dFRD=A1-1009.TXT," + file.Length + "\r\n" + file + "\0\r\nUm> "
+                : "\r\nUm> ");
+            var logger = new XapDevice(new USBDevice(pipe));
+            logger.LoggerInformation.SerialNumber.Value = 40712;
+            using (var db = new FakeDatabase().Install())
+            {
+                var page = ReadManyPage.GetPage(new SynchronizationContext());
+                page.DeviceConnected(new XapDevice.ConnectionArgs(logger));
+                page.ReadBackAll.Execute(null);
+                var row = page.Devices.Single(d => d.Device == logger);
+                WaitFor(() => row.State == LoggerProcessState.Success);
+
+                // The new site is saved at once, then again with its readings.
+                var site = db.Saved.OfType<Site>().First();
+                Assert.Equal(new[] { site, site }, db.Saved);
+                Assert.Equal(new object[] { "Reservoir 3", 40712 }, new object[] { site.SiteName, site.SerialNumber });
+                var function = Assert.Single(site.SiteLoggingFunctions);
+                Assert.Equal(new double?[] { 1.5, 2.25, null }, function.DataList.Select(d => d.Value));
+                // The block's readings start one interval after its header time; a closing null follows.
+                Assert.Equal(new[] { 10.0, 20, 30 }, function.DataList.Select(d => (d.Timestamp - First).TotalMinutes));
+                Assert.Same(function, Assert.Single(row.CurrentDataView.IncludedLoggingFunctions));
+                Assert.Equal(new[] { First.AddMinutes(10), First.AddMinutes(30) }, new[] { row.CurrentDataView.DataStart, row.CurrentDataView.DataEnd });
+            }
+        }
+    }
+}
