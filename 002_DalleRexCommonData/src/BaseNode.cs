@@ -1,13 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 
 namespace DalleRex.CommonData
 {
     /// <summary>
     /// A node of the site tree (groups, sub-groups, logged-data and event files). Nodes are built
-    /// through Create, which calls the node type's protected (string, BaseNode) constructor; a new
-    /// node hangs itself under its parent.
+    /// through Create, which calls the node type's protected (string, BaseNode) constructor.
     /// </summary>
     public abstract class BaseNode
     {
@@ -19,38 +17,8 @@ namespace DalleRex.CommonData
             EventData
         }
 
-        private readonly NodeType m_eNodeType;
-        private readonly string m_strName;
-        private readonly BaseNode m_objParent;
-        private readonly List<BaseNode> m_Children = new List<BaseNode>();
-
         protected BaseNode(NodeType type, string name, BaseNode parent)
         {
-            m_eNodeType = type;
-            m_strName = name;
-            m_objParent = parent;
-            if (parent != null)
-                parent.m_Children.Add(this);
-        }
-
-        public NodeType Kind
-        {
-            get { return m_eNodeType; }
-        }
-
-        public string Name
-        {
-            get { return m_strName; }
-        }
-
-        public BaseNode Parent
-        {
-            get { return m_objParent; }
-        }
-
-        public IList<BaseNode> Children
-        {
-            get { return m_Children.AsReadOnly(); }
         }
 
         public bool IsExpanded { get; set; }

@@ -46,11 +46,6 @@ namespace DalleRex.CommonData
 			get { return m_Children; }
 		}
 
-		public string LongName
-		{
-			get { return GetLongName(); }
-		}
-
 		protected virtual string GetLongName()
 		{
 			return m_Name;

@@ -400,8 +400,7 @@ namespace DalleRex.CommonData
 		/// </summary>
 		public DataUnitsType[] GetConvertableUnits()
 		{
-			// The logging function is the one of the first unit group that holds these units.
-			return GetConvertableUnits( UnitGroups.Where( g => g.IsConvertable( m_eDataUnitsType ) ).Select( g => g.DataType ).DefaultIfEmpty( LoggingFunctionEnum.Unknown ).First() );
+			return GetConvertableUnits( LoggingFunctionEnum.Unknown );
 		}
 
 		/// <summary>

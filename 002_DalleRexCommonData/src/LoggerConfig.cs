@@ -27,16 +27,8 @@ namespace DalleRex.CommonData
 	/// </summary>
 	public class ChannelConfig
 	{
-		private readonly LoggerConfig m_LoggerConfig;
-
 		public ChannelConfig(LoggerConfig objLoggerConfig)
 		{
-			m_LoggerConfig = objLoggerConfig;
-		}
-
-		public LoggerConfig LoggerConfig
-		{
-			get { return m_LoggerConfig; }
 		}
 	}
 
@@ -45,16 +37,8 @@ namespace DalleRex.CommonData
 	/// </summary>
 	public class LoggingFunctionConfig
 	{
-		private readonly ChannelConfig m_ChannelConfig;
-
 		public LoggingFunctionConfig(ChannelConfig objChannelConfig)
 		{
-			m_ChannelConfig = objChannelConfig;
-		}
-
-		public ChannelConfig ChannelConfig
-		{
-			get { return m_ChannelConfig; }
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace DalleRex.CommonData
         None,
         Flow,
         Pressure,
-        Depth,	// pressure datalogger -> converted to depth because of water density
+        Depth,
         Volume,
         Chlorine,
         Colour,
@@ -30,9 +30,9 @@ namespace DalleRex.CommonData
         pH,
         DissolvedOxygen,
         Conductivity,
-        Height,	// open channel portable flow -> true depth is combined with sensor/pipe invert
-        ChangeOfState, // New for Digital Event Recorder
-        Velocity, // new for .22
+        Height,
+        ChangeOfState,
+        Velocity,
         Energy,
         Power,
         LASTENUM//must always be last in enum

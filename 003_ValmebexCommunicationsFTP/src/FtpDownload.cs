@@ -50,7 +50,7 @@ namespace Valmebex.Communications.FTP
 		/// <summary>
 		/// One timer per server.
 		/// </summary>
-		public List<FtpTimer> FtpTimers
+		public List<FtpTimer> FtpClientSettings
 		{
 			get { lock (m_Lock) return new List<FtpTimer>(m_FtpTimers); }
 		}
@@ -60,14 +60,14 @@ namespace Valmebex.Communications.FTP
 		public void Start()
 		{
 			m_Stop = false;
-			foreach (FtpTimer timer in FtpTimers)
+			foreach (FtpTimer timer in FtpClientSettings)
 				timer.Start();
 		}
 
 		public void Stop()
 		{
 			m_Stop = true;
-			foreach (FtpTimer timer in FtpTimers)
+			foreach (FtpTimer timer in FtpClientSettings)
 				timer.Stop();
 		}
 
@@ -77,7 +77,7 @@ namespace Valmebex.Communications.FTP
 		public void Restart(FtpSettings a_FtpSettings)
 		{
 			Stop();
-			foreach (FtpTimer timer in FtpTimers)
+			foreach (FtpTimer timer in FtpClientSettings)
 				timer.Timer.Dispose();
 			CreateTimers(a_FtpSettings.Interval, a_FtpSettings.ClientSettings);
 			Start();
@@ -116,7 +116,7 @@ namespace Valmebex.Communications.FTP
 			{
 				timer.IsRunning = false;
 				// The timer fires once; the next check is scheduled only while this timer is current.
-				if (!m_Stop && FtpTimers.Contains(timer))
+				if (!m_Stop && FtpClientSettings.Contains(timer))
 					timer.Restart();
 			}
 		}

@@ -302,7 +302,7 @@ namespace Valmebex.Communications.FTP
 		public bool ForceNewDataCheck(FtpClientSettings ftpClientSettings, out bool isRunning)
 		{
 			isRunning = false;
-			foreach (FtpTimer timer in m_FtpDownload.FtpTimers)
+			foreach (FtpTimer timer in m_FtpDownload.FtpClientSettings)
 			{
 				if (timer.FtpSetup.Equals(ftpClientSettings))
 				{

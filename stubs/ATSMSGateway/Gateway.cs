@@ -24,7 +24,6 @@ namespace ATSMSGateway
 		private readonly string m_Path;
 		private readonly Dictionary<ATSMSMessage.MessageType, List<ATSMSMessage>> m_Queues;
 		private readonly Dictionary<string, IClientCommands> m_Clients = new Dictionary<string, IClientCommands>();
-		private TcpChannel m_Channel;
 
 		/// <summary>
 		/// Starts with the messages of the file at path (none when it does not exist yet).
@@ -57,15 +56,8 @@ namespace ATSMSGateway
 			properties["machineName"] = "127.0.0.1";
 			BinaryServerFormatterSinkProvider serverProvider = new BinaryServerFormatterSinkProvider();
 			serverProvider.TypeFilterLevel = TypeFilterLevel.Full;
-			m_Channel = new TcpChannel(properties, new BinaryClientFormatterSinkProvider(), serverProvider);
-			ChannelServices.RegisterChannel(m_Channel, false);
+			ChannelServices.RegisterChannel(new TcpChannel(properties, new BinaryClientFormatterSinkProvider(), serverProvider), false);
 			RemotingServices.Marshal(this, SMSClient.ServerObjectUri);
-		}
-
-		public void Stop()
-		{
-			RemotingServices.Disconnect(this);
-			ChannelServices.UnregisterChannel(m_Channel);
 		}
 
 		public List<ATSMSMessage> GetMessages(PageInfo pageInfo, string xPath)

@@ -33,7 +33,6 @@ namespace Valmebex.Data
         [UnitDetails("Hazen")] Hazen = 11,
         [UnitDetails("NTU")] NTU = 12,
         [UnitDetails("°C")] DegreesCentigrade = 13,
-        DegC = DegreesCentigrade,
         [UnitDetails("°F")] DegreesFarenheit = 14,
         FDegrees = DegreesFarenheit,
         [UnitDetails("K")] DegreesKelvin = 15,

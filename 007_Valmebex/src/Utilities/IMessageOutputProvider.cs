@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace Valmebex.Utilities
 {
@@ -9,10 +8,6 @@ namespace Valmebex.Utilities
     public interface IMessageOutputProvider
     {
         event EventHandler<MessageOutputEventArgs> MessagePosted;
-
-        bool CanProvideHistory { get; }
-
-        IEnumerable<string> GetLogHistory(int count);
     }
 
     /// <summary>

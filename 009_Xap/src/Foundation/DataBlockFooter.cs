@@ -18,7 +18,7 @@ namespace Xap.Foundation
       Fields.Add(new FieldDateTime(FieldDateTime.DisplayType.LongTime));
       Fields.Add(new FieldFloat());
       Fields.Add(new FieldLong());
-      Fields.Add(new FieldTotaliserUnit(0));
+      Fields.Add(new FieldTotaliserUnit((int)TimeInterval.SESSION));
     }
 
     public TimeSpan MinTime

@@ -76,20 +76,6 @@ namespace Xap.Foundation
         public event EventHandler<MessageOutputEventArgs> MessagePosted;
 
         /// <summary>
-        /// The device keeps no history of its output; only messages posted from now on are seen.
-        /// </summary>
-        public bool CanProvideHistory {
-            get { return false; }
-        }
-
-        /// <summary>
-        /// Returns no lines, see <see cref="CanProvideHistory"/>.
-        /// </summary>
-        public IEnumerable<string> GetLogHistory(int count) {
-            return new string[0];
-        }
-
-        /// <summary>
         /// Gets or sets the logger information.
         /// </summary>
         /// <value></value>

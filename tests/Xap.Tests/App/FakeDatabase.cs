@@ -12,7 +12,7 @@ namespace Xap.Tests.App
     /// <summary>
     /// An IDBAdapter that records what is saved; a list asked for holds the saved items of its type,
     /// a site by ID, a site's functions and a function's readings and their dates come from the
-    /// saved items (functions saved alone or in a saved site), anything else asked for is empty.
+    /// saved items (functions saved alone or in a saved site), the version is 3.1, anything else asked for is empty.
     /// Database.GetNewAdapter hands it out as the remote adapter while Install is in force.
     /// </summary>
     internal sealed class FakeDatabase : RealProxy, IDisposable
@@ -54,6 +54,8 @@ namespace Xap.Tests.App
                     Saved.Add(call.Args[0]);
                 result = true;
             }
+            else if (call.MethodName == "GetDatabaseVersion")
+                result = new Version(3, 1);
             else if (call.MethodName == "GetSiteFromID")
                 lock (Saved)
                     result = Saved.OfType<Site>().FirstOrDefault(s => s.ID == (long)call.Args[0]);

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Remoting;
 using System.Threading;
 using ATSMSGateway;
 using Valmebex.ATSMS.Remote.Client;
@@ -34,7 +35,7 @@ namespace Xap.Tests.Atsms
 		public void Dispose()
 		{
 			client.ReleaseRemoteObjects();
-			gateway.Stop();
+			RemotingServices.Disconnect(gateway);
 			File.Delete(file);
 		}
 

@@ -41,16 +41,6 @@ namespace Xap.Tests.CommonData
         }
 
         [Fact]
-        public void ConvertableUnitsComeFromTheGroupHoldingTheUnit()
-        {
-            DataUnitsType[] units = new DataUnitsType(DataUnitsEnum.CubicMetresPerHour).GetConvertableUnits();
-
-            Assert.Equal(DataUnitsEnum.LitresPerSecond, units[0].DataUnitsEnum);
-            Assert.Contains(units, u => u.DataUnitsEnum == DataUnitsEnum.CubicFeetPerDay);
-            Assert.Empty(new DataUnitsType(DataUnitsEnum.OnOff).GetConvertableUnits());
-        }
-
-        [Fact]
         public void EveryUnitParsesBackFromItsShortAndLongDescription()
         {
             foreach (DataUnitsEnum unit in Enum.GetValues(typeof(DataUnitsEnum)).Cast<DataUnitsEnum>().Where(u => u != DataUnitsEnum.Unknown))

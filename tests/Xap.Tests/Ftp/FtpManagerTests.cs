@@ -90,7 +90,7 @@ namespace Xap.Tests.Ftp
             download.Start();
             download.Stop();
 
-            Assert.False(Assert.Single(download.FtpTimers).IsRunning);
+            Assert.False(Assert.Single(download.FtpClientSettings).IsRunning);
             FtpManager manager = new FtpManager(TimeSpan.FromHours(1), new List<ConnectionSettings> { settings });
             bool running;
             Assert.True(manager.ForceNewDataCheck(settings, out running));

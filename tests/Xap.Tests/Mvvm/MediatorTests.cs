@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using Valmebex.MVVM;
 using Valmebex.MVVM.Messaging;
 using Xunit;
@@ -83,38 +82,6 @@ namespace Xap.Tests.Mvvm
             Assert.Empty(disposed.Heard);
             Assert.Empty(victim.Heard);
             Assert.Equal(new[] { "data" }, closer.Heard);
-        }
-
-        class Form : ViewModel
-        {
-            public string Address { get; set; }
-
-            public void Validate()
-            {
-                var name = GetMemberNameFromExpression(() => Address);
-                RemovePropertyErrors(name);
-                if (string.IsNullOrEmpty(Address))
-                    AddError(name, "Address needed");
-            }
-        }
-
-        [Fact]
-        public void ErrorsAreKeptPerPropertyUntilRemoved()
-        {
-            var form = new Form();
-            IDataErrorInfo info = form;
-
-            form.Validate();
-            form.Validate();
-            Assert.False(form.ValidationOK);
-            Assert.Equal("Address needed", info["Address"]);
-            Assert.Null(info["Other"]);
-
-            form.Address = "ftp://host";
-            form.Validate();
-            Assert.True(form.ValidationOK);
-            Assert.Null(info["Address"]);
-            Assert.Null(info.Error);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Xap.Tests.ValmebexLibrary
         public void TemperatureUsesOffsets()
         {
             Assert.Equal(212m, Unit.ConvertUnits(100m, UnitsEnum.DegreesCentigrade, UnitsEnum.DegreesFarenheit));
-            Assert.Equal(273.15m, Unit.ConvertUnits(0m, UnitsEnum.DegC, UnitsEnum.DegreesKelvin));
+            Assert.Equal(273.15m, Unit.ConvertUnits(0m, UnitsEnum.DegreesCentigrade, UnitsEnum.DegreesKelvin));
             Assert.Equal(-273.15m, Unit.ConvertUnits(0m, UnitsEnum.DegreesKelvin, UnitsEnum.DegreesCentigrade));
         }
 

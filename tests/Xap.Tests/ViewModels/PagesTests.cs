@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using Valmebex.Data;
 using Xap.Application.Pages;
@@ -10,6 +7,7 @@ using Xap.Application.Pages.Programming;
 using Xap.Foundation;
 using Xap.Foundation.Commands.Fields;
 using Xap.Foundation.Communications;
+using Xap.Tests.App;
 using Xap.Tests.Device;
 using Xunit;
 
@@ -19,19 +17,6 @@ namespace Xap.Tests.ViewModels
     [Collection("App")]
     public class PagesTests
     {
-        /// <summary>A database that only knows its version; Database hands it out as the remote adapter.</summary>
-        sealed class VersionedDatabase : RealProxy
-        {
-            public VersionedDatabase() : base(typeof(IDBAdapter)) { }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                object result = call.MethodName == "GetDatabaseVersion" ? new Version(3, 1) : null;
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         static void WaitFor(Func<bool> done)
         {
             for (int i = 0; i < 100 && !done(); i++)
@@ -42,10 +27,7 @@ namespace Xap.Tests.ViewModels
         [Fact]
         public void AboutPageShowsTheProgramAndDatabaseVersions()
         {
-            var remote = typeof(Xap.Foundation.Database).GetField("m_RemoteAdapter", BindingFlags.NonPublic | BindingFlags.Static);
-            remote.SetValue(null, new VersionedDatabase().GetTransparentProxy());
-            Xap.Foundation.Database.UseRemoteDatabase = true;
-            try
+            using (new FakeDatabase().Install())
             {
                 var page = new AboutPage(new SynchronizationContext());
                 Assert.Equal(typeof(AboutPage).Assembly.GetName().Version.ToString(), page.ApplicationVersion);
@@ -54,11 +36,6 @@ namespace Xap.Tests.ViewModels
                 WaitFor(() => page.DatabaseVersion != null);
 
                 Assert.Equal("3.1", page.DatabaseVersion);
-            }
-            finally
-            {
-                Xap.Foundation.Database.UseRemoteDatabase = false;
-                remote.SetValue(null, null);
             }
         }
 

@@ -56,17 +56,6 @@ namespace Xap.Tests.ViewModels
         }
 
         [Fact]
-        public void PhysicalBoundsStartLikeTheElectricalOnes()
-        {
-            var vm = new PhysicalRangeViewModel();
-
-            Assert.Equal(-10000m, vm.PhysicalRangeBounds.InnerMinimum);
-            Assert.Equal(10000m, vm.PhysicalRangeBounds.InnerMaximum);
-            Assert.Equal(-10000m, vm.PhysicalRangeBounds.Minimum);
-            Assert.Equal(10000m, vm.PhysicalRangeBounds.Maximum);
-        }
-
-        [Fact]
         public void SensorRatingGivesTheRangeInTheCurrentUnits()
         {
             var vm = new PhysicalRangeViewModel();

@@ -17,16 +17,10 @@ namespace Xap.Foundation.Communications
         /// </summary>
         public ConnectionAction Action { get; private set; }
 
-        /// <summary>
-        /// False for a unit that was already plugged in when the observer made its first pass.
-        /// </summary>
-        public bool IsNewDevice { get; private set; }
-
         public DeviceConnectionChangedEventArgs(USBDevice device, ConnectionAction action, bool isNewDevice = false)
         {
             Device = device;
             Action = action;
-            IsNewDevice = isNewDevice;
         }
     }
 }
