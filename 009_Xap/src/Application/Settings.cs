@@ -108,7 +108,7 @@ namespace Xap.Application
             // default(DataTypeEnum) is excluded along with the output types, so the zero value is
             // never offered as an analogue type.
             DataTypeEnum[] exclusions = { DataTypeEnum.DigOutput, DataTypeEnum.AnaOutput, default(DataTypeEnum) };
-            AnalogueDataTypes = Enum.GetValues(typeof(DataTypeEnum)).Cast<DataTypeEnum>().Where(dt => !exclusions.Contains(dt)).ToArray();
+            AnalogueDataTypes = Enum.GetValues(typeof(DataTypeEnum)).Cast<DataTypeEnum>().Distinct().Where(dt => !exclusions.Contains(dt) && Unit.UnitsFromDataType(dt).Any()).ToArray();
 
             DefaultAnalogueDataType = DataTypeEnum.AccumulatedSeconds;
 

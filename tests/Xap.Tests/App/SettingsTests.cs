@@ -12,6 +12,7 @@ using Valmebex.Data;
 using Valmebex.Utilities;
 using Xap.Application;
 using Xap.Application.Pages;
+using TimeInterval = Xap.Foundation.TimeInterval;
 using Xunit;
 
 namespace Xap.Tests.App
@@ -58,9 +59,9 @@ namespace Xap.Tests.App
 
             Assert.Equal(Xap.Properties.Resources.Settings, File.ReadAllBytes(m_File));
             Assert.True(Settings.Current.UseFTP);
-            // The default file holds the built-in values.
+            // The default file holds the built-in values, but a poll time of 5 minutes.
             var xs = new XmlSerializer(typeof(Settings));
-            string built = Serialise(xs, new Settings());
+            string built = Serialise(xs, new Settings { FTPPollTime = 5 });
             Assert.Equal(built, Serialise(xs, xs.Deserialize(new MemoryStream(Xap.Properties.Resources.Settings))));
 
             Settings.Load();
@@ -84,6 +85,20 @@ namespace Xap.Tests.App
             Assert.Equal("gateway.local", Settings.Current.SMS.Host);
             Assert.Equal(7, Settings.Current.FTPPollTime);
             Assert.Equal("ftp://127.0.0.1:2121/", Assert.Single(Settings.Current.FTPConnections).Address);
+        }
+
+        [Fact]
+        public void AcceptSavesTheIntervalAndTotaliserUnitAndEveryAnalogueTypeHasUnits()
+        {
+            var page = new SettingsPage(null) { DefaultTransmissionInterval = TimeInterval.ONE_HOUR };
+            page.DefaultTotaliserUnit = page.DefaultDigitalDataType.TotaliserUnits.Last();
+            Assert.All(page.AnalogueDataTypes, t => Assert.NotEmpty(t.Units));
+
+            page.AcceptCommand.Execute(null);
+
+            var saved = (Settings)new XmlSerializer(typeof(Settings)).Deserialize(new StringReader(File.ReadAllText(m_File)));
+            Assert.Equal(TimeInterval.ONE_HOUR, saved.DefaultTransmissionInterval);
+            Assert.Equal(2, saved.DefaultTotaliserUnitIndex);
         }
 
         [Fact]

@@ -289,6 +289,8 @@ namespace Xap.Application.Pages
 
             Settings.Current.DefaultHostNumber = DefaultHostNumber;
             Settings.Current.DefaultTransferByFTP = DefaultToFTP;
+            Settings.Current.DefaultTransmissionInterval = DefaultTransmissionInterval;
+            Settings.Current.DefaultTotaliserUnitIndex = DefaultTotaliserUnit.Index;
 
             // The default server is stored by value, so LoadSettings has to find it again by
             // matching all three fields.
@@ -335,6 +337,7 @@ namespace Xap.Application.Pages
 
             DefaultHostNumber = Settings.Current.DefaultHostNumber;
             DefaultToFTP = Settings.Current.DefaultTransferByFTP;
+            DefaultTransmissionInterval = Settings.Current.DefaultTransmissionInterval;
 
             // Both SMSPort and DefaultPortNumber start from the same stored SMS port.
             DefaultPortNumber = Settings.Current.SMS.Port;

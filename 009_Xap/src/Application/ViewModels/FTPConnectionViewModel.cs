@@ -1,6 +1,9 @@
 using System;
 using System.ComponentModel;
+using System.Threading;
+using Valmebex.Communications.FTP;
 using Valmebex.MVVM;
+using Valmebex.MVVM.Messaging;
 using Xap.Foundation;
 using Xap.Properties;
 using System.Linq.Expressions;
@@ -63,6 +66,12 @@ namespace Xap.Application.ViewModels
       {
         Nav.Service.NavigateTo(new Pages.EditFtpPage(this),true);
       });
+      // Same test and toasts as RemoteDataReportConfig.TestFTPConnect, on its own thread.
+      TestCommand = new RelayCommand((p) => new Thread(() =>
+      {
+        var client = new FtpClient(new FtpClientSettings(Address, new System.Net.NetworkCredential(Username, Password)));
+        Mediator.PostMessage(MessageKeys.ShowToast, new Toast { DisplayName = client.Connect(0) ? Resources.sFTPTest_Success : Resources.sFTPTest_Fail });
+      }).Start());
     }
 
     private bool ValidateUsername()
