@@ -131,7 +131,9 @@ namespace XapDatabase {
                     dbItem = SaveSite(newItem, cascade);
                 }
 
-                return CallSaveChanges(dbItem);
+                bool saved = CallSaveChanges(dbItem);
+                newItem.ID = dbItem.id;
+                return saved;
             }
             catch (Exception ex)
             {
@@ -143,9 +145,7 @@ namespace XapDatabase {
 
         private site SaveSite(Site newItem, bool cascade)
         {
-            // The conflict check runs against rows already in the database, before the new site is
-            // added, so the new object is never compared with itself.
-            if (this.sites.Any(s => s.HasConflict(newItem)))
+            if (this.sites.AsEnumerable().Any(s => s.HasConflict(newItem)))
             {
                 throw new ArgumentException("Site exists in the database");
             }
@@ -159,8 +159,8 @@ namespace XapDatabase {
             // unsaved change on a tracked site is lost if it is queried again before saving.
             this.sites.MergeOption = MergeOption.OverwriteChanges;
 
-            // Children are staged after the site is added so they join the same pending change set
-            // and are written by the single SaveChanges call in SaveItem.
+            // Children are staged after the site is added; a new logging function saves itself
+            // first (SaveLoggingFunction), which writes the pending site with it.
             if (cascade)
             {
                 SaveLoggingFunctions(newItem, cascade);
@@ -234,7 +234,7 @@ namespace XapDatabase {
             }
             // Every site in the set is tested, including the stored row with the same ID, so what
             // counts as a conflict depends entirely on HasConflict.
-            if (sites.Any(s => s.HasConflict(updateItem)))
+            if (sites.AsEnumerable().Any(s => s.HasConflict(updateItem)))
             {
                 throw new ArgumentException("Site exists in the database");
             }
@@ -458,8 +458,11 @@ namespace XapDatabase {
 
             if (cascade)
             {
-                // Data views are attached after the function is added so they are saved together
-                // with it in the caller's single SaveChanges.
+                // The function is saved first so its readings and data views are keyed by its new
+                // id; the caller's SaveChanges writes them.
+                CallSaveChanges(dbItem);
+                newItem.ID = dbItem.id;
+                SaveData(newItem);
                 SaveDataViews(newItem);
             }
 
@@ -497,8 +500,8 @@ namespace XapDatabase {
             }
             if (newItem.SiteLoggingFunctions != null)
             {
-                // Each function is only staged here; the caller commits them together with the
-                // site.
+                // A new function is saved at once for its id; the rest is staged here and the
+                // caller commits it together with the site.
                 foreach (LoggingFunction item in newItem.SiteLoggingFunctions)
                 {
                     if (this.loggingfunctions.Any(lf=>lf.id == item.ID))
@@ -539,8 +542,9 @@ namespace XapDatabase {
 
             if (cascade)
             {
-                // Data views are staged before the conflict check, so a conflict still leaves them
-                // pending in the context.
+                // Readings and data views are staged before the conflict check, so a conflict still
+                // leaves them pending in the context.
+                SaveData(updateItem);
                 SaveDataViews(updateItem);
             }
 
@@ -755,7 +759,32 @@ namespace XapDatabase {
             return null;
         }
 
-        
+        /// <summary>
+        /// Stages the function's readings, each keyed by its function and timestamp; the function
+        /// must already be saved.
+        /// </summary>
+        private void SaveData(LoggingFunction newItem)
+        {
+            if (newItem == null || newItem.DataList == null)
+            {
+                return;
+            }
+            foreach (Data item in newItem.DataList)
+            {
+                item.ParentID = newItem.ID;
+                var exist = this.data.FirstOrDefault(d => d.timestamp == item.Timestamp && d.loggingfunction_id == newItem.ID);
+                if (exist == null)
+                {
+                    this.data.AddObject((datum)item);
+                }
+                else if (item.Value != null)
+                {
+                    // A stored reading takes the new value; a missing one keeps what is stored.
+                    this.data.ApplyCurrentValues((datum)item);
+                }
+            }
+            this.data.MergeOption = MergeOption.OverwriteChanges;
+        }
 
         public bool DeleteItem(Data deletedItem)
         {
@@ -1126,7 +1155,9 @@ namespace XapDatabase {
 
                 this.dataviews.MergeOption = MergeOption.OverwriteChanges;
 
-                return CallSaveChanges(dbItem);
+                bool saved = CallSaveChanges(dbItem);
+                newItem.ID = dbItem.id;
+                return saved;
             }
             catch (Exception ex)
             {

@@ -1606,7 +1606,9 @@ namespace XapDatabase.Sqlite
 
                 this.dataviews.AddObject(dbItem);
                 this.dataviews.MergeOption = System.Data.Objects.MergeOption.OverwriteChanges;
-                return this.CallSaveChanges(dbItem);
+                bool saved = this.CallSaveChanges(dbItem);
+                newItem.ID = dbItem.id;
+                return saved;
             }
             catch (Exception e)
             {

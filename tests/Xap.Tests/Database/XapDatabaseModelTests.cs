@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Objects.DataClasses;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using Mono.Data.Sqlite;
 using Xunit;
 
 namespace Xap.Tests.Database
@@ -43,10 +43,10 @@ namespace Xap.Tests.Database
             return All(Child(entityType, "Key"), "PropertyRef").Select(p => (string)p.Attribute("Name")).ToList();
         }
 
-        private static List<string[]> Rows(SQLiteConnection connection, string sql)
+        private static List<string[]> Rows(SqliteConnection connection, string sql)
         {
             var rows = new List<string[]>();
-            using (var command = new SQLiteCommand(sql, connection))
+            using (var command = new SqliteCommand(sql, connection))
             using (var reader = command.ExecuteReader())
                 while (reader.Read())
                     rows.Add(Enumerable.Range(0, reader.FieldCount).Select(i => Convert.ToString(reader.GetValue(i))).ToArray());
@@ -61,7 +61,7 @@ namespace Xap.Tests.Database
             File.WriteAllBytes(file, XapDatabase.Properties.Files.BlankXapDB);
             try
             {
-                using (var connection = new SQLiteConnection("Data Source=" + file + ";Read Only=True"))
+                using (var connection = new SqliteConnection("Data Source=" + file + ";Read Only=True"))
                 {
                     connection.Open();
                     var types = All(ssdl, "EntityType").ToDictionary(t => (string)t.Attribute("Name"));
@@ -105,7 +105,7 @@ namespace Xap.Tests.Database
             }
             finally
             {
-                SQLiteConnection.ClearAllPools();
+                SqliteConnection.ClearAllPools();
                 File.Delete(file);
             }
         }
