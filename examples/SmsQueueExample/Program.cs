@@ -29,6 +29,7 @@ namespace SmsQueueExample
 			// A message pushed by the gateway updates the queue; one the queue lacks asks for the page again.
 			client.SMSMessage += (type, msg) => queue.ProcessIndividual(msg, page, 1);
 			queue.ReRequestPage += () => ThreadPool.QueueUserWorkItem(_ => Fill(client, queue, page));
+			queue.StatusChanged += (msgs, type, newStatus) => client.SMSStatusChanged(type, msgs, newStatus);
 
 			form.Shown += (s, e) =>
 			{

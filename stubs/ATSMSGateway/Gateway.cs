@@ -108,6 +108,18 @@ namespace ATSMSGateway
 		}
 
 		/// <summary>
+		/// Sets the status of the messages of msgs (found by ID) in the queue of type and writes the file.
+		/// </summary>
+		public void SMSStatusChanged(ATSMSMessage.MessageType type, List<ATSMSMessage> msgs, ATSMSMessage.MessageStatus newStatus)
+		{
+			lock (m_Queues)
+			{
+				Queue(type).Where(msgs.Contains).ToList().ForEach(msg => msg.Status = newStatus);
+				Write();
+			}
+		}
+
+		/// <summary>
 		/// Keeps the messages in the queue of type, writes the file and pushes them to every
 		/// registered client: one message to SMSMessage, several to SMSMessages.
 		/// </summary>

@@ -15,8 +15,9 @@ namespace Valmebex.ATSMS.Remote.Client
 
 	/// <summary>
 	/// Client of the AT-SMS gateway server at host:port over .NET Remoting (TCP). Pages of messages
-	/// are asked for with GetMessagesSync; after CreateRemoteObjects the server pushes each new
-	/// message to SMSMessage (several at once to SMSMessages) until ReleaseRemoteObjects.
+	/// are asked for with GetMessagesSync and their status set with SMSStatusChanged; after
+	/// CreateRemoteObjects the server pushes each new message to SMSMessage (several at once to
+	/// SMSMessages) until ReleaseRemoteObjects.
 	/// </summary>
 	public class SMSClient
 	{
@@ -97,6 +98,27 @@ namespace Valmebex.ATSMS.Remote.Client
 			{
 				ServerPortal.Instance.Error(ServerMessage.SourceType.Remoting, ex);
 				return null;
+			}
+		}
+
+		/// <summary>
+		/// Sets the status of msgs in the server's queue of type to newStatus; when the server cannot
+		/// be reached the error is reported, not thrown.
+		/// </summary>
+		public void SMSStatusChanged(ATSMSMessage.MessageType type, List<ATSMSMessage> msgs, ATSMSMessage.MessageStatus newStatus)
+		{
+			try
+			{
+				IServerCommands server;
+				lock (m_Lock)
+				{
+					server = GetServer();
+				}
+				server.SMSStatusChanged(type, msgs, newStatus);
+			}
+			catch (Exception ex)
+			{
+				ServerPortal.Instance.Error(ServerMessage.SourceType.Remoting, ex);
 			}
 		}
 

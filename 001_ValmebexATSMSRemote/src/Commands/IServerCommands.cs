@@ -20,6 +20,11 @@ namespace Valmebex.ATSMS.Remote.Commands
 		void Register(string name, IClientCommands client);
 
 		void Unregister(string name);
+
+		/// <summary>
+		/// The messages of msgs (found by ID) in the queue of type move to newStatus.
+		/// </summary>
+		void SMSStatusChanged(ATSMSMessage.MessageType type, List<ATSMSMessage> msgs, ATSMSMessage.MessageStatus newStatus);
 	}
 
 	/// <summary>

@@ -174,9 +174,12 @@ namespace Xap.Application
     /// <summary>
     /// Holds the write lock for the whole batch so pushed messages and the startup fetch never
     /// write to the database at the same time. The lock is not released if an exception escapes.
+    /// The gateway holds its own copies: once the lock is released (Client takes it too) it is told
+    /// the status each handled message was given, so they are not fetched again.
     /// </summary>
     static void ProcessMessages(IEnumerable<ATSMSMessage> messages)
     {
+      var handled = new List<ATSMSMessage>();
       padlock.EnterWriteLock();
       using (var context = Foundation.Database.GetNewAdapter())
       {
@@ -197,6 +200,7 @@ namespace Xap.Application
 
           foreach (var sms in group)
           {
+            handled.Add(sms);
             // Marked Processing before decoding; only binary data reaches Processed here, while
             // alarm messages stay in Processing.
             sms.Status = ATSMSMessage.MessageStatus.Processing;
@@ -214,6 +218,8 @@ namespace Xap.Application
         }
       }
       padlock.ExitWriteLock();
+      foreach (var status in handled.GroupBy(sms => sms.Status))
+        Client.SMSStatusChanged(ATSMSMessage.MessageType.Inbox, status.ToList(), status.Key);
     }
 
     /// <summary>

@@ -1,7 +1,12 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using ATSMSGateway;
 using Valmebex.ATSMS.Remote.SMS;
 using Valmebex.Data;
 using Xap.Application;
@@ -73,7 +78,7 @@ namespace Xap.Tests.App
         }
 
         [Fact]
-        public void FlowMessageWithTotaliserSavesReadingsAndATotalFunction()
+        public void FlowMessageWithTotaliserSavesReadingsAndATotalFunction_AndIsProcessedOnTheGateway()
         {
             var sms = new byte[140];
             sms[0] = 0xF3;
@@ -84,13 +89,46 @@ namespace Xap.Tests.App
             BitConverter.GetBytes(10f).CopyTo(sms, 12);     // data range 0..10, first values 0
             var text = string.Concat(sms.Select(b => b.ToString("X2")));
 
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            new Gateway(file).Add(ATSMSMessage.MessageType.Inbox, new[] { Sms("+4472", text), Sms("+4472", "dALARM=100912,15:07:34,High pressure, A1") });
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Settings.Current.SMS.Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var gateway = Process.Start(new ProcessStartInfo("mono", string.Format("ATSMSGateway.exe {0} \"{1}\"", Settings.Current.SMS.Port, file))
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory
+            });
+            gateway.StandardOutput.ReadLine();
+
             using (var db = new FakeDatabase().Install())
             {
-                Call(typeof(SMS), "ProcessMessages", (object)new[] { Sms("+4472", text) });
+                try
+                {
+                    Settings.Current.SMS.Host = "localhost";
+                    SMS.Restart();
+                    Call(typeof(SMS), "GetMessages", new object());
 
-                var functions = db.Saved.OfType<LoggingFunction>().ToList();
-                Assert.Equal(new[] { ReadingsTypeEnum.Normalised, ReadingsTypeEnum.Total }, functions.Select(f => f.ReadingsType).ToArray());
-                Assert.NotSame(functions[0], functions[1]);
+                    var functions = db.Saved.OfType<LoggingFunction>().ToList();
+                    Assert.Equal(new[] { ReadingsTypeEnum.Normalised, ReadingsTypeEnum.Total }, functions.Select(f => f.ReadingsType).ToArray());
+                    Assert.NotSame(functions[0], functions[1]);
+                    // On the gateway the flow message is Processed, the alarm Processing (as the code left them),
+                    // so a second fetch with Xap's filter hands over nothing.
+                    Assert.Equal(new[] { ATSMSMessage.MessageStatus.Processed, ATSMSMessage.MessageStatus.Processing },
+                        Gateway.Read(file)[ATSMSMessage.MessageType.Inbox].Select(m => m.Status).ToArray());
+                    int saved = db.Saved.Count;
+                    Call(typeof(SMS), "GetMessages", new object());
+                    Assert.Equal(saved, db.Saved.Count);
+                }
+                finally
+                {
+                    SMS.Stop();
+                    gateway.Kill();
+                    File.Delete(file);
+                }
             }
         }
     }
