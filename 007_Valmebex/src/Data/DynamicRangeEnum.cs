@@ -1,7 +1,8 @@
 namespace Valmebex.Data
 {
     /// <summary>
-    /// The period a data view shows; stored by number with the view. None is a view without one.
+    /// The period a data view shows; stored by number with the view. None is a view without one;
+    /// it shows its own dates, as a custom range does.
     /// </summary>
     public enum DynamicRangeEnum
     {
@@ -12,7 +13,7 @@ namespace Valmebex.Data
         LastWeek = 4,
         Last2Weeks = 5,
         LastMonth = 6,
-        Custom = 7,
+        Custom = None,
         UseCustomDateRange = Custom,
     }
 }

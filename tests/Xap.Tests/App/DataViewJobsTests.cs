@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using Valmebex.Data;
 using Xap.Application;
@@ -83,6 +85,39 @@ namespace Xap.Tests.App
                     Assert.Equal(new[] { "Start Date,End Date,", "10/09/2012 12:00:00,11/09/2012 12:00:00,", "", "Site name,", "Reservoir,", "",
                         "Logging Function Name,Units,", "Average Pressure A1,m,", "", "", "Time,Average Pressure A1,",
                         "10/09/2012 12:00:00,1.5,", "11/09/2012 12:00:00,," }, File.ReadAllLines(path));
+                }
+                finally
+                {
+                    File.Delete(path);
+                }
+            }
+        }
+
+        // A view built as read back builds it (job 7's last step), one function without readings,
+        // opens over its own dates, and its CSV export names FlowMeter in words. The page's
+        // constructor, table and chart use the series' WPF colour, which Mono cannot load, so the
+        // page is made without its constructor and only its loading step (SetupDataView) runs.
+        [Fact]
+        public void ReadBackViewOpensOverItsOwnDatesAndExportsFunctionNames()
+        {
+            var site = new Site("Reservoir", "Xap") { ID = 4 };
+            var flow = new LoggingFunction(DataTypeEnum.FlowMeter, UnitsEnum.LitresPerSecond, "D1", ReadingsTypeEnum.Normalised) { ID = 9, ParentSite = site };
+            flow.AddData(new double?[] { 1, 2 }, new[] { First, Last });
+            site.SiteLoggingFunctions = new List<LoggingFunction> { flow, new LoggingFunction(DataTypeEnum.Pressure, UnitsEnum.Metres, "A1", ReadingsTypeEnum.Normalised) { ID = 10, ParentSite = site } };
+            var view = new DView { IncludedLoggingFunctions = site.SiteLoggingFunctions, DataStart = First, DataEnd = Last };
+            string path = Path.GetTempFileName();
+            using (var db = new FakeDatabase().Install())
+            {
+                db.Saved.Add(site);
+                var page = (DataViewPage)FormatterServices.GetUninitializedObject(typeof(DataViewPage));
+                page.SourceDataView = view;
+                typeof(DataViewPage).GetField("LoggingFunctionDBUnits", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, new List<UnitsEnum>());
+                typeof(DataViewPage).GetMethod("SetupDataView", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+                Assert.Equal(new[] { First, Last }, new[] { page.FromDate, page.ToDate });
+                try
+                {
+                    Assert.True(CsvExporter.CsvExport(view, new TimeValue[0], path));
+                    Assert.Contains("Time,Average Flow Meter D1,Average Pressure A1,", File.ReadAllLines(path));
                 }
                 finally
                 {

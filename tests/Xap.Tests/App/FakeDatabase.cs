@@ -11,7 +11,7 @@ namespace Xap.Tests.App
 {
     /// <summary>
     /// An IDBAdapter that records what is saved; a list asked for holds the saved items of its type,
-    /// a site by ID, a site's functions and a function's readings and their dates come from the
+    /// a site by ID, a function by ID, a site's functions and a function's readings and their dates come from the
     /// saved items (functions saved alone or in a saved site), anything else asked for is empty.
     /// Database.GetNewAdapter hands it out as the remote adapter while Install is in force.
     /// </summary>
@@ -57,6 +57,8 @@ namespace Xap.Tests.App
             else if (call.MethodName == "GetSiteFromID")
                 lock (Saved)
                     result = Saved.OfType<Site>().FirstOrDefault(s => s.ID == (long)call.Args[0]);
+            else if (call.MethodName == "GetLoggingFunction")
+                result = Functions().FirstOrDefault(f => f.ID == (long)call.Args[0]);
             else if (call.MethodName == "GetLoggingFunctions" && call.Args[0] is Site)
             {
                 var site = (Site)call.Args[0];

@@ -16,7 +16,7 @@ namespace Xap.Tests.ValmebexLibrary
             var culture = CultureInfo.InvariantCulture;
             Assert.Equal("Dissolved Oxygen", new DataType(DataTypeEnum.DissolvedOxygen).ToString(culture));
             Assert.Equal("Flow", new DataType(DataTypeEnum.FlowRate).ToString(culture));
-            Assert.Equal("<TOTALS>", new DataType(DataTypeEnum.Totals).ToString(culture));
+            Assert.Equal("<ANAOUTPUT>", new DataType(DataTypeEnum.AnaOutput).ToString(culture));
         }
 
         [Fact]

@@ -259,7 +259,6 @@ namespace Xap.Application.Pages
                     vm.Cancelled = false;
                     vm.ProgressPercentage = 0;
                     vm.State = LoggerProcessState.Busy;
-                    System.Threading.Thread.CurrentThread.Name = "Reading data: " + vm.Device.LoggerInformation.SerialNumber.Value.ToString();
 
                     uint totalSize = 0;
                     var helper = new LocalReadBackHelper(vm.Device);

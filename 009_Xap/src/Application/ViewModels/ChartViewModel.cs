@@ -323,8 +323,8 @@ namespace Xap.Application.ViewModels
                 // SetAxesToDisplay, so display names must be unique.
                 yAxis.Title = displayName;
                 yAxis.Position = AxisPosition.Left;
-                yAxis.Maximum = series.Max.Value;
-                yAxis.Minimum = series.Min.Value;
+                yAxis.Maximum = series.Max ?? double.NaN;
+                yAxis.Minimum = series.Min ?? double.NaN;
 
                 YAxes.Add(yAxis);
             }
