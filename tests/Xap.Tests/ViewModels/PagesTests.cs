@@ -1,12 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using Valmebex.Data;
+using Xap.Application;
 using Xap.Application.Pages;
 using Xap.Application.Pages.Programming;
+using Xap.Application.ViewModels;
 using Xap.Foundation;
 using Xap.Foundation.Commands.Fields;
 using Xap.Foundation.Communications;
@@ -36,6 +39,17 @@ namespace Xap.Tests.ViewModels
         {
             for (int i = 0; i < 100 && !done(); i++)
                 Thread.Sleep(50);
+        }
+
+        /// <summary>A logger with a modem and no script files that echoes each command it is sent.</summary>
+        static XapDevice EchoLogger(int serial, out List<string> written)
+        {
+            var pipe = ScriptedUSB.Terminal(cmd => (cmd == "#LI" ? "dLI=XAP,16,1,1.02,1.00,1.01," + serial
+                : cmd.StartsWith("#FRD") ? "dERROR=12,FRD,5" : "d" + cmd.Substring(1) + (cmd.Contains("=") ? "" : "=")) + "\r\nUm> ");
+            written = pipe.Written;
+            var logger = new XapDevice(new USBDevice(pipe));
+            logger.QueryCommand(logger.LoggerInformation);
+            return logger;
         }
 
         // About (job 13): the program's version at once, the database's when the page is shown.
@@ -85,6 +99,46 @@ namespace Xap.Tests.ViewModels
             Assert.Equal(TimeInterval.FIFTEEN_MIN, command.LogInterval.Value);
             Assert.Equal(TimeInterval.FIVE_MIN, command.SampleInterval.Value);
             Assert.Equal(TimeInterval.FIFTEEN_MIN, command.SMSDataInterval.Value);
+        }
+
+        // Programming (job 8): Apply on the remote data page writes its values into the config, so
+        // Program (as ProgrammingPage does it) sends the new host and alarm numbers and FTP server.
+        [Fact]
+        public void RemoteDataSettingsReachTheLoggerOnProgram()
+        {
+            var logger = EchoLogger(111, out var written);
+            var config = new XapConfig();
+            config.SetupChannels(logger);
+            var remote = new RemoteDataReportConfig(logger, config, new SynchronizationContext());
+            remote.Populate();
+            remote.HostNumber = "+4411";
+            remote.AlarmNumber = "+4422";
+            remote.FTPServerUrl = "ftp.example.com";
+            Nav.Service.ClearHistory();
+            remote.Apply.Execute(null);
+
+            config.ProgramTo(logger, changesOnly: true);
+
+            Assert.Contains(written, w => w.StartsWith("#SMSC=+4411,") && w.Contains(",+4422,"));
+            Assert.Contains(written, w => w.StartsWith("#FTPC=ftp.example.com,"));
+        }
+
+        // Program many (job 8): programming another logger leaves the source logger's serial, the
+        // information object of the source device that ProgrammingPage hands over.
+        [Fact]
+        public void ProgramManyKeepsItsSourceLogger()
+        {
+            var source = EchoLogger(111, out _);
+            var config = new XapConfig();
+            config.SetupChannels(source);
+            config.From(source);
+            var many = new ProgramManyPage(config, source.LoggerInformation, new SynchronizationContext()) { ProgramAutomatically = true };
+
+            many.DeviceConnected(new XapDevice.ConnectionArgs(EchoLogger(222, out _)));
+            WaitFor(() => many.Devices.Single().State == LoggerProcessState.Success);
+
+            Assert.Equal(LoggerProcessState.Success, many.Devices.Single().State);
+            Assert.Equal(111, many.SourceLoggerInfo.SerialNumber.Value);
         }
 
         // Network tests (job 9): the results of the logger's last network test, one row per network.

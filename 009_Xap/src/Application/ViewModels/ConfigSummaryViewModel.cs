@@ -127,6 +127,7 @@ namespace Xap.Application.ViewModels {
 			set {
 				m_SerialNumber = value;
 				OnPropertyChanged(() => this.SerialNumber);
+				OnPropertyChanged(() => this.DisplaySerialNumber);
 			}
 		}
 

@@ -616,7 +616,7 @@ namespace Xap.Application.ViewModels
             data = new PrimeProbeData(m_Version.ToString(),
                             effectivePipeDiameter,
                             m_FlowUnitsSelector.SelectedUnits,
-                            m_SelectedOutputFrequency.Frequency,
+                            m_SelectedOutputFrequency.Frequency == 0 ? (int)m_MaxOutputFrequency : m_SelectedOutputFrequency.Frequency,
                             m_VelocityInMetresPerSec,
                             m_PipeUnitsSelector.SelectedUnits,
                             m_SelectedOutput1.OutputFunction,
@@ -670,9 +670,9 @@ namespace Xap.Application.ViewModels
             // Raises SelectedUnitChanged, which reassigns PipeDiameter from the millimetre value
             // and reruns the flow and factor updates.
             m_PipeUnitsSelector.SelectedUnits = data.PipeUnits;
-            // Find returns null for an unknown value, which later calls dereference.
             m_SelectedInsertionPoint = this.InsertionPoints.Find(p => p.Point == data.InsertionPoint);
-            m_SelectedOutputFrequency = this.OutputFrequencyList.Find(p => p.Frequency == data.MaximumFrequency);
+            m_SelectedOutputFrequency = this.OutputFrequencyList.Find(p => p.Frequency == data.MaximumFrequency) ?? this.OutputFrequencyList.Last();
+            m_MaxOutputFrequency = data.MaximumFrequency;
 
             // Velocity
             m_Velocity = data.Velocity;

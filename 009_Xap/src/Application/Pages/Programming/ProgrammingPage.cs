@@ -21,6 +21,7 @@ namespace Xap.Application.Pages.Programming
 
         private readonly SynchronizationContext m_Context;
         private ChannelDetailViewModel m_SelectedChannel;
+        private bool m_Kept;
 
         private XapConfig Config { get; set; }
 
@@ -95,11 +96,17 @@ namespace Xap.Application.Pages.Programming
             RemoteDataReport.Populate();
 
             ProgramCommand = new RelayCommand(p => ProgramAsync());
-            RemoteDataConfigCommand = new RelayCommand(p => Nav.Service.NavigateTo(RemoteDataReport, true));
+            RemoteDataConfigCommand = new RelayCommand(p =>
+            {
+                // This page is kept once, so Apply or Back on the remote data page returns here.
+                if (!m_Kept)
+                    Nav.Service.NavigateTo(this, m_Kept = true);
+                Nav.Service.NavigateTo(RemoteDataReport, true);
+            });
             BatchProgramCommand = new RelayCommand(p =>
             {
                 ApplySettings();
-                Nav.Service.NavigateTo(new ProgramManyPage(Config, Config.LoggerInformation, m_Context), true);
+                Nav.Service.NavigateTo(new ProgramManyPage(Config, Device.LoggerInformation, m_Context), true);
             });
         }
 

@@ -230,6 +230,15 @@ namespace Xap.Application.Pages.Programming
         /// </summary>
         private void ApplyConfig()
         {
+            m_Config.SMSConfiguration.HostNumber1.Value = HostNumber;
+            m_Config.SMSConfiguration.AlarmNumber1.Value = AlarmNumber;
+            m_Config.FTPConfiguration.FTPServerUrl.Value = FTPServerUrl;
+            m_Config.FTPConfiguration.Username.Value = UserName;
+            m_Config.FTPConfiguration.Password.Value = Password;
+            m_Config.ModemPowerSchedule.IsFTPEnabled.Value = IsFTP;
+            m_Config.ModemPowerSchedule.TransmitInterval.Value = TransmissionInterval;
+            m_Config.ModemPowerSchedule.TransmitWindowStart.Value = new DateTime().Add(Start);
+            m_Config.ModemPowerSchedule.TransmitWindowEnd.Value = new DateTime().Add(End);
             Mediator.PostMessage(ProgrammingMessageKeys.TransmissionModeChanged, m_Config);
             Nav.Service.NavigateBack();
         }
