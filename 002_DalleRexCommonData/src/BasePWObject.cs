@@ -4,15 +4,14 @@ using System.Collections;
 namespace DalleRex.CommonData
 {
 	/// <summary>
-	/// Common part of the site-tree objects (local PWObject, RemotePWObject): name, kind, parent
-	/// and children, the span of the data held and the span selected from it.
+	/// Common part of the site-tree objects (local PWObject, RemotePWObject): name, kind, the
+	/// children that hang under it, the span of the data held and the span selected from it.
 	/// </summary>
 	[Serializable()]
 	public abstract class BasePWObject
 	{
 		private readonly ObjectType m_DataObjectType;
 		private readonly string m_Name;
-		private readonly BasePWObject m_Parent;
 		protected ArrayList m_Children = new ArrayList();
 
 		// Until the data is known the span is open, so any selection is accepted.
@@ -23,7 +22,6 @@ namespace DalleRex.CommonData
 		{
 			m_DataObjectType = type;
 			m_Name = strName;
-			m_Parent = parent;
 		}
 
 		public string Name
@@ -34,16 +32,6 @@ namespace DalleRex.CommonData
 		public ObjectType DataObjectType
 		{
 			get { return m_DataObjectType; }
-		}
-
-		public BasePWObject Parent
-		{
-			get { return m_Parent; }
-		}
-
-		public ArrayList Children
-		{
-			get { return m_Children; }
 		}
 
 		protected virtual string GetLongName()

@@ -67,11 +67,6 @@ namespace Valmebex.MVVM.Messaging
             Deliver(key, null, null);
         }
 
-        public static void PostMessage(object key, object argument)
-        {
-            PostMessage<object>(key, argument);
-        }
-
         public static void PostMessage<T>(object key, T argument)
         {
             Deliver(key, typeof(T), argument);

@@ -17,8 +17,6 @@ namespace Xap.Application.Pages.Programming
     /// </summary>
     public class ProgrammingPage : BaseDevicePage
     {
-        private const string TAG = "Programming Page";
-
         private readonly SynchronizationContext m_Context;
         private ChannelDetailViewModel m_SelectedChannel;
         private bool m_Kept;
