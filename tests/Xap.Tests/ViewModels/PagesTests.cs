@@ -132,5 +132,22 @@ namespace Xap.Tests.ViewModels
             Assert.True(page.HaveResults);
             Assert.Equal(new[] { "Vodafone UK 75(3)", "O2 - UK 40(1)" }, page.Results.Select(r => r.ToString()));
         }
+
+        // PrimeProbe (job 10): a 3.40 probe's diameter is read in its own pipe units, and a
+        // frequency outside the list selects the custom entry, ready to edit and program back.
+        [Fact]
+        public void PrimeProbeReadsItsDiameterAndCustomFrequency()
+        {
+            var probe = new ViewPrimeProbePage(new SynchronizationContext(), new PrimeProbeDevice("")).PrimeProbeDetails;
+            probe.PopulateValues(new PrimeProbeData("3.40", 150, UnitsEnum.LitresPerSecond, 47, 1.0, UnitsEnum.Millimetre,
+                Output.OutputEnum.Off, Output.OutputEnum.Off, "16 ms", 0, false, false, 1.0, 1.0, 0, 0, Mode.ModeEnum.Smart));
+
+            probe.GetCurrentPrimeProbeData(out var data);
+            Assert.Equal(150, probe.PipeDiameter);
+            Assert.Same(probe.OutputFrequencyList.Last(), probe.SelectedOutputFrequency);
+            Assert.True(probe.MaxFreqEnabled);
+            Assert.Equal(150, data.PipeDiameter);
+            Assert.Equal(47, data.MaximumFrequency);
+        }
     }
 }

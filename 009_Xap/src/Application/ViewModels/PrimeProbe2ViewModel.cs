@@ -660,10 +660,9 @@ namespace Xap.Application.ViewModels
             // Pipe diameter
             m_pipeDiameter = data.PipeDiameter;
 
-            // From 3.40 the stored diameter is in the probe's pipe units; this converts using the
-            // selector's units before they are set from data.PipeUnits just below.
+            // From 3.40 the stored diameter is in the probe's pipe units, data.PipeUnits.
             if (IsVersion3_40orGreater)
-                m_pipeDiameterInMilliMeters = Unit.ConvertUnits(m_pipeDiameter, m_PipeUnitsSelector.SelectedUnits, UnitsEnum.Millimetre);
+                m_pipeDiameterInMilliMeters = Unit.ConvertUnits(m_pipeDiameter, data.PipeUnits, UnitsEnum.Millimetre);
             else
                 m_pipeDiameterInMilliMeters = m_pipeDiameter;
 
@@ -671,8 +670,8 @@ namespace Xap.Application.ViewModels
             // and reruns the flow and factor updates.
             m_PipeUnitsSelector.SelectedUnits = data.PipeUnits;
             m_SelectedInsertionPoint = this.InsertionPoints.Find(p => p.Point == data.InsertionPoint);
-            m_SelectedOutputFrequency = this.OutputFrequencyList.Find(p => p.Frequency == data.MaximumFrequency) ?? this.OutputFrequencyList.Last();
-            m_MaxOutputFrequency = data.MaximumFrequency;
+            SelectedOutputFrequency = this.OutputFrequencyList.Find(p => p.Frequency == data.MaximumFrequency) ?? this.OutputFrequencyList.Last();
+            MaximumOutputFrequecy = data.MaximumFrequency;
 
             // Velocity
             m_Velocity = data.Velocity;

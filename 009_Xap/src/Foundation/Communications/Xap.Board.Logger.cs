@@ -501,7 +501,7 @@ namespace Xap.Foundation.Communications
             PrimeProbeData data = new PrimeProbeData(version, pipeDiameter, flowUnits,
                 MaximumFrequency, Velocity, pipeUnits, output1Function,
                 output2Function, pulseDuration, zeroCutOff, energySavingMode,
-                emptyPipeDetection, profilingFactor, insertionFactor,
+                emptyPipeDetection, insertionFactor, profilingFactor,
                 skipThreshold, timeConstant, mode, false);
 
             return data;
