@@ -73,7 +73,7 @@ namespace Valmebex.MVVM
             });
         }
 
-        public void Insert(int index, T item)
+        public virtual void Insert(int index, T item)
         {
             this.OnContext(() =>
             {

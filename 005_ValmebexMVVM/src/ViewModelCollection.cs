@@ -29,6 +29,12 @@ namespace Valmebex.MVVM
             base.AddRange(buffer);
         }
 
+        public override void Insert(int index, T item)
+        {
+            this.OnAdd(item);
+            base.Insert(index, item);
+        }
+
         public override bool Remove(T item)
         {
             this.OnRemove(item);

@@ -66,6 +66,42 @@ namespace Xap.Tests.App
             }
         }
 
+        // Switching site drops the dates of the functions ticked on the previous site.
+        [Fact]
+        public void SuggestedRangeIsTheNewSitesOwn()
+        {
+            Site reservoir = new Site("Reservoir", "Xap") { ID = 4 }, tower = new Site("Tower", "Xap") { ID = 5 };
+            var early = new LoggingFunction(DataTypeEnum.Pressure, UnitsEnum.Metres, "A1", ReadingsTypeEnum.Normalised) { ID = 9, ParentSite = reservoir };
+            early.AddData(new double?[] { 1 }, new[] { First.AddDays(-9) });
+            var flow = new LoggingFunction(DataTypeEnum.FlowMeter, UnitsEnum.LitresPerSecond, "A1", ReadingsTypeEnum.Normalised) { ID = 10, ParentSite = tower };
+            flow.AddData(new double?[] { 1, 2 }, new[] { First, Last });
+            using (var db = new FakeDatabase().Install())
+            {
+                db.Saved.AddRange(new[] { early, flow });
+                var page = new CreateDataViewPage(null) { SelectedSite = reservoir };
+                Assert.Single(page.LoggingFunctions).IsSelected = true;
+                page.SelectedSite = tower;
+                Assert.Single(page.LoggingFunctions).IsSelected = true;
+                Assert.Equal(new[] { First, Last }, new[] { page.SelectedStartDate, page.SelectedEndDate });
+            }
+        }
+
+        // Select all skips a function without readings when widening the dates.
+        [Fact]
+        public void FunctionWithoutReadingsLeavesTheDatesToTheOthers()
+        {
+            var site = new Site("Reservoir", "Xap") { ID = 4 };
+            var flow = new LoggingFunction(DataTypeEnum.FlowMeter, UnitsEnum.LitresPerSecond, "A1", ReadingsTypeEnum.Normalised) { ID = 9, ParentSite = site };
+            flow.AddData(new double?[] { 1, 2 }, new[] { First, Last });
+            using (var db = new FakeDatabase().Install())
+            {
+                db.Saved.AddRange(new[] { new LoggingFunction(DataTypeEnum.Totals, UnitsEnum.Litres, "T1", ReadingsTypeEnum.Normalised) { ID = 8, ParentSite = site }, flow });
+                var page = new CreateDataViewPage(null) { SelectedSite = site };
+                page.SelectAllCommand.Execute(null);
+                Assert.Equal(new[] { First, Last }, new[] { page.SelectedStartDate, page.SelectedEndDate });
+            }
+        }
+
         // CSV export (job 5): the data view page hands the exporter its view and its table rows;
         // the file holds the dates, the site, the functions with units and one row per timestamp.
         [Fact]
@@ -124,6 +160,17 @@ namespace Xap.Tests.App
                     File.Delete(path);
                 }
             }
+        }
+
+        // The page indicator counts pages from one. The page's constructor needs WPF (its chart's
+        // colours), so the page is made without it.
+        [Fact]
+        public void PageIndicatorCountsFromOne()
+        {
+            var page = (DataViewPage)FormatterServices.GetUninitializedObject(typeof(DataViewPage));
+            page.Pages = new Valmebex.MVVM.ContextCollection<ValuesPageViewModel>(null, new[] { new ValuesPageViewModel(), new ValuesPageViewModel() });
+            page.SelectLast();
+            Assert.Equal("2/2", page.PageIndicator);
         }
 
         // Read back (job 7): the read-many page lists a connected logger and reads it: the daily

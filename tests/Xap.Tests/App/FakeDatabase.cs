@@ -62,6 +62,8 @@ namespace Xap.Tests.App
                     result = Saved.OfType<Site>().FirstOrDefault(s => s.ID == (long)call.Args[0]);
             else if (call.MethodName == "GetLoggingFunction")
                 result = Functions().FirstOrDefault(f => f.ID == (long)call.Args[0]);
+            else if (call.MethodName == "GetLoggingFunctions" && call.Args[0] is long)
+                result = Functions().Where(f => f.ParentSiteID == (long)call.Args[0]).ToList();
             else if (call.MethodName == "GetLoggingFunctions" && call.Args[0] is Site)
             {
                 var site = (Site)call.Args[0];

@@ -125,5 +125,29 @@ namespace Xap.Tests.App
                 }
             }
         }
+
+        // The hotlink of a data view made this session (posted as new) is listed first and closes.
+        [Fact]
+        public void NewDataViewsHotlinkCloses()
+        {
+            using (new FakeDatabase().Install())
+            {
+                var shell = new Shell(new View());
+                try
+                {
+                    var view = new DView { IncludedLoggingFunctions = new List<LoggingFunction> { new LoggingFunction(DataTypeEnum.Pressure, UnitsEnum.Metres, "1", ReadingsTypeEnum.Normalised) } };
+                    Valmebex.MVVM.Messaging.Mediator.PostMessage(MessageKeys.NewDataView, view);
+                    var hotlink = Assert.Single(shell.DataViewHotlinks);
+                    hotlink.CloseCommand.Execute(null);
+                    for (int i = 0; i < 100 && shell.DataViewHotlinks.Any(); i++)
+                        Thread.Sleep(50);
+                    Assert.Empty(shell.DataViewHotlinks);
+                }
+                finally
+                {
+                    shell.Close();
+                }
+            }
+        }
     }
 }

@@ -71,6 +71,8 @@ namespace Xap.Application.Pages {
             get { return m_SelectedSite; }
             set {
                 m_SelectedSite = value;
+                StartTimes.Clear();
+                EndTimes.Clear();
 
                 // A null site leaves the previous site's logging functions in place rather than
                 // clearing them.
@@ -181,6 +183,8 @@ namespace Xap.Application.Pages {
                         // to the earliest start and latest end across all selections, replacing
                         // any dates the user typed.
                         DateRange dr = adap.GetMinAndMaxDates(loggingFnID);
+                        if (dr == null)
+                            return;
                         StartTimes.Add(new TimeLogging(loggingFnID, dr.Start));
                         EndTimes.Add(new TimeLogging(loggingFnID, dr.End));
                         SelectedEndDate = EndTimes.Max(p => p._date);
@@ -280,11 +284,12 @@ namespace Xap.Application.Pages {
                             name + "?",
                             "Delete Site",
                             MessageBoxButton.YesNo) == MessageBoxResult.Yes) {
-                        // Clearing the backing field skips the property setter, so no change
-                        // notification fires and the old logging functions stay listed.
+                        // Clearing the backing field skips the property setter and its change
+                        // notification, so the deleted site's logging functions are cleared here.
                         if (adapter.DeleteItem(SelectedSite)) {
                             Sites.Remove(m_SelectedSite);
                             m_SelectedSite = null;
+                            LoggingFunctions = new LoggingFunctionViewmodel[0];
                         }
                     }
                 }

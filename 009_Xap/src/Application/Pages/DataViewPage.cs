@@ -155,9 +155,9 @@ namespace Xap.Application.Pages
                 OnPropertyChanged(() => CurrentPage);
                 if (value != null)
                 {
-                    // IndexOf is zero-based while Count is not, so with one page the indicator
-                    // reads "0/1".
-                    PageIndicator = string.Format("{0}/{1}", Pages.IndexOf(value), Pages.Count);
+                    // IndexOf is zero-based while Count is not, so one is added: one page reads
+                    // "1/1".
+                    PageIndicator = string.Format("{0}/{1}", Pages.IndexOf(value) + 1, Pages.Count);
                 }
                 else
                 {
