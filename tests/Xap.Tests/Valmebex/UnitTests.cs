@@ -80,7 +80,7 @@ namespace Xap.Tests.ValmebexLibrary
             Assert.Equal("litres", Unit.GetDescription(UnitsEnum.Litre, culture));
             Assert.Equal("metres", Unit.GetDescription(UnitsEnum.METRE, culture));
             Assert.Equal("mm", Unit.GetAbbreviation(UnitsEnum.Millimetre));
-            Assert.Equal("<Pulse>", Unit.GetDescription(UnitsEnum.Pulse, culture));
+            Assert.Equal("<Milligray_Per_Hour>", Unit.GetDescription(UnitsEnum.Milligray_Per_Hour, culture));
         }
     }
 }
