@@ -126,7 +126,7 @@ namespace Xap.Tests.App
             }
         }
 
-        // The hotlink of a data view made this session (posted as new) is listed first and closes.
+        // The hotlink of a data view made this session (posted as new) is listed and closes.
         [Fact]
         public void NewDataViewsHotlinkCloses()
         {
