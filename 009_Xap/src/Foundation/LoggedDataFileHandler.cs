@@ -80,7 +80,7 @@ namespace Xap.Foundation
                 dates.Add(new DateTime(ticksx));
 
                 var rawvals = currentBlock.Values.Select(x => Convert.ToDouble(x)).ToList();
-                var values = Unit.ConvertUnits(rawvals, currentBlock.Header.UnitsEnumerator.Value, f.UnitsIndex);
+                var values = rawvals.Select(x => x == DeltaBlock.NoDataValue ? double.NaN : Unit.ConvertUnits(x, currentBlock.Header.UnitsEnumerator.Value, f.UnitsIndex));
 
                 // NaN readings are stored as gaps (null) rather than as numbers.
                 var doublevals = values.Select(x => !double.IsNaN(x) ? (double?)x : null).ToList();

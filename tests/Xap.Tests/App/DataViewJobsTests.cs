@@ -126,11 +126,8 @@ namespace Xap.Tests.App
             }
         }
 
-        // Read back (job 7): the read-many page lists a connected logger and reads it: the daily
-        // delta files found under LOGDATA are read, their readings saved with the logger's site,
-        // and the row offers a data view over them.
-        [Fact]
-        public void ReadBackSavesTheLoggersDeltaFileReadingsForADataView()
+        // A logger whose LOGDATA holds one daily delta file of 10 Sep 2012 with two readings.
+        static XapDevice ScriptedLogger()
         {
             var bytes = new List<byte>();
             DeltaFileTests.AddLine(bytes, "!A1,100912,12:00:00,13,2,5");
@@ -151,6 +148,16 @@ namespace Xap.Tests.App
                 : "\r\nUm> ");
             var logger = new XapDevice(new USBDevice(pipe));
             logger.LoggerInformation.SerialNumber.Value = 40712;
+            return logger;
+        }
+
+        // Read back (job 7): the read-many page lists a connected logger and reads it: the daily
+        // delta files found under LOGDATA are read, their readings saved with the logger's site,
+        // and the row offers a data view over them.
+        [Fact]
+        public void ReadBackSavesTheLoggersDeltaFileReadingsForADataView()
+        {
+            var logger = ScriptedLogger();
             using (var db = new FakeDatabase().Install())
             {
                 var page = ReadManyPage.GetPage(new SynchronizationContext());
@@ -170,6 +177,50 @@ namespace Xap.Tests.App
                 Assert.Same(function, Assert.Single(row.CurrentDataView.IncludedLoggingFunctions));
                 Assert.Equal(new[] { First.AddMinutes(10), First.AddMinutes(30) }, new[] { row.CurrentDataView.DataStart, row.CurrentDataView.DataEnd });
             }
+        }
+
+        // Read back over custom dates from one day to the same day offers a view to that day's end.
+        [Fact]
+        public void ReadBackWithCustomDatesOffersAViewToTheEndOfTheEndDay()
+        {
+            var logger = ScriptedLogger();
+            using (new FakeDatabase().Install())
+            {
+                var page = ReadManyPage.GetPage(new SynchronizationContext());
+                page.DeviceConnected(new XapDevice.ConnectionArgs(logger));
+                var row = page.Devices.Single(d => d.Device == logger);
+                page.Start = page.End = First.Date;
+                page.AllDataDates = false;
+                page.CustomDates = true;
+                try
+                {
+                    page.ReadBackAll.Execute(null);
+                    WaitFor(() => row.State == LoggerProcessState.Success);
+                }
+                finally
+                {
+                    page.AllDataDates = true;
+                    page.CustomDates = false;
+                }
+                Assert.Equal(new[] { First.Date, First.Date.AddDays(1).AddTicks(-1) }, new[] { row.CurrentDataView.DataStart, row.CurrentDataView.DataEnd });
+            }
+        }
+
+        // A delta file's no-data sample is saved as a gap; its real readings are converted into
+        // the stored function's units.
+        [Fact]
+        public void DeltaFileNoDataSampleIsSavedAsAGap()
+        {
+            var bytes = new List<byte>();
+            DeltaFileTests.AddLine(bytes, "!A1,100912,12:00:00,13,2,5");
+            foreach (float value in new[] { 3f, DeltaBlock.NoDataValue })
+                DeltaFileTests.AddValue(bytes, DeltaFile.EncodeToFloat21(value), 3);
+            var site = new Site("Reservoir", "Xap") { ID = 4 };
+            var pressure = new LoggingFunction(DataTypeEnum.Pressure, UnitsEnum.MilliBar, "A1", ReadingsTypeEnum.Clear) { ParentSite = site };
+            var db = new FakeDatabase();
+            db.Saved.Add(pressure);
+            LoggedDataFileHandler.ProcessFile(site, new DeltaFile(bytes), db.Adapter);
+            Assert.Equal(new double?[] { 3000, null, null }, pressure.DataList.Select(d => d.Value));
         }
     }
 }

@@ -341,7 +341,7 @@ namespace Xap.Application.Pages
             else if (CustomDates)
             {
                 start = (Start);
-                end = (End);
+                end = End.Date.AddDays(1).AddTicks(-1);
             }
 
             return new DateRange(start, end);
