@@ -434,20 +434,19 @@ namespace Valmebex.ATSMS.Remote.Common
 		private void UpdateMessage(BindingList<ATSMSMessage> messages)
 		{
 			this.m_dgvMessages.SuspendLayout();
-			this.m_Messages = messages;
-			this.m_dgvMessages.DataSource = m_Messages;
+			foreach (ATSMSMessage message in messages) this.m_Messages.Add(message);
 			this.m_dgvMessages.ResumeLayout();
 		}
 
 		private void Add(List<ATSMSMessage> messages)
 		{
-			// The grid is rebound to a new list that holds only messagesToAdd. BeginInvoke needs
+			// The new messages are added to the bound list on the UI thread. BeginInvoke needs
 			// the handle created in the constructor.
 			BindingList<ATSMSMessage> msgs = new BindingList<ATSMSMessage>(messages);
 			UpdateMessageDel del = new UpdateMessageDel(UpdateMessage);
-			// The rebind is queued before AddDataSource is invoked. The UI thread runs queued
-			// calls in order, so on a worker thread the new list is bound before the progress bar
-			// is hidden.
+			// The adding is queued before AddDataSource is invoked. The UI thread runs queued
+			// calls in order, so on a worker thread the new messages are listed before the
+			// progress bar is hidden.
 			this.BeginInvoke(del, msgs);
 			if (this.InvokeRequired)
 			{

@@ -349,30 +349,30 @@ namespace Xap.Application
           {
             Log.Message(TAG, string.Format("Creating new logging function {0} {1} {2} {3}.",
                 message.Interval,
-                message.ChannelUnits,
+                message.TotaliserUnits,
                 ReadingsTypeEnum.Total,
                 message.ChannelType
                 ));
             totaliserFunction = new LoggingFunction(
               message.ChannelType,
-              message.ChannelUnits,
+              message.TotaliserUnits,
               message.ChannelNumber.ToString(),
               ReadingsTypeEnum.Total)
             {
               ParentSite = site
             };
-            if (context.SaveItem(totaliserFunction, true))
-            {
-              Mediator.PostMessage(
-                MessageKeys.NewData,
-                new EventArgs.NewDataEventArgs() { LoggingFunction = totaliserFunction });
-            }
-            else
-            {
-              Log.Error(TAG, "Failed to save SMS totaliser data");
-            }
-            
-          } 
+          }
+          totaliserFunction.AddData(new double?[] { message.TotaliserValue }, new[] { times.Last() });
+          if (context.SaveItem(totaliserFunction, true))
+          {
+            Mediator.PostMessage(
+              MessageKeys.NewData,
+              new EventArgs.NewDataEventArgs() { LoggingFunction = totaliserFunction });
+          }
+          else
+          {
+            Log.Error(TAG, "Failed to save SMS totaliser data");
+          }
         }
         
       }

@@ -57,9 +57,9 @@ namespace Xap.Foundation
         {
             try
             {
-                // The high nibble is cast straight to ChannelType, so the enum values must be
-                // multiples of 0x10 for ToByte to round-trip.
-                ChannelType type = (ChannelType)(ID & 0xF0);
+                // The top two bits are cast straight to ChannelType (0x00, 0x40 or 0x80); bit 5
+                // is the sub channel.
+                ChannelType type = (ChannelType)(ID & 0xC0);
                 // Only the low three bits carry the number, so channel numbers range 0 to 7; bit 3
                 // is the derived flag.
                 int channelIndex = (ID & 0x7);

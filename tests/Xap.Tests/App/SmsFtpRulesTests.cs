@@ -78,11 +78,11 @@ namespace Xap.Tests.App
         }
 
         [Fact]
-        public void FlowMessageWithTotaliserSavesReadingsAndATotalFunction_AndIsProcessedOnTheGateway()
+        public void FlowMessageOnSubChannelBSavesReadingsAndTheTotaliserValue_AndIsProcessedOnTheGateway()
         {
             var sms = new byte[140];
             sms[0] = 0xF3;
-            sms[1] = new Xap.Foundation.ChannelIndex(1, Xap.Foundation.ChannelType.Digital).ToByte();
+            sms[1] = new Xap.Foundation.ChannelIndex(2, Xap.Foundation.ChannelType.Digital, Xap.Foundation.SubChannel.B).ToByte();
             BitConverter.GetBytes((uint)3600).CopyTo(sms, 2);
             sms[6] = (byte)Xap.Foundation.TimeInterval.FIFTEEN_MIN;
             sms[7] = 100;                                   // totaliser 100, units bits left 0
@@ -115,6 +115,11 @@ namespace Xap.Tests.App
                     var functions = db.Saved.OfType<LoggingFunction>().ToList();
                     Assert.Equal(new[] { ReadingsTypeEnum.Normalised, ReadingsTypeEnum.Total }, functions.Select(f => f.ReadingsType).ToArray());
                     Assert.NotSame(functions[0], functions[1]);
+                    Assert.Equal("D2b", functions[0].ChannelIndex);
+                    var total = Assert.Single(functions[1].DataList);
+                    Assert.Equal(100, total.Value);
+                    Assert.Equal(functions[0].DataList.Last().Timestamp, total.Timestamp);
+                    Assert.Equal(UnitsEnum.CubicMetre, functions[1].UnitsIndex);
                     // On the gateway the flow message is Processed, the alarm Processing (as the code left them),
                     // so a second fetch with Xap's filter hands over nothing.
                     Assert.Equal(new[] { ATSMSMessage.MessageStatus.Processed, ATSMSMessage.MessageStatus.Processing },

@@ -140,5 +140,20 @@ namespace Xap.Tests.Atsms
 				Assert.True(control.IncludeLoggerType);
 			}
 		}
+
+		[Fact]
+		public void QueueControl_KeepsItsRowsWhenAnUpdateBringsANewMessage()
+		{
+			using (var control = new SMSMessagesQueCtrl())
+			{
+				var earlier = new List<ATSMSMessage> { Msg("01", "XiLog", 1), Msg("02", "XiLog", 2) };
+				control.ProcessAll(earlier);
+				System.Windows.Forms.Application.DoEvents();
+				control.ProcessAll(earlier.Concat(new[] { Msg("03", "XiLog", 3) }).ToList());
+				System.Windows.Forms.Application.DoEvents();
+				var grid = control.Controls.OfType<System.Windows.Forms.DataGridView>().Single();
+				Assert.Equal(new[] { "01", "02", "03" }, grid.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Select(r => ((ATSMSMessage)r.DataBoundItem).PhoneNumber));
+			}
+		}
 	}
 }
