@@ -131,8 +131,12 @@ namespace Valmebex.ATSMS.Remote.Common
 
         public void Write(string xPath,string value)
         {
-            // Write does not call Load. If nothing has loaded yet, the path is still
-            // "\Settings.xml", and saving replaces the file with this document.
+            // Like Get, Write reads the file first if nothing has loaded yet, so saving keeps the
+            // stored settings and uses the application folder.
+            if (!m_Loaded)
+            {
+                Load();
+            }
             XmlNode node = m_XMLDocument.SelectSingleNode("settings/" + xPath);
             if (node == null)
             {
