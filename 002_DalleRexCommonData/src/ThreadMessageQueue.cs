@@ -81,16 +81,21 @@ namespace DalleRex.CommonData
             if (m_bDisposed) return;
             
             System.Threading.Monitor.Enter(m_Queue);
-            foreach (T item in m_Queue)
+            try
             {
-                if (item.Equals(message))
+                foreach (T item in m_Queue)
                 {
-                    System.Threading.Monitor.Exit(m_Queue);
-                    return;
+                    if (item.Equals(message))
+                    {
+                        return;
+                    }
                 }
+                m_Queue.Enqueue(message);
             }
-            m_Queue.Enqueue(message);
-            System.Threading.Monitor.Exit(m_Queue);
+            finally
+            {
+                System.Threading.Monitor.Exit(m_Queue);
+            }
             
             // The event is set after the lock is released, so a waiting reader wakes only once the
             // item can be dequeued.
