@@ -91,7 +91,8 @@ namespace Valmebex.Communications.FTP {
                 if (logs.ContainsKey(key)) {
                     logs[key].Add(item);
                     if (NewLogItemAdded != null)
-                        NewLogItemAdded.BeginInvoke(this, key, item, this.CallBackMethodForDelegate, null);
+                        foreach (LogItemEventHandler handler in NewLogItemAdded.GetInvocationList())
+                            handler.BeginInvoke(this, key, item, this.CallBackMethodForDelegate, null);
                     // The cap keeps at most 500 items: the 501st add drops the oldest entry.
                     if (logs[key].Count > 500)
                         logs[key].RemoveAt(0);
@@ -101,7 +102,8 @@ namespace Valmebex.Communications.FTP {
                     // item.
                     logs.Add(key, new List<FtpLogItem>() { item });
                     if (NewLogCreated != null)
-                        NewLogCreated.BeginInvoke(this, key, item, this.CallBackMethodForDelegate, null);
+                        foreach (LogItemEventHandler handler in NewLogCreated.GetInvocationList())
+                            handler.BeginInvoke(this, key, item, this.CallBackMethodForDelegate, null);
                 }
             }
         }
