@@ -130,9 +130,8 @@ namespace Valmebex.Communications.FTP
 			ZallaTixStorage file = null;
 			do
 			{
-				// Peek leaves the item queued until the listener returns, so Get removes it only
-				// after successful handling; a throwing listener leaves it in place to be tried
-				// again.
+				// Peek leaves the item queued until the listener returns; Get then removes it
+				// whether or not the listener threw, so a failing item is not tried again.
 				FileRecievedEventArgs args = m_DownloadQueue.Peek(true);
 				try
 				{
@@ -144,7 +143,6 @@ namespace Valmebex.Communications.FTP
 					{
 						if (NewFileReceived != null)
 							NewFileReceived(this, file);
-						m_DownloadQueue.Get(true);
 					}
 				}
 				catch (Exception ex)
@@ -158,7 +156,10 @@ namespace Valmebex.Communications.FTP
 					// Completion is reported even after a failure, so the downloader waiting on
 					// this item is always released.
 					if (args != null)
+					{
+						m_DownloadQueue.Get(true);
 						args.NotifyComplete();
+					}
 				}
 			} while (!m_Exit);
 		}
@@ -203,6 +204,21 @@ namespace Valmebex.Communications.FTP
 		{
 			if (m_Connected)
 				return;
+
+			if (m_Exit)
+			{
+				m_ManualDownloadQueue = new ThreadMessageQueue<ZallaTixStorage>();
+				m_DownloadQueue = new ThreadMessageQueue<FileRecievedEventArgs>();
+				m_ErrorQueue = new ThreadMessageQueue<FtpMessage>();
+
+				m_FtpDownload.NewFileReceived += new EventHandler<FileRecievedEventArgs>(m_FtpDownload_NewFileReceived);
+				m_FtpDownload.ErrorOccurred += new ErrorOccurredEventHandler(m_Ftp_ErrorOccurred);
+				m_FtpDownload.FilesToDownload += new FtpDownload.FilesToDownloadEventHandler(m_FtpDownload_FilesToDownload);
+				m_FtpDownload.MessageLog += new MessageLog(m_Ftp_MessageLog);
+
+				m_FtpUpload.ErrorOccurred += new ErrorOccurredEventHandler(m_Ftp_ErrorOccurred);
+				m_FtpUpload.MessageLog += new MessageLog(m_Ftp_MessageLog);
+			}
 
 			m_Exit = false;
 			m_Connected = true;
