@@ -92,7 +92,8 @@ namespace Valmebex.Communications.FTP {
             get {
                 if (!this.IsDirectory) {
                     if (IsManualDownload) return this.FullPath.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries)[1];
-                    // A name with no underscore has a single part, so this index throws.
+                    // A name with no underscore has a single part, so there is no serial folder.
+                    if (DestinationFolders.Length < 2) return "";
                     return DestinationFolders[1];
                 }
                 return "";
@@ -169,7 +170,7 @@ namespace Valmebex.Communications.FTP {
             byte[] fileContents = new byte[1024]; // a buffer for holding the file's contents
             MemoryStream memoryStream = new MemoryStream();
             int readBytes = 0;
-            long previousLocation = Cache.Position;
+            long previousLocation = Cache.CanSeek ? Cache.Position : 0;
             long totalReadBytes = 0;
             if (Cache.CanSeek)
                 Cache.Seek(0, SeekOrigin.Begin);
