@@ -95,12 +95,12 @@ namespace Valmebex.CommonStuff
         }
 
         /// <summary>
-        /// True when the last key typed was the UI culture's decimal separator or the box is empty,
+        /// True when the last key typed was the culture's decimal separator or the box is empty,
         /// so the text may still be incomplete.
         /// </summary>
         public bool DoNotHandle()
         {
-            return new string(m_LastChar,1) == System.Threading.Thread.CurrentThread.CurrentUICulture.NumberFormat.NumberDecimalSeparator || this.Text == "";
+            return new string(m_LastChar,1) == System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator || this.Text == "";
         }
         #endregion
 
@@ -173,9 +173,9 @@ namespace Valmebex.CommonStuff
                           (e.KeyChar == 22) ||
                           (e.KeyChar == 24) ||
                           (e.KeyChar == 26) ||
-                          ((new string(e.KeyChar,1) == System.Threading.Thread.CurrentThread.CurrentUICulture.NumberFormat.NumberDecimalSeparator) &&
-                           (contents.IndexOf(System.Threading.Thread.CurrentThread.CurrentUICulture.NumberFormat.NumberDecimalSeparator) <= 0) &&
-                           (contents.StartsWith(System.Threading.Thread.CurrentThread.CurrentUICulture.NumberFormat.NumberDecimalSeparator) == false)));
+                          ((new string(e.KeyChar,1) == System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator) &&
+                           (contents.IndexOf(System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator) <= 0) &&
+                           (contents.StartsWith(System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator) == false)));
 
             if(bResult)
             {
@@ -183,7 +183,7 @@ namespace Valmebex.CommonStuff
                 {
                     // The key is appended at the end as a trial, whatever the caret position. The
                     // keystroke is rejected if the result does not parse.
-                    if (Char.IsDigit(e.KeyChar) || new string(e.KeyChar,1) == System.Threading.Thread.CurrentThread.CurrentUICulture.NumberFormat.NumberDecimalSeparator)
+                    if (Char.IsDigit(e.KeyChar) || new string(e.KeyChar,1) == System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator)
                     {
                         contents += e.KeyChar;
                     }
