@@ -257,7 +257,7 @@ namespace Valmebex.CommonStuff
         {
             // Once the fill has reached the target while closing, the timer stops and Closing
             // fires instead of drawing a frame.
-            if (m_AnimatedPosition == CurrentPosition && m_IsClosing)
+            if (Math.Abs(m_AnimatedPosition - CurrentPosition) <= .1 && m_IsClosing)
             {
                 TimerStop();
                 Closing();
@@ -286,7 +286,7 @@ namespace Valmebex.CommonStuff
 
                     bufferGraphics = Graphics.FromImage(m_BufferImage);
                     // The buffer is cleared to white and repainted in full every frame.
-                    bufferGraphics.FillRectangle(new SolidBrush(Color.FromKnownColor(KnownColor.White)), this.ClientRectangle);
+                    bufferGraphics.FillRectangle(Brushes.White, this.ClientRectangle);
 
                     RectangleF gradientRectangle = this.ClientRectangle;
 
@@ -341,6 +341,11 @@ namespace Valmebex.CommonStuff
                     Graphics panelGraphics = this.CreateGraphics();
                     panelGraphics.CompositingMode = CompositingMode.SourceOver;
                     panelGraphics.DrawImage(m_BufferImage, new Point(0, 0));
+
+                    panelGraphics.Dispose();
+                    offsetLinePen.Dispose();
+                    currentValueBrush.Dispose();
+                    bufferGraphics.Dispose();
                 }
             }
         }
@@ -410,6 +415,9 @@ namespace Valmebex.CommonStuff
 
             bufferGraphics.FillRectangle(fullGradient, fullRectangle);
             bufferGraphics.FillRectangle(bottomHalfGradient, bottomHalfRectangle);
+
+            fullGradient.Dispose();
+            bottomHalfGradient.Dispose();
         }
 
         #endregion
@@ -623,6 +631,8 @@ namespace Valmebex.CommonStuff
             {
                 if (components != null)
                     components.Dispose();
+                if (m_AnimationTimer != null)
+                    m_AnimationTimer.Dispose();
             }
 
             base.Dispose(disposing);
