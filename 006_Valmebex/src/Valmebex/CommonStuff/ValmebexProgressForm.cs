@@ -166,6 +166,8 @@ namespace Valmebex.CommonStuff
                 }
             }
 
+            m_lblCaption.Text = newCaption;
+
             // More height needed?
             if (delta > 0)
             {
