@@ -72,12 +72,13 @@ namespace Valmebex.Data
                                 if (value != null)
                                 {
                                     double originalDouble = (double)value;
-                                    // Values are converted in place, and UnitsIndex is not
-                                    // updated. Running this twice converts the data twice.
+                                    // Values are converted in place, and UnitsIndex is
+                                    // updated to the new unit once the list is done.
                                     double convertedValue = Unit.ConvertUnits(originalDouble, f.UnitsIndex, UnitsEnum.KilogramsPerCentimetreSquared);
                                     f.DataList[i].Value = convertedValue;
                                 }
                             }
+                            f.UnitsIndex = UnitsEnum.KilogramsPerCentimetreSquared;
                         }
                     }
                 }
