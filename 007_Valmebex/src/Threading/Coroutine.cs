@@ -114,9 +114,9 @@ namespace Valmebex.Threading
             var syncCallback =
                 new SendOrPostCallback((p) => { hasNext = m_Enumerator.MoveNext(); });
 
-            // MoveNext goes through Send only when a context is present and reports
-            // IsWaitNotificationRequired; otherwise it runs on the current thread.
-            if (synchronise && syncContext != null && syncContext.IsWaitNotificationRequired())
+            // MoveNext goes through Send when a context is present and synchronisation is
+            // requested; otherwise it runs on the current thread.
+            if (synchronise && syncContext != null)
                 syncContext.Send(syncCallback, null);
             else
                 syncCallback.Invoke(null);
