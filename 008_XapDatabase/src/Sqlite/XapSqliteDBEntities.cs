@@ -352,14 +352,13 @@ namespace XapDatabase.Sqlite
                     result = SaveSite(newItem, cascade);
                 }
 
-                this.CallSaveChanges(result);
+                bool saved = this.CallSaveChanges(result);
                 // This copies the key back so the caller's object carries the database ID after an
-                // insert. The result of CallSaveChanges is not checked, so the method returns true
-                // even when that save failed and was only logged.
+                // insert; the result of the save is returned.
                 newItem.ID = result.id;
 
 
-                return true;
+                return saved;
             }
             catch (Exception e)
             {
@@ -456,19 +455,18 @@ namespace XapDatabase.Sqlite
         /// <exception cref="System.ArgumentException">Site exists in the database</exception>
         private site UpdateItem(Site updateItem, bool cascade)
         {
-            // As with logging functions, the cascade runs before the conflict check. Child changes
-            // queued here stay pending even if the site update is rejected with the exception
-            // below.
-            if (cascade)
-            {
-                SaveLoggingFunctions(updateItem, cascade);
-                SaveAlarms(updateItem);
-            }
+            // The conflict check runs before the cascade, so a rejected site update leaves no
+            // child changes saved or queued.
             // AsEnumerable loads every site into memory because HasConflict is a .NET method that
             // LINQ to Entities cannot translate into SQL. The cost grows with the number of sites.
             if (sites.AsEnumerable().Any(s => s.HasConflict(updateItem)))
             {
                 throw (new ArgumentException("Site exists in the database"));
+            }
+            if (cascade)
+            {
+                SaveLoggingFunctions(updateItem, cascade);
+                SaveAlarms(updateItem);
             }
             // Update entity
 
