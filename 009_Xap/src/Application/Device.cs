@@ -47,8 +47,8 @@ namespace Xap.Application
         static void  m_Manager_Probe_Connected(object sender, PrimeProbeConnectionEventArgs e)
         {     
            Mediator.PostMessage<PrimeProbeConnectionEventArgs>(MessageKeys.PrimeProbeConnected, e); 
-           // Adds the disconnect handler again on every connect, so after n connects each
-           // disconnect is posted n+1 times.
+           // Keeps exactly one disconnect handler attached, however many times a probe connects.
+           m_Manager.PrimeProbeDisconnected -= m_Manager_Probe_Disconnected;
            m_Manager.PrimeProbeDisconnected += m_Manager_Probe_Disconnected;
         }
         /// <summary>
