@@ -135,9 +135,11 @@ namespace Xap.Application
         static System.Threading.ReaderWriterLockSlim padlock = new ReaderWriterLockSlim();
         private static void ProcessFTPFile(ZallaTixStorage details)
         {
-            // If disposing the adapter throws, ExitWriteLock is skipped and the lock stays held;
-            // errors inside the try are caught and logged.
+            // The lock is released in the finally block even if getting or disposing the adapter
+            // throws; errors inside the inner try are caught and logged.
             padlock.EnterWriteLock();
+            try
+            {
             using (IDBAdapter context = Xap.Foundation.Database.GetNewAdapter())
             {
                 try
@@ -167,7 +169,11 @@ namespace Xap.Application
                     Log.Error(TAG, e);
                 }
             }
-            padlock.ExitWriteLock();
+            }
+            finally
+            {
+                padlock.ExitWriteLock();
+            }
         }
 
 
