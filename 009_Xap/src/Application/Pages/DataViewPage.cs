@@ -270,11 +270,11 @@ namespace Xap.Application.Pages
         {
             DateRange dateRange = new DateRange(dataview.DataStart, dataview.DataEnd);
             // The end of the range becomes the newest timestamp found across all channels.
-            // Channels with no data are skipped. If no channel has any data, Max over an empty
-            // sequence throws.
+            // Channels with no data are skipped. If no channel has any data, the configured end
+            // is kept.
             DateTime maxDate = (from a in dataview.IncludedLoggingFunctions.Select(lf => new { lf, ddata = adapter.GetDataList(lf.ID).OrderBy(p => p.Timestamp) })
                                 where a.ddata.Any()
-                                select a.ddata.Last().Timestamp).Max();
+                                select a.ddata.Last().Timestamp).DefaultIfEmpty(dateRange.End).Max();
             dateRange.End = maxDate;
 
             // For a dynamic range, the window is counted back from the newest reading. For
@@ -380,6 +380,7 @@ namespace Xap.Application.Pages
             }
             catch
             {
+                IsBusy = false;
             }
         }
 
