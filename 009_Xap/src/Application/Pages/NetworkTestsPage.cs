@@ -568,7 +568,7 @@ namespace Xap.Application.Pages
         /// </summary>
         NetworkTest _netTest;
 
-        bool inCountDown;
+        volatile bool inCountDown;
 
         bool Abrt;
 
@@ -834,7 +834,7 @@ namespace Xap.Application.Pages
 
         /// <summary>
         /// Runs on its own thread. It sends the signal strength test and then returns. The
-        /// countdown timer alone ends the busy state, and results have to be fetched separately
+        /// countdown timer ends the busy state, and results have to be fetched separately
         /// through GetSigTestResults.
         /// </summary>
         private void DoSignalTest() {
@@ -877,7 +877,12 @@ namespace Xap.Application.Pages
             try {
                 _device.SendCommand(test, CommandFormat.Normal, true);
             }
-            catch (Exception) {
+            catch (Exception e) {
+                Log.Error(TAG, "Error occured sending signal strength test command");
+                Log.Error(TAG, e);
+                this.IsSignalTest = false;
+                this.IsBusyTesting = false;
+                return;
             }
             #endregion
 
