@@ -1143,11 +1143,10 @@ namespace Xap.Application.Pages.Programming
                 // catch, and converted_fcala and converted_fcalb then keep their previous values.
                 valA = SelectedCalibrationUnit.Convert(Convert.ToDecimal(FCALA));
                 valB = SelectedCalibrationUnit.Convert(Convert.ToDecimal(FCALB));
-                // These lines replace valA and valB from the previous pair, so only a conversion
-                // from the calibration data unit to the selected logging units reaches the
-                // converted fields.
-                valA = Unit.ConvertUnits(Convert.ToDecimal(FCALA), SelectedCalibrationUnit.DataUnit, UnitsSelector.SelectedUnits);
-                valB = Unit.ConvertUnits(Convert.ToDecimal(FCALB), SelectedCalibrationUnit.DataUnit, UnitsSelector.SelectedUnits);
+                // These lines then convert valA and valB from the calibration data unit to the
+                // selected logging units before they reach the converted fields.
+                valA = Unit.ConvertUnits(valA, SelectedCalibrationUnit.DataUnit, UnitsSelector.SelectedUnits);
+                valB = Unit.ConvertUnits(valB, SelectedCalibrationUnit.DataUnit, UnitsSelector.SelectedUnits);
                 // The converted values are rounded to 3 decimal places before being narrowed to
                 // float. For example, 0.12345 becomes 0.123.
                 converted_fcala = System.Convert.ToSingle(System.Math.Round(valA, 3));
