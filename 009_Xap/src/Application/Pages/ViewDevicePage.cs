@@ -122,16 +122,26 @@ namespace Xap.Application.Pages {
         private void ReadConfig()
         {
             // A dedicated thread keeps the device read off the UI thread. IsBusy stays true until
-            // m_Config.From returns; if it throws, IsBusy is never reset.
+            // m_Config.From returns or throws.
             Thread thread = new Thread(() =>
             {
                 Log.Message(TAG, "Started reading device config");
                 // Set on the worker thread, so the property-change notification for IsBusy is
                 // raised off the UI thread.
                 IsBusy = true;
-                m_Config.From(this.Device);
-                IsBusy = false;
-                Log.Message(TAG, "Finished reading device config");
+                try
+                {
+                    m_Config.From(this.Device);
+                    Log.Message(TAG, "Finished reading device config");
+                }
+                catch (Exception ex)
+                {
+                    Log.Message(TAG, "Reading device config failed: " + ex.Message);
+                }
+                finally
+                {
+                    IsBusy = false;
+                }
             });
             thread.Name = "Read device config";
             thread.Start();
