@@ -166,7 +166,7 @@ namespace Xap.Application.ViewModels
                 MarkerSize = 1,
                 MarkerType = MarkerType.None,
                 CanTrackerInterpolatePoints = false,
-                Title = string.Format(func.Description),
+                Title = func.Description,
                 TrackerFormatString = "{2} ,{4}",
             };
             SeriesWithGaps.Add(ls);
@@ -183,6 +183,17 @@ namespace Xap.Application.ViewModels
 
         public void PopulateFromRange(DateRange dateRange, bool preserveExisting = true)
         {
+            if (!preserveExisting)
+            {
+                foreach (var series in SeriesWithGaps)
+                {
+                    series.Points.Clear();
+                }
+                if (SeriesWithGaps.Count > 1)
+                {
+                    SeriesWithGaps.RemoveRange(1, SeriesWithGaps.Count - 1);
+                }
+            }
             GetAllDataForCurrentSeries(dateRange);
             DataRange = dateRange;
         }
@@ -271,12 +282,12 @@ namespace Xap.Application.ViewModels
                 {
                     if (data.Value != null)
                     {
+                        points.Add(new Point(0, data.Value.Value));
                         decimal val;
                         Unit.TryConvertUnits((decimal)data.Value, outputUnits, LoggingFunction.UnitsIndex, out val);
                         data.Value = (double)val;
 
                         SeriesWithGaps[i].Points.Add(new DataPoint(DateTimeAxis.ToDouble(data.Timestamp), data.Value.Value));
-                        points.Add(new Point(0, data.Value.Value));
                     }
                     else
                     {
@@ -298,8 +309,8 @@ namespace Xap.Application.ViewModels
                 // With no values the previous Min and Max stay as they were.
                 if (points.Count > 0)
                 {
-                    // points already hold converted values, and the min and max are converted
-                    // again from the database units afterwards.
+                    // points hold the database values, so the min and max are converted from the
+                    // database units afterwards.
                     Min = points.Min(p => p.Y);
                     decimal val2;
                     Unit.TryConvertUnits((decimal)Min.Value, outputUnits, LoggingFunction.UnitsIndex, out val2);
