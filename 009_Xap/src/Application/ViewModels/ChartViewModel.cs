@@ -218,6 +218,7 @@ namespace Xap.Application.ViewModels
             // see data from the previous load.
             var NewDataToast = new Toast { DisplayName = Properties.Resources.sNewData_Prompt };
             Series.Clear();
+            PlotModel.Series.Clear();
             YAxes.Clear();
             Mediator.PostMessage(MessageKeys.ShowToast, NewDataToast);
 
@@ -274,7 +275,8 @@ namespace Xap.Application.ViewModels
                 Minimum = DateTimeAxis.ToDouble(dateRange.Start)
             };
 
-            // Added on every load; this method does not remove the axes from an earlier load.
+            // Added on every load; the axes from an earlier load are removed first.
+            PlotModel.Axes.Clear();
             PlotModel.Axes.Add(xAxis);
 
 
