@@ -163,10 +163,14 @@ namespace Xap.Application.ViewModels {
 			//Whether any child is not checked
 			bool allChildrenUnChecked = Children.Any(p => p.IsChecked == false);
 
+			//Whether any child is itself in the mixed state
+			bool anyChildMixed = Children.Any(p => p.IsChecked == null);
+
 			// The result is true when some child is checked and none is unchecked, and null when
-			// there is a mixture. Otherwise it is false. A child that is itself null counts as
-			// neither, so children {true, null} give true and children {null, null} give false.
-			return (allChildrenChecked && !allChildrenUnChecked) ? true :
+			// there is a mixture. Otherwise it is false. A child that is itself null makes the
+			// result null, so children {true, null} and {null, null} both give null.
+			return anyChildMixed ? (bool?)null :
+					(allChildrenChecked && !allChildrenUnChecked) ? true :
 					(allChildrenChecked && allChildrenUnChecked) ? (bool?)null :
 					allChildrenChecked;
 		}
