@@ -110,15 +110,15 @@ namespace Xap.Application.ViewModels
 			// Find the proper units from the new collection.
 			DataType dataType = new DataType(SelectedDataType);
 			UnitsEnum firstUnits = Units.FirstOrDefault();
-			// Temperature and pressure get a fixed default unit even if the filter removed it;
+			// Temperature and pressure get a fixed default unit when the filter keeps it;
 			// other types default to the first listed unit.
 			switch (dataType.Value)
 			{
 				case DataTypeEnum.Temperature:
-					firstUnits = UnitsEnum.FDegrees;
+					firstUnits = Units.Contains(UnitsEnum.FDegrees) ? UnitsEnum.FDegrees : firstUnits;
 					break;
 				case DataTypeEnum.Pressure:
-					firstUnits = UnitsEnum.Bar;
+					firstUnits = Units.Contains(UnitsEnum.Bar) ? UnitsEnum.Bar : firstUnits;
 					break;
 				default:
 					firstUnits = Units.FirstOrDefault();
