@@ -31,7 +31,7 @@ namespace Xap.Foundation
 				/// </summary>
 				public static CalibrationUnit LitresPerPulse = new CalibrationUnit(
                 UnitsEnum.Litre,
-                UnitsEnum.Pulse,
+                UnitsEnum.Litre,
                 DataTypeEnum.SignedInt,
                 RateLoggingEnum.UnitsPerSecond
                 );
