@@ -263,9 +263,8 @@ namespace Xap.Foundation
             if (obj is ChannelIndex)
             {
                 ChannelIndex channelID = (ChannelIndex)obj;
-                // IsDerived is not compared, so D1 and R1 are equal here while their hash codes
-                // come from different strings.
-                return channelID.ChannelNumber == ChannelNumber && channelID.ChannelType == ChannelType && channelID.SubChannel == SubChannel;
+                // IsDerived is compared too, so D1 and R1 differ here just as their hash codes do.
+                return channelID.ChannelNumber == ChannelNumber && channelID.ChannelType == ChannelType && channelID.SubChannel == SubChannel && channelID.IsDerived == IsDerived;
             }
 
             // A non-ChannelIndex argument falls back to reference equality and is always false.
