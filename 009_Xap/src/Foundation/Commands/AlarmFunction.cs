@@ -95,7 +95,7 @@ namespace Xap.Foundation.Commands
                 // entered is stored as 0.25.
                 if (ProfileWidthFlag.Value.Value)
                 {//V3.28.60->CA
-                    val = val / 100;
+                    val = CoerceDeadBandValue(val) / 100;
                 }
                 switch (ProfileAlarmFlag.Value)//V3.28.54->Y
                 {
@@ -199,22 +199,25 @@ namespace Xap.Foundation.Commands
         {
             // Moves the width between Deadband and ProfileAlarmWidth so that the field read for
             // the new type keeps the value.
-            switch (e.NewValue)
+            if (e.IsParsing == false)
             {
-                case ProfileFlagType.FixedWidth:
-                    this.Deadband.Value = this.ProfileAlarmWidth.Value;
-                    this.ProfileAlarmWidth.Value = 0;
-                    break;
-                case ProfileFlagType.Profile:
-                case ProfileFlagType.Envelope:
-                    this.ProfileAlarmWidth.Value = this.Deadband.Value;
-                    this.Deadband.Value = 0;
-                    break;
-                default:
-                    Debug.Assert(false); //Should cover all cases
-                    this.Deadband.Value = this.ProfileAlarmWidth.Value;
-                    this.ProfileAlarmWidth.Value = 0;
-                    break;
+                switch (e.NewValue)
+                {
+                    case ProfileFlagType.FixedWidth:
+                        this.Deadband.Value = this.ProfileAlarmWidth.Value;
+                        this.ProfileAlarmWidth.Value = 0;
+                        break;
+                    case ProfileFlagType.Profile:
+                    case ProfileFlagType.Envelope:
+                        this.ProfileAlarmWidth.Value = this.Deadband.Value;
+                        this.Deadband.Value = 0;
+                        break;
+                    default:
+                        Debug.Assert(false); //Should cover all cases
+                        this.Deadband.Value = this.ProfileAlarmWidth.Value;
+                        this.ProfileAlarmWidth.Value = 0;
+                        break;
+                }
             }
 
             NotifyPropertyChanged("DeadbandValue");
