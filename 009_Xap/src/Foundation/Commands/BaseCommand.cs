@@ -143,7 +143,16 @@ namespace Xap.Foundation.Commands
             {
                 IsParsing = true;
 
-                success = OnParse(strCommand);
+                try
+                {
+                    success = OnParse(strCommand);
+                }
+                catch
+                {
+                    RejectChanges();
+                    IsParsing = false;
+                    throw;
+                }
                 // A failed parse rolls back whatever OnParse wrote into the fields and raises no
                 // Parsed event.
                 if (!success)
