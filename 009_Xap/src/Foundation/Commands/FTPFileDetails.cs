@@ -30,9 +30,10 @@ namespace Xap.Foundation.Commands
             //return False. Doesn't change if Regex matches but no value is present.
             private bool FindInString(string input)
             {
-                // The label is escaped so it matches literally. The greedy group runs to the last
-                // quote on the line, so "SN='a'$,ID='b'" gives a value of "a'$,ID='b".
-                Regex r = new Regex(string.Format("{0}='(?<Value>.*)'", Regex.Escape(Label)));
+                // The label is escaped so it matches literally. The lazy group stops at the first
+                // quote that ends an entry, so "SN='a'$,ID='b'" gives a value of "a" and a quote
+                // inside a value stays.
+                Regex r = new Regex(string.Format("{0}='(?<Value>.*?)'(?=\\$?,|$)", Regex.Escape(Label)));
                 Match m = r.Match(input);
                 // Groups["Value"] always returns a Group object, so this check does not stop a
                 // match with an empty value from clearing Value.
