@@ -243,9 +243,8 @@ namespace Xap.Foundation.Commands.Fields
 
             var success = base.TryPopBackup(out oResult);
 
-            // On failure oResult may be null, which casts to default for reference and Nullable
-            // types but throws for other value types.
-            result = (T)oResult;
+            // On failure oResult may be null, which reads as default(T) for every type.
+            result = oResult == null ? default(T) : (T)oResult;
 
             return success;
         }
