@@ -170,10 +170,13 @@ namespace Xap.Foundation.Commands.Fields
 			}
 			set
 			{
-				// The setter does not replace in place: the new field is appended at the end, and
-				// if value is already present nothing is added, so the count drops.
-				RemoveAt(index);
-				Add(value);
+				// The setter replaces in place; events are raised only when a field leaves or
+				// enters the collection, so each field stays subscribed at most once.
+				FieldBase old = m_Fields[index];
+				bool isNew = !m_Fields.Contains(value);
+				m_Fields[index] = value;
+				if (!m_Fields.Contains(old) && this.FieldRemoved != null) FieldRemoved(this, new FieldsChangedEventArgs(null, old));
+				if (isNew && this.FieldAdded != null) FieldAdded(this, new FieldsChangedEventArgs(value, null));
 			}
 
 		}
