@@ -36,7 +36,7 @@ namespace Xap.Foundation.Commands.Fields
 		/// </summary>
 		protected override string OnToString()
 		{
-            return Value.ToString();	
+            return Value.ToString("R", DeviceCulture.Instance.NumberFormat);	
 		}
 
 
@@ -50,10 +50,10 @@ namespace Xap.Foundation.Commands.Fields
             bool success = false;
             double val = double.MinValue;
 
-            // Only a decimal point is allowed: no sign, thousands separator or exponent, so "-1.5"
-            // fails. The device culture fixes the decimal separator.
+            // A sign and an exponent are allowed, so the text OnToString writes, the default
+            // minimum too, parses back. The device culture fixes the decimal separator.
             if (double.TryParse(strField,  
-                                       NumberStyles.AllowDecimalPoint,
+                                       NumberStyles.Float,
                                        DeviceCulture.Instance.NumberFormat,
                                        out val))
             {
