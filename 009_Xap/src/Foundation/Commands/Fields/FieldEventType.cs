@@ -25,11 +25,10 @@ namespace Xap.Foundation.Commands.Fields
             {
                 return (Valmebex.Data.EventType)base.OriginalValue;
             }
-            // The setter writes the current OriginalValue into Value and ignores the incoming
-            // value.
+            // The setter stores the incoming value as the original value.
             set
             {
-                base.Value = (byte) OriginalValue;
+                ((FieldBase)this).OriginalValue = (byte)value;
             }
         }
     }
