@@ -17,8 +17,8 @@ namespace Xap.Foundation.Commands.Fields
         public new EventType OriginalValue
         {
             get { return (EventType)base.OriginalValue; }
-            // The setter ignores its value and rewrites Value from the current original.
-            set { base.Value = (byte)OriginalValue; }
+            // The setter stores its value as the byte-backed original.
+            set { ((FieldBase)this).OriginalValue = (byte)value; }
         }
 
         #endregion
