@@ -14,7 +14,7 @@ namespace Xap.Foundation.Commands
     /// <summary>
     /// Everything after the optional header is captured as content for ParseContent.
     /// </summary>
-    private string regex = @"(?i)^[#d](FRD|FWS)=\\?{2},(?:(?<filesize>\d{2}))?,?(?:\r\n)?(?s)(?<content>.*?)";
+    private string regex = @"(?i)^[#d](FRD|FWS)=\\?{2},(?:(?<filesize>\d+))?,?(?:\r\n)?(?s)(?<content>.*)";
     public FileBase(string filePath) : base(FileRead.FILEREAD_PREFIX, DefaultSendPrefix, DefaultReceivePrefix)
     {
       this.Fields.Add(new FieldString(filePath) { Priority = FieldPriority.Always });
