@@ -73,8 +73,9 @@ namespace Xap.Foundation.Commands
             }
             set
             {
-                // Replacing the field object leaves the old instance in Fields. Serialization
-                // still uses the old instance, not this one.
+                // Replacing the field object also swaps it into Fields at the same position, so
+                // serialization uses this one.
+                this.Fields[this.Fields.IndexOf(m_DoSync)] = value;
                 m_DoSync = value;
                 NotifyPropertyChanged("DoSync");
             }
@@ -88,6 +89,7 @@ namespace Xap.Foundation.Commands
             }
             set
             {
+                this.Fields[this.Fields.IndexOf(m_DaysBetweenSync)] = value;
                 m_DaysBetweenSync = value;
                 NotifyPropertyChanged("DaysBetweenSync");
             }
@@ -101,6 +103,7 @@ namespace Xap.Foundation.Commands
             }
             set
             {
+                this.Fields[this.Fields.IndexOf(m_DaysUntilSync)] = value;
                 m_DaysUntilSync = value;
             }
         }
@@ -113,6 +116,7 @@ namespace Xap.Foundation.Commands
             }
             set
             {
+                this.Fields[this.Fields.IndexOf(m_IgnoreDST)] = value;
                 m_IgnoreDST = value;
             }
         }
@@ -125,6 +129,7 @@ namespace Xap.Foundation.Commands
             }
             set
             {
+                this.Fields[this.Fields.IndexOf(m_AdjustmentThreshold)] = value;
                 m_AdjustmentThreshold = value;
             }
         }
