@@ -55,7 +55,12 @@ namespace Xap.Foundation.Communications
         {
             // Snapshots the values so callers can enumerate without holding a live view of the
             // dictionary while the observation thread adds or removes entries.
-            get { return m_ConnectedDevices.Values.ToArray(); }
+            get
+            {
+                locker.EnterReadLock();
+                try { return m_ConnectedDevices.Values.ToArray(); }
+                finally { locker.ExitReadLock(); }
+            }
         }
 
         /// <summary>
@@ -159,9 +164,9 @@ namespace Xap.Foundation.Communications
         /// </summary>
         public void Start()
         {
-            // The thread object is created once and then reused, so later calls to Start only
-            // check whether it is alive.
-            if (this.m_ObservationThread == null)
+            // A new thread object is created whenever none is alive, since a finished thread
+            // cannot be started again.
+            if (this.m_ObservationThread == null || !this.m_ObservationThread.IsAlive)
             {
                 this.m_ObservationThread = new Thread(this.USBDeviceDetectionLoop);
             }
@@ -188,7 +193,11 @@ namespace Xap.Foundation.Communications
             {
                 // Iterates over a copy because DisconnectUSBDevice removes each entry from the
                 // dictionary inside the loop.
-                foreach (var item in m_ConnectedDevices.ToArray())
+                KeyValuePair<String, USBDevice>[] snapshot;
+                locker.EnterReadLock();
+                try { snapshot = m_ConnectedDevices.ToArray(); }
+                finally { locker.ExitReadLock(); }
+                foreach (var item in snapshot)
                 {
                     if (item.Value != null)
                     {
@@ -273,8 +282,8 @@ namespace Xap.Foundation.Communications
                     WinUSBDevice winDevice = WinUSBDevice.InitialiseDevice(p);
                     if (winDevice != null)
                     {
-                        // Only this insertion takes the write lock; all other reads and removals
-                        // in this class run without it.
+                        // Insertions and removals take the write lock, so callers reading
+                        // ConnectedDevices never see the dictionary mid-change.
                         locker.EnterWriteLock();
                         USBDevice userDevice = new USBDevice(winDevice);
                         m_ConnectedDevices.Add(p, userDevice);
@@ -303,7 +312,9 @@ namespace Xap.Foundation.Communications
             device.NotifyDisconnected();
             device.WinUSBDevice.Close();
             // Entries are keyed by device path, so the same path is used to remove the entry.
-            m_ConnectedDevices.Remove(device.WinUSBDevice.Path);
+            locker.EnterWriteLock();
+            try { m_ConnectedDevices.Remove(device.WinUSBDevice.Path); }
+            finally { locker.ExitWriteLock(); }
 
             if (this.ConnectionChanged != null)
             {
@@ -370,7 +381,9 @@ namespace Xap.Foundation.Communications
 
             // The event is raised before the entry is removed, so handlers that read
             // ConnectedDevices still see this device listed.
-            m_ConnectedDevices.Remove(disconnectedDevice.WinUSBDevice.Path);
+            locker.EnterWriteLock();
+            try { m_ConnectedDevices.Remove(disconnectedDevice.WinUSBDevice.Path); }
+            finally { locker.ExitWriteLock(); }
         }
     }
 }
