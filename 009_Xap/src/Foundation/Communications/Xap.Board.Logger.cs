@@ -201,7 +201,7 @@ namespace Xap.Foundation.Communications
         {
             string response = SendCommand(string.Format("{0}{1}{2}", PrimeProbeCommands.Commands.MFCUT, '?', "\r\n"), "read zero cut off.");
             double value = 0.0;
-            double.TryParse(response, out value);
+            double.TryParse(response, NumberStyles.Float, DeviceCulture.Instance.NumberFormat, out value);
             return value;
         }
 
@@ -267,7 +267,7 @@ namespace Xap.Foundation.Communications
         {
             string response = SendCommand(string.Format("{0}{1}{2}", PrimeProbeCommands.Commands.CFFKI, '?', "\r\n"), "read insertion factor");
             double ifa = 0.0;
-            double.TryParse(response.Trim(), out ifa);
+            double.TryParse(response.Trim(), NumberStyles.Float, DeviceCulture.Instance.NumberFormat, out ifa);
             return ifa;
         }
 
@@ -275,7 +275,7 @@ namespace Xap.Foundation.Communications
         {
             string response = SendCommand(string.Format("{0}{1}{2}", PrimeProbeCommands.Commands.CFFKP, '?', "\r\n"), "read profiling factor");
             double pf = 0.0;
-            double.TryParse(response.Trim(), out pf);
+            double.TryParse(response.Trim(), NumberStyles.Float, DeviceCulture.Instance.NumberFormat, out pf);
             return pf;
         }
 
@@ -469,7 +469,7 @@ namespace Xap.Foundation.Communications
             }
 
             bool emptyPipeDetection = false;
-            if (Version.Parse(version) > Version.Parse("3.20"))
+            if (Version.Parse(version) > Version.Parse("3.31"))
             {
                 emptyPipeDetection = GetEmptyPipeDetectionFromDevice();
             }
@@ -541,7 +541,7 @@ namespace Xap.Foundation.Communications
                 // e.g. 0-300-2.0-inches
                 string arguments = string.Format("{0}-{1}-{2}-{3}",
                     (int)FlowUnit.ConvertToFlowUnits(programData.FlowUnits),
-                    programData.MaximumFrequency, programData.Velocity.ToString("F3"),
+                    programData.MaximumFrequency, programData.Velocity.ToString("F3", DeviceCulture.Instance.NumberFormat),
                     Unit.GetAbbreviation(programData.PipeUnits));
 
                 // 9C. Next write output 1 value. programData.Output1Function
@@ -566,7 +566,7 @@ namespace Xap.Foundation.Communications
                 // EPDEN=0
                 if (Version.Parse(programData.VersionNumber) > Version.Parse("3.31"))
                 {
-                    // Empty pipe detection is written only above 3.31 but read above 3.20.
+                    // Empty pipe detection is written and read only above 3.31.
                     SetEmptyPipeDetection(programData.EmptyPipeDetection);
                 }
 
