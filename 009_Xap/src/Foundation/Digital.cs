@@ -35,7 +35,7 @@ namespace Xap.Foundation
         /// <summary>
         /// Rising and falling edge on B.
         /// </summary>
-        RisingFallingB = 0x07,
+        RisingFallingB = 0x0C,
         /// <summary>
         /// Falling edge on B.
         /// </summary>
