@@ -313,7 +313,7 @@ namespace Xap.Foundation
             if (match.Success)
             {
                 DateTime day = new DateTime(year, month, int.Parse(match.Groups["day"].Value));
-                if (start <= day && day <= end)
+                if (start.Date <= day && day <= end)
                 {
                     paths.Add(devcont.CompletePath);
                     totalSize += devcont.Size.Value;
