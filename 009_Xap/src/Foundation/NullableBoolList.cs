@@ -107,7 +107,7 @@ namespace Xap.Foundation
         /// </returns>
         public bool Equals(IEnumerable<bool?> other)
         {
-            return this.Equals((object)other);
+            return this.Equals(other == null ? null : (object)new NullableBoolList(other));
         }
     }
 }
