@@ -57,6 +57,8 @@ namespace Xap.Foundation.Scripting
         /// <param name="targets">The targets.</param>
         private void Apply(IEnumerable<XapCommand> targets)
         {
+            if (this.Matches == null)
+                return;
             foreach (Match m in this.Matches)
             {
                 try
