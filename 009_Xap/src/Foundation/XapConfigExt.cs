@@ -180,8 +180,8 @@ namespace Xap.Foundation
 
         /// <summary>
         /// Queries each channel's shadow flag from the device. A digital shadow pairs with the
-        /// channel one lower and an analogue one with the channel two lower. A channel type other
-        /// than Digital or Analogue leaves command null.
+        /// channel one lower and an analogue one with the channel two lower. A channel of any other
+        /// type is skipped.
         /// </summary>
         public static void ReassignShadowChannels(this XapConfig config, XapDevice device)
         {
@@ -200,6 +200,9 @@ namespace Xap.Foundation
                         command = new AnalogueChannelConfiguration(chan.Index.ChannelNumber);
                         break;
                 }
+
+                if (command == null)
+                    continue;
 
                 device.SendCommand(command, CommandFormat.Query);
 
