@@ -38,8 +38,8 @@ namespace Xap.Presentation.Controls
         }
         #endregion
         /// <summary>
-        /// Read from the current culture, so the displayed separator may differ from the ':' the
-        /// parser looks for.
+        /// Read from the current culture; the parser accepts it as well as ':' in five-character
+        /// input.
         /// </summary>
         private string sep = String.Empty;
         int m_SelectionStart;
@@ -83,7 +83,7 @@ namespace Xap.Presentation.Controls
             }
 
             // Four digits like "0930" become "09:30" before parsing.
-            if (Text.Length == 4 && !Text.Contains(":"))
+            if (Text.Length == 4 && !Text.Contains(":") && !Text.Contains(sep))
             {
                 Text = Text.Insert(2, ":");
                 TimeSpan tmp;
@@ -102,17 +102,17 @@ namespace Xap.Presentation.Controls
                 }
             }
 
-            if (Text.Length == 5 && Text.Contains(":"))
+            if (Text.Length == 5 && (Text.Contains(":") || Text.Contains(sep)))
             {
                 TimeSpan tmp;
-                if (TimeSpan.TryParse(Text, out tmp))
+                if (TimeSpan.TryParse(Text, out tmp) || TimeSpan.TryParseExact(Text, string.Format("hh\\{0}mm", sep), CultureInfo.InvariantCulture, out tmp))
                 {
                     Time = tmp;
                     Text = Time.ToString(string.Format("hh\\{0}mm", sep));
                 }
                 else
                 {
-                    Text = "00:00";
+                    Text = string.Format("00{0}00", sep);
                 }
             }
 
