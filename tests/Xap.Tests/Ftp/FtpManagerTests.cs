@@ -56,6 +56,78 @@ namespace Xap.Tests.Ftp
         }
 
         [Fact]
+        public void FilesAreHandedOverAgainAfterAShutdownAndStart()
+        {
+            string type = FtpTestServer.UniqueName("R"), serial = "4712";
+            string folder = FtpClient.FormatPath(new[] { type, serial });
+            var received = new List<string>();
+            FtpManager manager = new FtpManager(TimeSpan.FromSeconds(1), new List<ConnectionSettings> { FtpTestServer.Settings() });
+            manager.NewFileReceived += (sender, file) =>
+            {
+                if (file.Path == folder) lock (received) received.Add(file.Name);
+            };
+            manager.StartAll();
+            manager.Shutdown();
+            Thread.Sleep(500); // FTP switched off, then on again
+            FtpClient client = new FtpClient(FtpTestServer.Settings());
+            Assert.True(client.Connect(0));
+            Assert.True(client.MakeDirectories(folder));
+            Assert.True(client.Store(folder + "/" + type + "_" + serial + "_logdata1.TXT", "0102"));
+            client.Close();
+            manager.StartAll();
+            try
+            {
+                for (int i = 0; i < 100 && received.Count == 0; i++) Thread.Sleep(100);
+            }
+            finally
+            {
+                manager.Shutdown();
+            }
+
+            Assert.Equal(new[] { type + "_" + serial + "_logdata1.TXT" }, received);
+        }
+
+        [Fact]
+        public void AFileTheListenerFailsOnDoesNotHoldUpTheNextOne()
+        {
+            string type = FtpTestServer.UniqueName("F"), serial = "4713";
+            string folder = FtpClient.FormatPath(new[] { type, serial });
+            string bad = type + "_" + serial + "_logdata1.TXT", good = type + "_" + serial + "_logdata2.TXT";
+            FtpClient client = new FtpClient(FtpTestServer.Settings());
+            Assert.True(client.Connect(0));
+            Assert.True(client.MakeDirectories(folder));
+            Assert.True(client.Store(folder + "/" + bad, "0102"));
+
+            int failures = 0;
+            var received = new List<string>();
+            FtpManager manager = new FtpManager(TimeSpan.FromSeconds(1), new List<ConnectionSettings> { FtpTestServer.Settings() });
+            manager.NewFileReceived += (sender, file) =>
+            {
+                if (file.Path != folder) return;
+                if (file.Name == bad)
+                {
+                    Interlocked.Increment(ref failures);
+                    throw new InvalidOperationException("unreadable");
+                }
+                lock (received) received.Add(file.Name);
+            };
+            manager.StartAll();
+            try
+            {
+                for (int i = 0; i < 200 && failures == 0; i++) Thread.Sleep(100);
+                Assert.True(client.Store(folder + "/" + good, "0304"));
+                for (int i = 0; i < 100 && received.Count == 0; i++) Thread.Sleep(100);
+            }
+            finally
+            {
+                manager.Shutdown();
+                client.Close();
+            }
+
+            Assert.Equal(new[] { good }, received);
+        }
+
+        [Fact]
         public void UploadCreatesTheLoggersInboxAndStoresTheCommand()
         {
             string directory = FtpTestServer.UniqueName("U");
