@@ -173,7 +173,7 @@ namespace Xap.Application
 
     /// <summary>
     /// Holds the write lock for the whole batch so pushed messages and the startup fetch never
-    /// write to the database at the same time. The lock is not released if an exception escapes.
+    /// write to the database at the same time. The lock is released even if an exception escapes.
     /// The gateway holds its own copies: once the lock is released (Client takes it too) it is told
     /// the status each handled message was given, so they are not fetched again.
     /// </summary>
@@ -181,6 +181,8 @@ namespace Xap.Application
     {
       var handled = new List<ATSMSMessage>();
       padlock.EnterWriteLock();
+      try
+      {
       using (var context = Foundation.Database.GetNewAdapter())
       {
         Log.Message(TAG, string.Format("{0} messages received.", messages.Count()));
@@ -217,7 +219,11 @@ namespace Xap.Application
           }
         }
       }
-      padlock.ExitWriteLock();
+      }
+      finally
+      {
+        padlock.ExitWriteLock();
+      }
       foreach (var status in handled.GroupBy(sms => sms.Status))
         Client.SMSStatusChanged(ATSMSMessage.MessageType.Inbox, status.ToList(), status.Key);
     }
