@@ -225,18 +225,18 @@ namespace XapDatabase {
 
         private site UpdateItem(Site updateItem, bool cascade)
         {
-            // Children are staged before the conflict check, so if the site conflicts the staged
-            // children stay pending in the context and are written by the next successful save.
-            if (cascade)
-            {
-                SaveLoggingFunctions(updateItem, cascade);
-                SaveAlarms(updateItem);
-            }
             // Every site in the set is tested, including the stored row with the same ID, so what
             // counts as a conflict depends entirely on HasConflict.
             if (sites.AsEnumerable().Any(s => s.HasConflict(updateItem)))
             {
                 throw new ArgumentException("Site exists in the database");
+            }
+            // Children are staged after the conflict check, so a conflicting site leaves none
+            // pending in the context.
+            if (cascade)
+            {
+                SaveLoggingFunctions(updateItem, cascade);
+                SaveAlarms(updateItem);
             }
 
             
