@@ -38,6 +38,25 @@ namespace Xap.Tests.ValmebexLibrary
         }
 
         [Fact]
+        public void ProgressFormClosesWhenTheWorkEndsShortOfItsCount()
+        {
+            ValmebexProgressForm form = null;
+            var worker = new Thread(() =>
+            {
+                form.Increment();
+                form.Increment();
+                form.CloseEx();
+            });
+            form = new ValmebexProgressForm(5, worker, null);
+
+            var timedOut = false;
+            using (new System.Threading.Timer(_ => { timedOut = true; form.BeginInvoke(new Action(form.Close)); }, null, 10000, Timeout.Infinite))
+                form.ShowDialogEx();
+
+            Assert.False(timedOut);
+        }
+
+        [Fact]
         public void ProgressBarKeepsItsValueInRange()
         {
             using (var bar = new ValmebexProgressBar { MaxValue = 50 })
