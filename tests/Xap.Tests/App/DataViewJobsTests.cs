@@ -162,6 +162,24 @@ namespace Xap.Tests.App
             }
         }
 
+        // A view whose functions hold no readings yet opens over its own dates.
+        [Fact]
+        public void ViewWithoutReadingsOpensOverItsOwnDates()
+        {
+            var site = new Site("Reservoir", "Xap") { ID = 4 };
+            var pressure = new LoggingFunction(DataTypeEnum.Pressure, UnitsEnum.Metres, "A1", ReadingsTypeEnum.Normalised) { ID = 10, ParentSite = site };
+            var view = new DView { IncludedLoggingFunctions = new List<LoggingFunction> { pressure }, DataStart = First, DataEnd = Last, ViewType = DynamicRangeEnum.UseCustomDateRange };
+            using (var db = new FakeDatabase().Install())
+            {
+                db.Saved.AddRange(new object[] { site, pressure });
+                var page = (DataViewPage)FormatterServices.GetUninitializedObject(typeof(DataViewPage));
+                page.SourceDataView = view;
+                typeof(DataViewPage).GetField("LoggingFunctionDBUnits", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, new List<UnitsEnum>());
+                typeof(DataViewPage).GetMethod("SetupDataView", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+                Assert.Equal(new[] { First, Last }, new[] { page.FromDate, page.ToDate });
+            }
+        }
+
         // The page indicator counts pages from one. The page's constructor needs WPF (its chart's
         // colours), so the page is made without it.
         [Fact]
