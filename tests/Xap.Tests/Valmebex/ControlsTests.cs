@@ -91,6 +91,30 @@ namespace Xap.Tests.ValmebexLibrary
         }
 
         [Fact]
+        public void NumericEntryFieldTakesTheRegionsDecimalSeparator()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            var uiCulture = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-GB");
+                using (var field = new ValmebexNumericEntryField { Text = "3" })
+                {
+                    var key = new KeyPressEventArgs(',');
+                    typeof(ValmebexNumericEntryField).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(KeyPressEventArgs) }, null).Invoke(field, new object[] { key });
+                    Assert.False(key.Handled);
+                    Assert.True(field.DoNotHandle());
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
+            }
+        }
+
+        [Fact]
         public void ListViewReportsSelectionAndUpdaterSetsTextFromAnotherThread()
         {
             using (var form = new Form())
