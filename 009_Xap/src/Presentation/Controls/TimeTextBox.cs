@@ -120,7 +120,7 @@ namespace Xap.Presentation.Controls
             // or the end of the minutes per pass; each change of Text re-enters this method.
             if (Text.Length > 5)
             {
-                int index = Text.IndexOf(':');
+                int index = Text.IndexOf(sep);
                 if (index != -1)
                 {
                     string left = Text.Substring(0, index);
@@ -128,7 +128,7 @@ namespace Xap.Presentation.Controls
                     {
                         Text = Text.Remove(0, 1);
                     }
-                    index = Text.IndexOf(':');
+                    index = Text.IndexOf(sep);
                     string right = Text.Substring(index + 1, Text.Length - (index + 1));
                     if (right.Length > 2)
                     {
