@@ -78,6 +78,14 @@ namespace Xap.Tests.ViewModels
             Assert.Equal(TimeInterval.FIFTEEN_MIN, command.SMSDataInterval.Value);
         }
 
+        // Programming (job 8): the digital channel page offers the calibration units by name, so
+        // each entry's name is its own.
+        [Fact]
+        public void CalibrationUnitsHaveDistinctNames()
+        {
+            Assert.Equal(CalibrationUnit.AvaliableUnits.Length, CalibrationUnit.AvaliableUnits.Select(u => u.DisplayName).Distinct().Count());
+        }
+
         // Programming (job 8): Apply on the remote data page writes its values into the config, so
         // Program (as ProgrammingPage does it) sends the new host and alarm numbers and FTP server.
         [Fact]
