@@ -91,6 +91,25 @@ namespace Xap.Tests.Foundation
         }
 
         [Fact]
+        public void AlarmReReadKeepsTheDeadbandOfTheReply()
+        {
+            var sent = new AlarmFunction(new ChannelIndex(1, ChannelType.Analogue));
+            sent.ProfileAlarmFlag.Value = ProfileFlagType.Profile;
+            sent.ProfileAlarmWidth.Value = 3f;
+            string profileReply = "d" + sent.ToString(CommandFormat.ForceAll).Substring(1);
+            sent.ProfileAlarmFlag.Value = ProfileFlagType.FixedWidth;
+            sent.Deadband.Value = 2.5f;
+            string fixedReply = "d" + sent.ToString(CommandFormat.ForceAll).Substring(1);
+
+            var received = new AlarmFunction(new ChannelIndex(1, ChannelType.Analogue));
+            received.Parse(profileReply);
+            received.Parse(fixedReply);
+
+            Assert.Equal(2.5f, received.Deadband.Value);
+            Assert.Equal(0f, received.ProfileAlarmWidth.Value);
+        }
+
+        [Fact]
         public void FieldsReportOldAndNewValuesAndValidateTheNewOne()
         {
             object validated = null;
