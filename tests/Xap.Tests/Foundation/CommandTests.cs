@@ -110,6 +110,20 @@ namespace Xap.Tests.Foundation
         }
 
         [Fact]
+        public void DetailsFileGivesEachEntryItsOwnValue()
+        {
+            var written = new FTPFileDetails();
+            written.SiteName.Value = "St John's";
+            written.SiteID.Value = "7";
+            string body = Xap.Foundation.Communications.USBDevice.Encoding.GetString(written.GetFileContents());
+
+            var read = new FTPFileDetails();
+            read.Parse("dFRD=config\\details.txt," + body);
+
+            Assert.Equal("St John's", read.SiteName.Value);
+        }
+
+        [Fact]
         public void FieldsReportOldAndNewValuesAndValidateTheNewOne()
         {
             object validated = null;
