@@ -124,6 +124,24 @@ namespace Xap.Tests.Foundation
         }
 
         [Fact]
+        public void GpsIsWrittenWithTheDevicesDecimalPoint()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var gps = new GPS();
+                gps.Latitude.Value = 51.5;
+                gps.Longitude.Value = 0.25;
+                Assert.Equal("#fws=CONFIG\\GPS.TXT,51.5$>0.25$>", gps.ToString(CommandFormat.Normal));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void FieldsReportOldAndNewValuesAndValidateTheNewOne()
         {
             object validated = null;
