@@ -303,7 +303,7 @@ namespace Xap.Foundation.Communications
             string response = SendCommand(string.Format("{0}{1}{2}",
                  PrimeProbeCommands.Commands.MFTCV, '?', "\r\n"), "read time constant.");
             double tc = 0.0;
-            double.TryParse(response.Trim(), out tc);
+            double.TryParse(response.Trim(), NumberStyles.Float, DeviceCulture.Instance.NumberFormat, out tc);
             return tc;
         }
 
