@@ -218,23 +218,23 @@ namespace Valmebex.ATSMS.Remote.Common
 				msg = (ATSMSMessage)row.DataBoundItem;
 				if (msg == null) return;
 				// Statuses not listed below keep black text.
-				SolidBrush cellBackground = new SolidBrush(Color.Black);
+				SolidBrush textBrush = new SolidBrush(Color.Black);
 
 				switch (msg.Status)
 				{
 					case ATSMSMessage.MessageStatus.Sending:
 					case ATSMSMessage.MessageStatus.Processing:
-						cellBackground.Color = Color.DarkBlue;
+						textBrush.Color = Color.DarkBlue;
 						break;
 					case ATSMSMessage.MessageStatus.Error:
-						cellBackground.Color = Color.DarkRed;
+						textBrush.Color = Color.DarkRed;
 						break;
 					case ATSMSMessage.MessageStatus.Failed:
-						cellBackground.Color = Color.DarkRed;
+						textBrush.Color = Color.DarkRed;
 						break;
 					case ATSMSMessage.MessageStatus.Sent:
 					case ATSMSMessage.MessageStatus.Processed:
-						cellBackground.Color = Color.DarkGreen;
+						textBrush.Color = Color.DarkGreen;
 						break;
 				}
 
@@ -245,7 +245,7 @@ namespace Valmebex.ATSMS.Remote.Common
 				{
 					e.PaintBackground(e.CellBounds, true);
 					e.Paint(e.CellBounds, DataGridViewPaintParts.Border);
-					e.CellStyle.ForeColor = cellBackground.Color;
+					e.CellStyle.ForeColor = textBrush.Color;
 					e.PaintContent(e.ClipBounds);
 
 					e.Handled = true;
