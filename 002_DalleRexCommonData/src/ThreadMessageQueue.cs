@@ -21,7 +21,7 @@ namespace DalleRex.CommonData
 
         ~ThreadMessageQueue()
         {
-            Dispose1();
+            Dispose();
         }
 
         public string Name
@@ -41,7 +41,7 @@ namespace DalleRex.CommonData
         /// Marks the queue disposed and wakes one waiting reader so its loop can exit. Every later
         /// Put, Get and Peek then does nothing or returns default.
         /// </summary>
-        public void Dispose1()
+        public void Dispose()
         {
             m_bDisposed = true;
             m_AutoResetEvent.Set();

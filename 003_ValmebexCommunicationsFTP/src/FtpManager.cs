@@ -261,9 +261,9 @@ namespace Valmebex.Communications.FTP
 			m_Exit = true;
 			m_Connected = false;
 
-			m_ManualDownloadQueue.Dispose1();
-			m_DownloadQueue.Dispose1();
-			m_ErrorQueue.Dispose1();
+			m_ManualDownloadQueue.Dispose();
+			m_DownloadQueue.Dispose();
+			m_ErrorQueue.Dispose();
 
 			m_FtpDownload.NewFileReceived -= new EventHandler<FileRecievedEventArgs>(m_FtpDownload_NewFileReceived);
 			m_FtpDownload.ErrorOccurred -= new ErrorOccurredEventHandler(m_Ftp_ErrorOccurred);

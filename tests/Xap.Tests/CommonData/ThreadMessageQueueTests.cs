@@ -40,7 +40,7 @@ namespace Xap.Tests.CommonData
             Thread reader = new Thread(() => got = queue.Get(true));
             reader.Start();
             Thread.Sleep(150);
-            queue.Dispose1();
+            queue.Dispose();
 
             Assert.True(reader.Join(2000));
             Assert.Null(got);
