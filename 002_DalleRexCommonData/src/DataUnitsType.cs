@@ -986,14 +986,14 @@ namespace DalleRex.CommonData
 			return 0;
 		}
 
-		public static int ConvertPrimeLogDataUnits( ref double[] a_dblValue, int a_intValues, DataUnitsType a_intUnitFrom, DataUnitsType a_intUnitTo )
+		public static int ConvertPrimeLogDataUnits( ref double[] a_dblValue, int a_intValues, DataUnitsType a_objUnitFrom, DataUnitsType a_objUnitTo )
 		{
 			for( int x = 0; x < a_intValues; x++ )
 			{
 				// Each value is converted through the double overload, so a value that cannot be
 				// converted becomes the missing-reading marker and the loop carries on. Only the
 				// first a_intValues entries are touched.
-				a_dblValue[x] = DataUnitsType.ConvertUnits( a_dblValue[x], a_intUnitFrom, a_intUnitTo );
+				a_dblValue[x] = DataUnitsType.ConvertUnits( a_dblValue[x], a_objUnitFrom, a_objUnitTo );
 			}
 			return a_intValues;
 		}
