@@ -13,11 +13,11 @@ namespace Valmebex.Communications.FTP.Commands
         /// <summary>
         /// Initializes a new instance of the <see cref="RNTO"/> class
         /// </summary>
-        /// <param name="a_strRenameFrom">Name to rename to</param>
-        public RNTO(string a_strRenameFrom) : base("RNTO", FtpCodes.RequestedFileActionOK)
+        /// <param name="a_strRenameTo">Name to rename to</param>
+        public RNTO(string a_strRenameTo) : base("RNTO", FtpCodes.RequestedFileActionOK)
         {
             // Must be sent right after a successful RNFR; the parameter holds the new name.
-            m_Parameters = a_strRenameFrom;
+            m_Parameters = a_strRenameTo;
         }
 
         /// <summary>
