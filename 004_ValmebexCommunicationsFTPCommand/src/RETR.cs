@@ -46,17 +46,17 @@ namespace Valmebex.Communications.FTP.Commands
 
             string data = reply.Message.Substring(start, end - start);
 
-            string temp = string.Empty;
+            string digits = string.Empty;
             foreach (char ch in data)
             {
                 // Reads only leading digits, e.g. "(1234 bytes)" gives 1234.
                 if (!char.IsDigit(ch)) break;
-                temp = temp + ch;
+                digits = digits + ch;
             }
 
             int size = 0;
             // A count that is empty or too large for an int leaves Size at 0.
-            if (int.TryParse(temp, out size))
+            if (int.TryParse(digits, out size))
             {
                 Size = size;
             }
