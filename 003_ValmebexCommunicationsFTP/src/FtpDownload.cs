@@ -50,7 +50,7 @@ namespace Valmebex.Communications.FTP
 		/// <summary>
 		/// One timer per server.
 		/// </summary>
-		public List<FtpTimer> FtpClientSettings
+		public List<FtpTimer> FtpTimers
 		{
 			get { lock (m_Lock) return new List<FtpTimer>(m_FtpTimers); }
 		}
@@ -60,14 +60,14 @@ namespace Valmebex.Communications.FTP
 		public void Start()
 		{
 			m_Stop = false;
-			foreach (FtpTimer timer in FtpClientSettings)
+			foreach (FtpTimer timer in FtpTimers)
 				timer.Start();
 		}
 
 		public void Stop()
 		{
 			m_Stop = true;
-			foreach (FtpTimer timer in FtpClientSettings)
+			foreach (FtpTimer timer in FtpTimers)
 				timer.Stop();
 		}
 
@@ -77,7 +77,7 @@ namespace Valmebex.Communications.FTP
 		public void Restart(FtpSettings a_FtpSettings)
 		{
 			Stop();
-			foreach (FtpTimer timer in FtpClientSettings)
+			foreach (FtpTimer timer in FtpTimers)
 				timer.Timer.Dispose();
 			CreateTimers(a_FtpSettings.Interval, a_FtpSettings.ClientSettings);
 			Start();
@@ -116,7 +116,7 @@ namespace Valmebex.Communications.FTP
 			{
 				timer.IsRunning = false;
 				// The timer fires once; the next check is scheduled only while this timer is current.
-				if (!m_Stop && FtpClientSettings.Contains(timer))
+				if (!m_Stop && FtpTimers.Contains(timer))
 					timer.Restart();
 			}
 		}

@@ -318,7 +318,7 @@ namespace Valmebex.Communications.FTP
 		public bool ForceNewDataCheck(FtpClientSettings ftpClientSettings, out bool isRunning)
 		{
 			isRunning = false;
-			foreach (FtpTimer timer in m_FtpDownload.FtpClientSettings)
+			foreach (FtpTimer timer in m_FtpDownload.FtpTimers)
 			{
 				if (timer.FtpSetup.Equals(ftpClientSettings))
 				{

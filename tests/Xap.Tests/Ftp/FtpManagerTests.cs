@@ -162,7 +162,7 @@ namespace Xap.Tests.Ftp
             download.Start();
             download.Stop();
 
-            Assert.False(Assert.Single(download.FtpClientSettings).IsRunning);
+            Assert.False(Assert.Single(download.FtpTimers).IsRunning);
             FtpManager manager = new FtpManager(TimeSpan.FromHours(1), new List<ConnectionSettings> { settings });
             bool running;
             Assert.True(manager.ForceNewDataCheck(settings, out running));
