@@ -34,10 +34,10 @@ namespace Valmebex.Communications.FTP {
         }
 
         /// <summary>
-        /// Passing -1 disables the timer; Restart clears the running flag.
+        /// Passing Timeout.Infinite disables the timer; Restart clears the running flag.
         /// </summary>
         public bool Stop() {
-            return this.Restart(-1);
+            return this.Restart(Timeout.Infinite);
         }
 
         public bool Start() {
