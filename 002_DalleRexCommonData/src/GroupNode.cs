@@ -28,9 +28,7 @@ namespace DalleRex.CommonData
         {
             // The factory builds the instance by type, so the cast holds only if BaseNode.Create
             // returns a GroupNode.
-            GroupNode ret = (GroupNode)BaseNode.Create(typeof(GroupNode), name, parent, isExpanded);
-
-            return ret;
+            return (GroupNode)BaseNode.Create(typeof(GroupNode), name, parent, isExpanded);
         }
 
     }
