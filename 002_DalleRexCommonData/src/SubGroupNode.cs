@@ -16,9 +16,7 @@ namespace DalleRex.CommonData
         /// </summary>
         public static SubGroupNode Create(string name, BaseNode parent, bool isExpanded)
         {
-            SubGroupNode ret = (SubGroupNode)BaseNode.Create(typeof(SubGroupNode), name, parent, isExpanded);
-
-            return ret;
+            return (SubGroupNode)BaseNode.Create(typeof(SubGroupNode), name, parent, isExpanded);
         }
     }
 }
