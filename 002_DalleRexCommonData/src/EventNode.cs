@@ -17,9 +17,7 @@ namespace DalleRex.CommonData
         /// </summary>
         public static EventNode Create(string name, BaseNode parent, bool isExpanded, FileInfo relatedfile)
         {
-            EventNode ret = (EventNode)BaseFileNode.Create(typeof(EventNode), name, parent, isExpanded, relatedfile);
-
-            return ret;
+            return (EventNode)BaseFileNode.Create(typeof(EventNode), name, parent, isExpanded, relatedfile);
         }
     }
 }
