@@ -18,9 +18,7 @@ namespace DalleRex.CommonData
         /// </summary>
         public static LoggedDataNode Create(string name, BaseNode parent, bool isExpanded, FileInfo relatedfile)
         {
-            LoggedDataNode ret = (LoggedDataNode)BaseFileNode.Create(typeof(LoggedDataNode), name, parent, isExpanded, relatedfile);
-
-            return ret;
+            return (LoggedDataNode)BaseFileNode.Create(typeof(LoggedDataNode), name, parent, isExpanded, relatedfile);
         }
     }
 }
