@@ -56,8 +56,7 @@ namespace DalleRex.CommonData
 		/// </summary>
 		protected override string GetLongName()
 		{
-			string strLongName = base.GetLongName();		
-			return m_LongNamePrefix + " " + strLongName;
+			return m_LongNamePrefix + " " + base.GetLongName();
 		}
 
 		#region Accessors
