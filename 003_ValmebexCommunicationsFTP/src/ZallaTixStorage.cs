@@ -132,8 +132,7 @@ namespace Valmebex.Communications.FTP {
         protected virtual string RemoveDetails(string a_strName) {
             Match matchDetailsSection = Regex.Match(a_strName, @"\((?<details>.+)\)");
             // With no match, Index and Length are 0, so the name is returned unchanged.
-            string strReturn = a_strName.Remove(matchDetailsSection.Index, matchDetailsSection.Length);
-            return strReturn;
+            return a_strName.Remove(matchDetailsSection.Index, matchDetailsSection.Length);
         }
         public override bool Parse(string a_strLine, string a_strLocation, ParseType parseType = ParseType.Unix) {
             bool success = base.Parse(a_strLine, a_strLocation, parseType);
