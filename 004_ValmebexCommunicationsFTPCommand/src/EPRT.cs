@@ -40,9 +40,7 @@ namespace Valmebex.Communications.FTP.Commands
             string address = m_Endpoint.Address.ToString();
 
             // Append the string for the IP address, for port number of the data connection
-            string command = string.Format("{0} |{1}|{2}|{3}|", CommandPrefix, protocol, address, m_Endpoint.Port.ToString());
-
-            return command;
+            return string.Format("{0} |{1}|{2}|{3}|", CommandPrefix, protocol, address, m_Endpoint.Port.ToString());
         }
 
         /// <summary>
