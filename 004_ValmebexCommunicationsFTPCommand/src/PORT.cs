@@ -39,9 +39,7 @@ namespace Valmebex.Communications.FTP.Commands
             string address = m_Endpoint.Address.ToString().Replace('.', ',');
 
             // Append the strings for IP address and port number together
-            string command = string.Format("{0} {1},{2}", CommandPrefix, address, port);
-
-            return command;
+            return string.Format("{0} {1},{2}", CommandPrefix, address, port);
         }
 
         /// <summary>
