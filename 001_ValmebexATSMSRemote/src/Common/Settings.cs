@@ -171,10 +171,9 @@ namespace Valmebex.ATSMS.Remote.Common
                 if (values.Length == 2)
                 {
                     CultureInfo culture = new CultureInfo("en-GB");
-                    System.Drawing.Size value = new System.Drawing.Size(
+                    return new System.Drawing.Size(
                         int.Parse(values[0], culture),
                         int.Parse(values[1], culture));
-                    return value;
                 }
             }
             catch
@@ -199,10 +198,9 @@ namespace Valmebex.ATSMS.Remote.Common
                 if (values.Length == 2)
                 {
                     CultureInfo culture = new CultureInfo("en-GB");
-                    System.Drawing.Point value = new System.Drawing.Point(
+                    return new System.Drawing.Point(
                         int.Parse(values[0], culture),
                         int.Parse(values[1], culture));
-                    return value;
                 }
             }
             catch
