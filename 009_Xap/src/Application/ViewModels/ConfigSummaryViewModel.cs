@@ -439,15 +439,15 @@ namespace Xap.Application.ViewModels {
 					// SensorIndex is queried for each digital channel. AcceptChanges clears its
 					// change flag, so ProgramChanges does not write the value straight back.
 					m_Device.QueryCommand(m_Config.SensorIndex);
-					int Acd = m_Config.SensorIndex.SensorIndexA.Value;
-					bool Bcd = m_Config.SensorIndex.BEnabled.Value.Value;
+					int sensorIndexA = m_Config.SensorIndex.SensorIndexA.Value;
+					bool bEnabled = m_Config.SensorIndex.BEnabled.Value.Value;
 					m_Config.SensorIndex.AcceptChanges();
 
 					// An existing view model for the channel number is reused, so user edits and
 					// meter readings survive between refreshes.
 					if ((itm = m_DispDigitalValues.FirstOrDefault(p => p.Channel.Index.ChannelNumber == DigitalChannel.ChannelIndex)) == null) {
 						TimeInterval[] TimeIntervals = ChannelConfigPage.GetAllLogIntervals();
-						itm = new DigitalSummaryViewModel(dc, m_Context, m_Device, TimeIntervals, Acd, Bcd);
+						itm = new DigitalSummaryViewModel(dc, m_Context, m_Device, TimeIntervals, sensorIndexA, bEnabled);
 						itm.Description = new Valmebex.Data.DataType(dc.DigitalCommand.DataTypeEnum.Value).Description;
 						itm.Populate();
 					}
