@@ -237,8 +237,6 @@ namespace Xap.Application.ViewModels
             {
                 ChartDataSeriesViewModel ser = new ChartDataSeriesViewModel(dataview.LoggingFunction, (Unit)dataview.LoggingFunction.UnitsIndex, loggingFnDV.Context);
                 ser.DisplayName = dataview.DisplayName;
-                ChartDataSeriesViewModel seri = ser;
-                Color[] arr = colors;
 
                 int Counter;
                 // Cycles the five colours. Past the end, that series takes index 0 and i restarts
@@ -250,14 +248,13 @@ namespace Xap.Application.ViewModels
                 }
                 else
                     Counter = i++;
-                seri.Color = arr[Counter];
+                ser.Color = colors[Counter];
 
-                ChartDataSeriesViewModel newSer = ser;
                 // Unit changes on this series call back into RefreshChart, which rescales its axis
                 // and repaints.
-                newSer.UpdateChart = RefreshChart;
+                ser.UpdateChart = RefreshChart;
 
-                PlotPoints(newSer, dateRange, dataview.DisplayName);
+                PlotPoints(ser, dateRange, dataview.DisplayName);
             }
 
             // Set through the field, so the setter's axis swap, IsSelected and change notification
