@@ -533,7 +533,7 @@ namespace Xap.Application.Pages
                             // display unit. LoggingFunctionDBUnits[i] must line up with
                             // LogfuncDV[i]. Both lists are built from IncludedLoggingFunctions in
                             // the same order, so SetupDataView must run before this.
-                            var num = (double)dataItem.Value.Value;
+                            var num = dataItem.Value.Value;
                             tempval = Unit.ConvertUnits(num, LoggingFunctionDBUnits[i], unit);
                         }
                         DateTime key = dataItem.Timestamp;
