@@ -561,8 +561,7 @@ namespace Xap.Application.Pages
             // Descending order then Reverse gives ascending order. For timestamps 10:00, 09:00 and
             // 11:00, this yields 09:00, 10:00, 11:00.
             var data = from x in dataValue orderby x.Timestamp descending select x;
-            var data2 = from x in data.Reverse() select x;
-            GeneratePages(data2);
+            GeneratePages(from x in data.Reverse() select x);
         }
 
         /// <summary>
