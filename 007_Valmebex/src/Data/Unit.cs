@@ -334,7 +334,7 @@ namespace Valmebex.Data
         public static double ConvertUnits(double mReading, UnitsEnum eCurrentUnits, UnitsEnum eNewUnits)
         {
             //Don't convert an error...obviously
-            if (mReading == -9999.99)
+            if (mReading == LoggingFunction.NO_VALUE)
                 return mReading;
 
             return Convert.ToDouble(ConvertUnits(Convert.ToDecimal(mReading), eCurrentUnits, eNewUnits));
@@ -354,7 +354,7 @@ namespace Valmebex.Data
         public static decimal ConvertUnits(decimal mReading, UnitsEnum eCurrentUnits, UnitsEnum eNewUnits)
         {
             //Don't convert an error...obviously
-            if (mReading == Convert.ToDecimal(-9999.99))
+            if (mReading == Convert.ToDecimal(LoggingFunction.NO_VALUE))
                 return mReading;
 
             return ConvertUnits(new[] { mReading }, eCurrentUnits, eNewUnits).First();
@@ -389,7 +389,7 @@ namespace Valmebex.Data
             if (matchGroup != null)
             {
                 return mReading.Select(p => 
-                    p == Convert.ToDecimal(-9999.99) ?
+                    p == Convert.ToDecimal(LoggingFunction.NO_VALUE) ?
                         p :
                         matchGroup.ConvertUnits(p, eCurrentUnits, eNewUnits));                
             }
