@@ -617,9 +617,9 @@ namespace Xap.Application.Pages
                     this.IsBusyTesting = false;
                     this.IsSignalTest = false;
                     if (testTimer != null) {
-                        // A due time of -1 with an infinite period stops the timer without
+                        // An infinite due time and period stop the timer without
                         // disposing it, so the same instance can be stopped again safely.
-                        testTimer.Change(-1, Timeout.Infinite);
+                        testTimer.Change(Timeout.Infinite, Timeout.Infinite);
                     }
                 });
 		}
@@ -697,7 +697,7 @@ namespace Xap.Application.Pages
                         String busyCommentTest = string.Format(Properties.Resources.sBusyTestDisplay_NetworkTestCountDown, secondsLeft);
                         BusyTestingComment = busyCommentTest;
                         if (secondsLeft == 0) {
-                            countdownTimer.Change(-1, Timeout.Infinite);
+                            countdownTimer.Change(Timeout.Infinite, Timeout.Infinite);
                             inCountDown = false;
                         }
                     }, null, 1000, 1000);
@@ -715,7 +715,7 @@ namespace Xap.Application.Pages
                         _device.SendCommand(cancel, Xap.Foundation.Commands.CommandFormat.Normal, true);
                         // countdownTimer is null when NetTestdelay is 0, so an abort in that case
                         // throws here. The outer catch then ends the test.
-                        countdownTimer.Change(-1, Timeout.Infinite);
+                        countdownTimer.Change(Timeout.Infinite, Timeout.Infinite);
                         inCountDown = false;
                     }
                     // The device is polled only after the countdown ends or an abort occurs. This
@@ -930,7 +930,7 @@ namespace Xap.Application.Pages
                         // "below minus one second" test stops the countdown even when an exact
                         // zero is never seen. The timer is stopped with Change rather than
                         // disposed, so testTimer stays non-null for CancelSigTest.
-                        testTimer.Change(-1, Timeout.Infinite);
+                        testTimer.Change(Timeout.Infinite, Timeout.Infinite);
                         this.IsSignalTest = false;
                         this.IsBusyTesting = false;
                     }
