@@ -218,7 +218,7 @@ namespace Xap.Application.ViewModels {
 		/// </summary>
 		public void StopTimer() {
 			if (m_ImmediatevaluesTimer != null) {
-				m_ImmediatevaluesTimer.Change(-1, -1);
+				m_ImmediatevaluesTimer.Change(Timeout.Infinite, Timeout.Infinite);
 				m_ImmediatevaluesTimer.Dispose();
 				m_ImmediatevaluesTimer = null;
 			}
@@ -243,7 +243,7 @@ namespace Xap.Application.ViewModels {
 		/// </summary>
 		public void StartTimer() {
 			TimerCallback callback = (p => { this.UpdateValues(); });
-			m_ImmediatevaluesTimer = new System.Threading.Timer(callback, null, 5000, -1);
+			m_ImmediatevaluesTimer = new System.Threading.Timer(callback, null, 5000, Timeout.Infinite);
 		}
 
 		/// <summary>
@@ -272,7 +272,7 @@ namespace Xap.Application.ViewModels {
 				// The timer fires once, not on a period. Pushing the next tick out by a second
 				// during the query keeps it from firing again while this pass holds the lock.
 				if (m_ImmediatevaluesTimer != null) {
-					m_ImmediatevaluesTimer.Change(1000, -1);
+					m_ImmediatevaluesTimer.Change(1000, Timeout.Infinite);
 				}
 
 				m_Device.SendCommand(m_Command, CommandFormat.Query, true);
@@ -301,7 +301,7 @@ namespace Xap.Application.ViewModels {
 				// After an exception the last setting of one second stays in place, so the next
 				// attempt comes sooner.
 				if (m_ImmediatevaluesTimer != null) {
-					m_ImmediatevaluesTimer.Change(5000, -1);
+					m_ImmediatevaluesTimer.Change(5000, Timeout.Infinite);
 				}
 
 				UpdateImmediateValuesToScreen();
