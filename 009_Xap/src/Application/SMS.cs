@@ -316,7 +316,7 @@ namespace Xap.Application
         }
         // Values are converted from the message units into the function's own units, so existing
         // data keeps one unit.
-        var values = Unit.ConvertUnits(message.DataValues.Select(x => (double)x),
+        var values = Unit.ConvertUnits(message.DataValues,
           message.ChannelUnits,
           loggingFunction.UnitsIndex).ToList();
         // NaN after conversion is stored as a missing reading (null), not as a number.
