@@ -25,20 +25,20 @@ namespace Xap.Foundation.Commands
 
     protected override string GetWriteCommand()
     {
-      string fawrsp = string.Empty;
+      string writeCommand = string.Empty;
       string filename = this.Fields[0].ToString();
 
       if (filename == string.Empty)
       {
         // An empty path gets a "$0" marker in place of the name.
-        fawrsp += @"$0>";
+        writeCommand += @"$0>";
       }
 
-      fawrsp += filename + ",";
+      writeCommand += filename + ",";
 
-      fawrsp += string.Format(AT_COMMAND, Gateway.Value);
+      writeCommand += string.Format(AT_COMMAND, Gateway.Value);
       // The AT string has quotes and commas, so it is escaped before it is sent.
-      string ret = EscapeSequence.AddEscapedCharacters(fawrsp);
+      string ret = EscapeSequence.AddEscapedCharacters(writeCommand);
       return ret;
     }
 
@@ -76,20 +76,20 @@ namespace Xap.Foundation.Commands
     protected override string GetWriteCommand()
     {
 
-      string fawrsp = string.Empty;
+      string writeCommand = string.Empty;
       string filename = this.Fields[0].ToString();
 
       if (filename == string.Empty)
       {
-        fawrsp += @"$0>";
+        writeCommand += @"$0>";
       }
       
-      fawrsp += filename + ",";
+      writeCommand += filename + ",";
       // Credentials are inserted unescaped, unlike the gateway APN.
-      fawrsp += "AT#USERID=" + UserId.Value + "$>";
-      fawrsp += "AT#PASSW=" + Pswd.Value + "$>";
-      fawrsp += "AT#SKTSAV$>";
-      return fawrsp;    
+      writeCommand += "AT#USERID=" + UserId.Value + "$>";
+      writeCommand += "AT#PASSW=" + Pswd.Value + "$>";
+      writeCommand += "AT#SKTSAV$>";
+      return writeCommand;    
     }
 
     public new string FilePath { get { return this.Fields[0].Value as string; } }
