@@ -211,18 +211,18 @@ namespace Xap.Foundation
                 // Find the highest and lowest timestamps for the applicable data files...
                 using (var adpt = Database.GetNewAdapter())
                 {
-                    List<DateTime> ls = new List<DateTime>();
-                    List<DateTime> lss = new List<DateTime>();
+                    List<DateTime> firstTimestamps = new List<DateTime>();
+                    List<DateTime> lastTimestamps = new List<DateTime>();
 
                     for (int k = 0; k < view.IncludedLoggingFunctions.Count; k++)
                     {
-                        ls.Add(adpt.GetDataList(view.IncludedLoggingFunctions[k].ID).Min(t => t.Timestamp));
-                        lss.Add(adpt.GetDataList(view.IncludedLoggingFunctions[k].ID).Max(t => t.Timestamp));
+                        firstTimestamps.Add(adpt.GetDataList(view.IncludedLoggingFunctions[k].ID).Min(t => t.Timestamp));
+                        lastTimestamps.Add(adpt.GetDataList(view.IncludedLoggingFunctions[k].ID).Max(t => t.Timestamp));
                     }
 
                     view.IncludedLoggingFunctions = view.IncludedLoggingFunctions.ToList().GroupBy(l => l.ID).Select(g => g.First()).ToList();
-                    view.DataStart = ls.Min();
-                    view.DataEnd = lss.Max();
+                    view.DataStart = firstTimestamps.Min();
+                    view.DataEnd = lastTimestamps.Max();
                     return view;
                 }
             }
