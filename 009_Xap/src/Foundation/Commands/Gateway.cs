@@ -38,8 +38,7 @@ namespace Xap.Foundation.Commands
 
       writeCommand += string.Format(AT_COMMAND, Gateway.Value);
       // The AT string has quotes and commas, so it is escaped before it is sent.
-      string ret = EscapeSequence.AddEscapedCharacters(writeCommand);
-      return ret;
+      return EscapeSequence.AddEscapedCharacters(writeCommand);
     }
 
     public new string FilePath { get { return this.Fields[0].Value as string; } }
@@ -345,8 +344,7 @@ namespace Xap.Foundation.Commands
       // built.
       this.filecontent = sb.ToString() + '\0';
       // The file name is not escaped, only the script body.
-      string fawrsp = EscapeSequence.AddEscapedCharacters(sb.ToString());
-      return FILENAME + "," + fawrsp;
+      return FILENAME + "," + EscapeSequence.AddEscapedCharacters(sb.ToString());
     }
 
     public override byte[] GetFileContents()
