@@ -48,9 +48,7 @@ namespace Xap.Foundation.DeviceCommands
         protected override string GetWriteCommand()
         {
            
-            string wcmd =  Fields[0].ToString() + "," + Fields[1].Value.ToString() + "$>";
-           
-            return wcmd;
+            return Fields[0].ToString() + "," + Fields[1].Value.ToString() + "$>";
 
         }
 
