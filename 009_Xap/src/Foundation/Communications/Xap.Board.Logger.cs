@@ -294,8 +294,7 @@ namespace Xap.Foundation.Communications
         {
             string response = SendCommand(string.Format("{0}{1}{2}", PrimeProbeCommands.Commands.MFSKT, '?', "\r\n"), "read skip threshold.");
             // Unlike the other reads this throws FormatException on a non-numeric or empty reply.
-            int st = Convert.ToInt32(response.Trim());
-            return st;
+            return Convert.ToInt32(response.Trim());
         }
 
         private double GetTimeConstant()
