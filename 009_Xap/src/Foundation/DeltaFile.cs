@@ -147,8 +147,7 @@ namespace Xap.Foundation
           fValue = ((float)Math.Pow(2, ((double)Exponent - 31)) * (1.0f + (float)(fValue / 16384.0f)));
         }
       }
-      float ret = (Sign == 0) ? fValue : -fValue;
-      return ret;
+      return (Sign == 0) ? fValue : -fValue;
     }
 
     /// <summary>
