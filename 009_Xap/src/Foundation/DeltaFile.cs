@@ -127,8 +127,8 @@ namespace Xap.Foundation
     {
       uint Exponent, Mantissa;
       float fValue;
-      uint Sign = (uint)((compressedValue & 0x100000) >> 20); // mask to find sign
-      Exponent = (uint)((compressedValue >> 14) & 0x3F);
+      uint Sign = (compressedValue & 0x100000) >> 20; // mask to find sign
+      Exponent = (compressedValue >> 14) & 0x3F;
       compressedValue = compressedValue & 0x3FFF;
       Mantissa = compressedValue;
       fValue = (float)Mantissa;
