@@ -226,8 +226,7 @@ namespace Xap.Foundation
             // The bytes are decoded as UTF-7 text, not turned into hex digits.
             System.Text.UTF7Encoding encoding = new UTF7Encoding();
 
-            string trimedString = encoding.GetString(bytes);
-            return trimedString;
+            return encoding.GetString(bytes);
         }
 
         //Determines if a specifed message is an "Alarm Response" type
