@@ -21,8 +21,7 @@ namespace Xap.Foundation.Commands {
         public FieldPassword Password { get { return Fields[2] as FieldPassword; } }
 
         protected override bool OnParse(string strCommand) {
-            bool bParseSuccessful = base.OnParse(strCommand);
-            return bParseSuccessful;
+            return base.OnParse(strCommand);
         }
     }
 }
