@@ -81,8 +81,7 @@ namespace Xap.Foundation.Commands
 
     private string BuildRegex()
     {
-      var reg = string.Format(regex, Regex.Escape(DefaultSendPrefix), Regex.Escape(DefaultReceivePrefix), Regex.Escape(this.FilePath.Value));
-      return reg;
+      return string.Format(regex, Regex.Escape(DefaultSendPrefix), Regex.Escape(DefaultReceivePrefix), Regex.Escape(this.FilePath.Value));
     }
   }
 }
