@@ -47,8 +47,7 @@ namespace Xap.Foundation.Commands
             uint tempUint = (uint)convertedCal;
             double new_TCAL = Math.Round(Convert.ToDouble(tempUint) / 10000.0, 4);
             var tempString = new_TCAL.ToString("G4");
-            var final_TCal = double.Parse(tempString);
-            return final_TCal;
+            return double.Parse(tempString);
         }
 	}
 }
