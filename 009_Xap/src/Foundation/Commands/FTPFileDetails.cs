@@ -108,8 +108,7 @@ namespace Xap.Foundation.Commands
         /// </summary>
         protected override string GetWriteCommand()
         {
-            string commandString = Fields[0].ToString() + "," + GetDetailsString() + "$>";
-            return commandString;
+            return Fields[0].ToString() + "," + GetDetailsString() + "$>";
         }
 
         private void AddDetailsEntry(string Label, string Value)
