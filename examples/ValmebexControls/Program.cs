@@ -1,4 +1,4 @@
-// Example: the Valmebex WinForms controls (006) in one window, and the progress form shown once.
+// Example: the Valmebex WinForms controls in one window, and the progress form shown once.
 // Start: mono ValmebexControls.exe
 using System;
 using System.Drawing;
