@@ -67,7 +67,7 @@ namespace Xap.Foundation
         {
             get
             {
-                return (ushort)(this.m_Value & 65535);
+                return (ushort)(this.m_Value & 16383);
             }
         }
 

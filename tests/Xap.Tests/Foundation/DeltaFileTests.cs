@@ -93,5 +93,15 @@ namespace Xap.Tests.Foundation
             Assert.True(float.IsNaN(Float21.NaN));
             Assert.Throws<IndexOutOfRangeException>(() => Float21.FromHex("00E0"));
         }
+
+        [Fact]
+        public void Float21BeyondTheRangeSaturatesToMaximum()
+        {
+            Float21 saturated = Float21.FromFloat(1e10f);
+            Assert.True(saturated.IsValidValue);
+            Assert.Equal(float.MaxValue, (float)saturated);
+            Assert.Equal(-float.MaxValue, (float)Float21.FromFloat(-1e10f));
+            Assert.Equal("00C00F", saturated.ToString(Float21DataType.HexCharacters));
+        }
     }
 }
