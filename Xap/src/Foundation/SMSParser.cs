@@ -345,7 +345,7 @@ namespace Xap.Foundation
             Array.Copy(a_arbyteMessage, 0, arbyteHeader, 0, iHeadersize);
             Array.Copy(a_arbyteMessage, datastartindex, arbyteData, 0, arbyteData.Length);
 
-            if (DecodeBinaryMessageHeader(ref messages, arbyteHeader))
+            if (messages.Count > 0 && DecodeBinaryMessageHeader(ref messages, arbyteHeader))
             {
                 DecodeBinaryData(messages, arbyteData);
             }

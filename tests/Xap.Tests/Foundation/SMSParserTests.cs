@@ -88,6 +88,7 @@ namespace Xap.Tests.Foundation
             var unknown = new byte[140];
             unknown[0] = 0x42;
             Assert.False(SMSParser.IsBinaryResponse(unknown));
+            Assert.Empty(SMSParser.DecodeSMS(unknown));
         }
     }
 }
