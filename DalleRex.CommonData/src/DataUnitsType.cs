@@ -1052,7 +1052,7 @@ namespace DalleRex.CommonData
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode ();
+			return m_eDataUnitsType.GetHashCode ();
 		}
 		#region IComparable Members
 

@@ -300,7 +300,7 @@ namespace DalleRex.CommonData
 
         /// <summary>
         /// Two wrappers are equal when they hold the same function; any other type falls back to
-        /// reference equality. GetHashCode is not overridden to match.
+        /// reference equality. GetHashCode hashes the function to match.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -311,6 +311,11 @@ namespace DalleRex.CommonData
                 return this.LoggingFunctionEnum == (obj as LoggingFunctionType).LoggingFunctionEnum;
             }
             return base.Equals(obj);
+        }
+
+        public override int GetHashCode()
+        {
+            return m_eLoggingFunction.GetHashCode();
         }
     }
 }

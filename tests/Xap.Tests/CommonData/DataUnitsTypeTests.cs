@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DalleRex.CommonData;
 using Xunit;
@@ -32,6 +33,13 @@ namespace Xap.Tests.CommonData
             decimal result;
             Assert.False(DataUnitsType.TryConvertUnits(5m, DataUnitsEnum.LitresPerSecond, DataUnitsEnum.Metres, out result));
             Assert.Equal(5m, result);
+        }
+
+        [Fact]
+        public void EqualUnitsFindEachOtherInAHashSet()
+        {
+            Assert.Contains(new DataUnitsType(DataUnitsEnum.Litres), new HashSet<DataUnitsType> { DataUnitsEnum.Litres });
+            Assert.Contains(new LoggingFunctionType(LoggingFunctionEnum.Flow), new HashSet<LoggingFunctionType> { LoggingFunctionEnum.Flow });
         }
 
         [Fact]
