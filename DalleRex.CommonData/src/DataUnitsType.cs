@@ -400,7 +400,9 @@ namespace DalleRex.CommonData
 		/// </summary>
 		public DataUnitsType[] GetConvertableUnits()
 		{
-			return GetConvertableUnits( LoggingFunctionEnum.Unknown );
+			// The function of the first group holding this unit, the group ConvertUnits would use.
+			UnitGroup group = Array.Find( UnitGroups, g => g.IsConvertable( m_eDataUnitsType ) );
+			return GetConvertableUnits( group != null ? group.DataType : LoggingFunctionEnum.Unknown );
 		}
 
 		/// <summary>

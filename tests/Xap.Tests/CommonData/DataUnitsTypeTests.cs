@@ -43,6 +43,17 @@ namespace Xap.Tests.CommonData
         }
 
         [Fact]
+        public void AUnitConvertsToTheOtherUnitsOfItsGroup()
+        {
+            var flow = new DataUnitsType(DataUnitsEnum.CubicMetresPerHour).GetConvertableUnits().Select(u => u.DataUnitsEnum);
+            Assert.Contains(DataUnitsEnum.LitresPerSecond, flow);
+            Assert.Contains(DataUnitsEnum.UnitsUSGallonsPerMinute, flow);
+            var volume = new DataUnitsType(DataUnitsEnum.Litres).GetConvertableUnits().Select(u => u.DataUnitsEnum);
+            Assert.Contains(DataUnitsEnum.CubicMetres, volume);
+            Assert.Contains(DataUnitsEnum.UnitsUSGallons, volume);
+        }
+
+        [Fact]
         public void MissingReadingIsNeverScaled()
         {
             Assert.Equal(LoggingFunction.NO_VALUE, DataUnitsType.ConvertUnits(LoggingFunction.NO_VALUE, DataUnitsEnum.Metres, DataUnitsEnum.MilliMetres));
