@@ -157,5 +157,21 @@ namespace Xap.Tests.ViewModels
             Assert.Equal(150, data.PipeDiameter);
             Assert.Equal(47, data.MaximumFrequency);
         }
+
+        // The insertion point given in the probe data is selected, and the one chosen goes back
+        // into the data to program.
+        [Fact]
+        public void PrimeProbeKeepsItsInsertionPoint()
+        {
+            var probe = new ViewPrimeProbePage(new SynchronizationContext(), new PrimeProbeDevice("")).PrimeProbeDetails;
+            probe.PopulateValues(new PrimeProbeData("3.40", 150, UnitsEnum.LitresPerSecond, 47, 1.0, UnitsEnum.Millimetre,
+                Output.OutputEnum.Off, Output.OutputEnum.Off, "16 ms", 0, false, false, 1.0, 1.0, 0, 0, Mode.ModeEnum.Smart,
+                false, InsertionPoint.InsertionEnum.SevenEights));
+            Assert.Equal(InsertionPoint.InsertionEnum.SevenEights, probe.SelectedInsertionPoint.Point);
+
+            probe.SelectedInsertionPoint = probe.InsertionPoints.Find(p => p.Point == InsertionPoint.InsertionEnum.OneEigth);
+            probe.GetCurrentPrimeProbeData(out var data);
+            Assert.Equal(InsertionPoint.InsertionEnum.OneEigth, data.InsertionPoint);
+        }
     }
 }

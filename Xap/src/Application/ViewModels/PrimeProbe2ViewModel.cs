@@ -630,7 +630,8 @@ namespace Xap.Application.ViewModels
                             m_SkipThreshold,
                             m_TimeConstant,
                             m_SelectedMode.Characteristic,
-                            m_ResetTotalisers);
+                            m_ResetTotalisers,
+                            m_SelectedInsertionPoint.Point);
         }
 
         /// <summary>

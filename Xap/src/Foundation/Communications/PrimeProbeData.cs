@@ -81,7 +81,7 @@ namespace Xap.Foundation.Communications
 				
 				/// <summary>
 				/// Parameter order differs from field order; pipe units come after velocity, and
-				/// mode and the reset flag come last.
+				/// mode, the reset flag and the insertion point come last.
 				/// </summary>
 				public PrimeProbeData(
 						string versionNumber,
@@ -101,9 +101,11 @@ namespace Xap.Foundation.Communications
 						int SkipThreshold,
 						double TimeConstant,
 						ModeEnum mode, 
-						bool ResetTotalisers = false)
+						bool ResetTotalisers = false,
+						InsertionEnum insertionPoint = InsertionEnum.CenterLine)
 				{
 						m_pipeDiameter = pipe_diameter;
+						m_insertionPoint = insertionPoint;
 						// Assigned again a few lines below with the same value.
 						m_pipeUnits = PipeUnits;
 						m_MaximumFrequency = maxFrequency;						
