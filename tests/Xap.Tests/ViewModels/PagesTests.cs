@@ -173,5 +173,19 @@ namespace Xap.Tests.ViewModels
             probe.GetCurrentPrimeProbeData(out var data);
             Assert.Equal(InsertionPoint.InsertionEnum.OneEigth, data.InsertionPoint);
         }
+
+        // With Automatic on, a 4 in pipe gets the factors of its 102 mm, at the centre line.
+        [Fact]
+        public void PrimeProbeFactorsComeFromTheDiameterInMillimetres()
+        {
+            var probe = new ViewPrimeProbePage(new SynchronizationContext(), new PrimeProbeDevice("")).PrimeProbeDetails;
+            probe.PopulateValues(new PrimeProbeData("3.40", 4, UnitsEnum.LitresPerSecond, 47, 1.0, UnitsEnum.EnglishInches,
+                Output.OutputEnum.Off, Output.OutputEnum.Off, "16 ms", 0, false, false, 1.0, 1.0, 0, 0, Mode.ModeEnum.Smart));
+            probe.Automatic = true;
+
+            probe.PipeDiameter = 4;
+
+            Assert.Equal(new[] { 1.1345, 0.8441 }, new[] { probe.InsertionFactor, probe.ProfileFactor });
+        }
     }
 }

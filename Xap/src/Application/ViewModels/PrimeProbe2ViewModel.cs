@@ -43,8 +43,8 @@ namespace Xap.Application.ViewModels
                 // Update the velocity whenever the pipe diameter is changed
                 if (m_IsVelocity)
                     ConvertVelocityToFlow();
-                // Runs after the millimetre copy is updated, but ProfilingMaths is given
-                // m_pipeDiameter in the selected units, not millimetres.
+                // Runs after the millimetre copy is updated, as ProfilingMaths is given the
+                // diameter in millimetres.
                 UpdateInsertionAndProfileFactors();
 
                 OnPropertyChanged<double>(() => this.PipeDiameter);
@@ -751,8 +751,8 @@ namespace Xap.Application.ViewModels
         {
             if (m_Automatic)
             {
-                // Convert.ToInt32 rounds the diameter to the nearest whole number, half to even.
-                var maths = new ProfilingMaths(Convert.ToInt32(m_pipeDiameter), m_SelectedInsertionPoint.Point);
+                // Convert.ToInt32 rounds the millimetre diameter to the nearest whole number, half to even.
+                var maths = new ProfilingMaths(Convert.ToInt32(m_pipeDiameterInMilliMeters), m_SelectedInsertionPoint.Point);
 
                 InsertionFactor = maths.GetFi();
                 ProfileFactor = maths.GetFp();
