@@ -86,6 +86,25 @@ namespace Xap.Tests.App
             }
         }
 
+        // With no site chosen (the site list is reloaded when the page is shown again), no
+        // function of the previous site stays listed to be deleted and reloaded without a site.
+        [Fact]
+        public void NoSiteListsNoFunctions()
+        {
+            var site = new Site("Reservoir", "Xap") { ID = 4 };
+            using (var db = new FakeDatabase().Install())
+            {
+                db.Saved.Add(new LoggingFunction(DataTypeEnum.FlowMeter, UnitsEnum.LitresPerSecond, "A1", ReadingsTypeEnum.Normalised) { ID = 9, ParentSite = site });
+                var page = new CreateDataViewPage(null) { SelectedSite = site };
+                Assert.Single(page.LoggingFunctions).IsSelected = true;
+
+                page.SelectedSite = null;
+
+                Assert.Empty(page.LoggingFunctions);
+                Assert.False(page.DeleteCommand.CanExecute(null));
+            }
+        }
+
         // Select all skips a function without readings when widening the dates.
         [Fact]
         public void FunctionWithoutReadingsLeavesTheDatesToTheOthers()

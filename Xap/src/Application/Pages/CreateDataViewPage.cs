@@ -74,13 +74,15 @@ namespace Xap.Application.Pages {
                 StartTimes.Clear();
                 EndTimes.Clear();
 
-                // A null site leaves the previous site's logging functions in place rather than
-                // clearing them.
+                // A null site clears the previous site's logging functions, so none is left
+                // listed without a site.
                 if (value != null) {
                     using (var adapter = Foundation.Database.GetNewAdapter()) {
                         LoggingFunctions = adapter.GetLoggingFunctions(value.ID)
                         .Select(p => new LoggingFunctionViewmodel(p)).ToArray();
                     }
+                } else {
+                    LoggingFunctions = new LoggingFunctionViewmodel[0];
                 }
 
                 OnPropertyChanged(() => SelectedSite);
