@@ -259,7 +259,11 @@ namespace Xap.Application.ViewModels {
 
 			try {
 				// The first successful pass reads the config from the logger. IsPopulated is set only
-				// once a whole pass succeeds, so a failed pass repopulates on the next tick.
+				// once a whole pass succeeds, so a failed pass repopulates on the next tick, which
+				// this one-second setting keeps armed should Populate or ProgramChanges throw.
+				if (m_ImmediatevaluesTimer != null) {
+					m_ImmediatevaluesTimer.Change(1000, Timeout.Infinite);
+				}
 				if (!IsPopulated) {
 					IsBusy = true;
 					Populate();
