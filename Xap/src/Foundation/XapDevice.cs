@@ -170,9 +170,10 @@ namespace Xap.Foundation
 
                             string response = m_Device.WriteStringForResponse(dataToSend);
 
-                            // An error reply from the device also counts as a matching response,
-                            // so the loop stops retrying. In that case the DeviceErrorException is
-                            // stored on commResponse and thrown after the loop.
+                            // An error reply from the device, or a matching reply that fails to
+                            // parse, also counts as a matching response, so the loop stops retrying.
+                            // In that case the exception is stored on commResponse and thrown after
+                            // the loop.
                             ProcessResponse(response, commResponse);
                             if (commResponse.GotMatchingResponse)
                             {
@@ -192,7 +193,7 @@ namespace Xap.Foundation
                             }
                             throw new DisconnectedException(this);
                         }
-                        if (commResponse.Exception is DeviceErrorException)
+                        if (commResponse.Exception != null)
                         {
                             throw commResponse.Exception;
                         }
@@ -449,6 +450,7 @@ namespace Xap.Foundation
                             }
                             catch (CommandParseException parseEx)
                             {
+                                commResponse.GotMatchingResponse = true;
                                 commResponse.Exception = parseEx;
                             }
                         }

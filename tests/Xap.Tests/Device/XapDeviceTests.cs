@@ -50,6 +50,18 @@ namespace Xap.Tests.Device
         }
 
         [Fact]
+        public void SendCommand_ThrowsTheParseFailureOfItsOwnReplyWithoutRetrying()
+        {
+            var pipe = ScriptedUSB.Terminal(cmd => cmd == "#ACC1" ? "dACC1=1,,,,,99\r\nUm> " : null);
+            var logger = new XapDevice(new USBDevice(pipe));
+
+            var ex = Assert.Throws<InvalidFormatException>(() => logger.QueryCommand(new AnalogueChannelConfiguration(1)));
+
+            Assert.Equal(5, ex.FieldIndex);
+            Assert.Equal(1, pipe.CountOf("#ACC1"));
+        }
+
+        [Fact]
         public void SendCommand_OnAGoneDeviceReportsItDisconnected()
         {
             var pipe = ScriptedUSB.Terminal(cmd => null);
