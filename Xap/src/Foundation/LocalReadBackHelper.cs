@@ -163,7 +163,7 @@ namespace Xap.Foundation
 
                         if (task != null)
                         {
-                            task.Wait();
+                            Task.WaitAny(task);
                             if (task.IsFaulted) return null;
                         }
 
@@ -172,7 +172,7 @@ namespace Xap.Foundation
                         {
                             if (t.IsFaulted)
                             {
-                                return;
+                                throw t.Exception;
                             }
 
                             lock (view)
@@ -197,7 +197,7 @@ namespace Xap.Foundation
 
                 if (task != null)
                 {
-                    task.Wait();
+                    Task.WaitAny(task);
                     if (task.IsFaulted) return null;
                 }
             }

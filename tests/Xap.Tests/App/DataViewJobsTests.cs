@@ -210,25 +210,34 @@ namespace Xap.Tests.App
             Assert.Equal("2/2", page.PageIndicator);
         }
 
-        // A logger whose LOGDATA holds one daily delta file of 10 Sep 2012 with two readings.
-        static XapDevice ScriptedLogger()
+        // A logger whose LOGDATA holds one daily delta file of 10 Sep 2012 with two readings, and
+        // one of 11 Sep with the same readings under the given block header.
+        static XapDevice ScriptedLogger(string secondHeader = null)
         {
-            var bytes = new List<byte>();
-            DeltaFileTests.AddLine(bytes, "!A1,100912,12:00:00,13,2,5");
-            DeltaFileTests.AddValue(bytes, DeltaFile.EncodeToFloat21(1.5f), 3);
-            DeltaFileTests.AddValue(bytes, DeltaFile.EncodeToFloat21(2.25f), 3);
-            string file = USBDevice.Encoding.GetString(bytes.ToArray()) + "\r\n";
+            Func<string, string> deltaFile = header =>
+            {
+                var bytes = new List<byte>();
+                DeltaFileTests.AddLine(bytes, header);
+                DeltaFileTests.AddValue(bytes, DeltaFile.EncodeToFloat21(1.5f), 3);
+                DeltaFileTests.AddValue(bytes, DeltaFile.EncodeToFloat21(2.25f), 3);
+                return USBDevice.Encoding.GetString(bytes.ToArray()) + "\r\n";
+            };
+            var files = new Dictionary<string, string> { { "A1-1009.TXT", deltaFile("!A1,100912,12:00:00,13,2,5") } };
+            if (secondHeader != null)
+                files.Add("A1-1109.TXT", deltaFile(secondHeader));
             const string dir = " 10/09/12,12:00:00 0 10";
             var listings = new Dictionary<string, string>
             {
                 { @"\", "LOGDATA" + dir }, { @"\LOGDATA", "DAILY" + dir }, { @"LOGDATA\DAILY", "2012" + dir },
-                { @"LOGDATA\DAILY\2012", "09" + dir }, { @"LOGDATA\DAILY\2012\09", "A1-1009.TXT 10/09/12,12:20:00 " + file.Length + " 20" },
+                { @"LOGDATA\DAILY\2012", "09" + dir },
+                { @"LOGDATA\DAILY\2012\09", string.Join("\r\n", files.Select(f => f.Key + " 10/09/12,12:20:00 " + f.Value.Length + " 20")) },
             };
+            const string data = @"#frd=LOGDATA\DAILY\2012\09\";
             var pipe = ScriptedUSB.Terminal(cmd => cmd.StartsWith("#dir=") ? "dDIR\r\n" + listings[cmd.Substring(5)] + "\r\nUm> "
                 : cmd == "#LOG" ? "dLOG=100912,12:00,311299,12:59,0\r\nUm> "
                 : cmd == "#NAME" ? "dNAME=Reservoir 3\r\nUm> "
                 : cmd == "#frd=HOST.TXT" ? "dFRD=HOST.TXT,0\r\n\0\r\nUm> "
-                : cmd == @"#frd=LOGDATA\DAILY\2012\09\A1-1009.TXT" ? "dFRD=A1-1009.TXT," + file.Length + "\r\n" + file + "\0\r\nUm> "
+                : cmd.StartsWith(data) ? "dFRD=" + cmd.Substring(data.Length) + "," + files[cmd.Substring(data.Length)].Length + "\r\n" + files[cmd.Substring(data.Length)] + "\0\r\nUm> "
                 : "\r\nUm> ");
             var logger = new XapDevice(new USBDevice(pipe));
             logger.LoggerInformation.SerialNumber.Value = 40712;
@@ -260,6 +269,23 @@ namespace Xap.Tests.App
                 Assert.Equal(new[] { 10.0, 20, 30 }, function.DataList.Select(d => (d.Timestamp - First).TotalMinutes));
                 Assert.Same(function, Assert.Single(row.CurrentDataView.IncludedLoggingFunctions));
                 Assert.Equal(new[] { First.AddMinutes(10), First.AddMinutes(30) }, new[] { row.CurrentDataView.DataStart, row.CurrentDataView.DataEnd });
+            }
+        }
+
+        // A read-back file whose processing fails (its bar readings come in as degrees) makes the
+        // read offer no data view rather than one without that file's readings.
+        [Fact]
+        public void ReadBackWithAFileThatFailsToProcessOffersNoView()
+        {
+            var logger = ScriptedLogger("!A1,110912,12:00:00,13,2,13");
+            using (new FakeDatabase().Install())
+            {
+                var helper = new LocalReadBackHelper(logger);
+                uint totalSize = 0;
+                helper.DiscoverDataFiles(DateTime.MinValue, DateTime.MaxValue, ref totalSize);
+                Assert.Equal(2, helper.DataFilePaths.Count());
+
+                Assert.Null(helper.ReadData());
             }
         }
 
