@@ -44,6 +44,11 @@ namespace Xap.Foundation
                 return false;
             }
 
+            if (this.EventType != digitalChannelConfiguration.SensorType.DigitalEventsA)
+            {
+                return false;
+            }
+
             // Settings with no value are skipped. This lets a profile stay silent about options
             // that the sensor does not fix.
             if (this.UseVoltageDoubler.HasValue && this.UseVoltageDoubler != digitalChannelConfiguration.VoltageDoubler.Value)

@@ -91,6 +91,19 @@ namespace Xap.Tests.Foundation
         }
 
         [Fact]
+        public void SensorProfileDoesNotMatchAChannelWithOtherEvents()
+        {
+            var profile = new DigitalSensorProfile("Rainfall", 17) { EventType = Valmebex.Data.EventType.FallingEdge };
+            var channel = new DigitalChannelConfiguration(1);
+            channel.SensorIndex.Value = 17;
+            channel.SensorType.DigitalEventsA = Valmebex.Data.EventType.RisingFalling;
+            Assert.False(profile.Verify(channel));
+
+            channel.SensorType.DigitalEventsA = Valmebex.Data.EventType.FallingEdge;
+            Assert.True(profile.Verify(channel));
+        }
+
+        [Fact]
         public void AlarmReReadKeepsTheDeadbandOfTheReply()
         {
             var sent = new AlarmFunction(new ChannelIndex(1, ChannelType.Analogue));
