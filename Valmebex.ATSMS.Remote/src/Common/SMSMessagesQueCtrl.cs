@@ -152,9 +152,9 @@ namespace Valmebex.ATSMS.Remote.Common
 								  if (index < 0) return;
 								  intCount++;
 								  UpdateStatusMessageDel del = new UpdateStatusMessageDel(this.UpdateStatusMessage);
-								  // Invoke blocks until the UI thread has replaced the item, and
-								  // the lock on m_Messages is still held while it waits.
-								  this.Invoke(del, index, newmsg);
+								  // BeginInvoke does not wait for the UI thread, which may itself be
+								  // waiting for the lock on m_Messages held here.
+								  this.BeginInvoke(del, index, newmsg);
 							  }
 							  break;
 						  }
@@ -169,8 +169,15 @@ namespace Valmebex.ATSMS.Remote.Common
 
 		private void UpdateStatusMessage(int index, ATSMSMessage newMsg)
 		{
-			m_Messages[index] = newMsg;
-			m_dgvMessages.InvalidateRow(index);
+			lock (m_Messages)
+			{
+				// The list may have changed since UpdateStatus queued this call, so the item is
+				// found again by its ID.
+				index = m_Messages.IndexOf(newMsg);
+				if (index < 0) return;
+				m_Messages[index] = newMsg;
+				m_dgvMessages.InvalidateRow(index);
+			}
 
 		}
 
@@ -444,14 +451,14 @@ namespace Valmebex.ATSMS.Remote.Common
 			// the handle created in the constructor.
 			BindingList<ATSMSMessage> msgs = new BindingList<ATSMSMessage>(messages);
 			UpdateMessageDel del = new UpdateMessageDel(UpdateMessage);
-			// The adding is queued before AddDataSource is invoked. The UI thread runs queued
-			// calls in order, so on a worker thread the new messages are listed before the
-			// progress bar is hidden.
+			// The adding is queued before AddDataSource is. The UI thread runs queued calls in
+			// order, so on a worker thread the new messages are listed before the progress bar
+			// is hidden. Neither call waits, as ProcessAll holds the lock on m_Messages here.
 			this.BeginInvoke(del, msgs);
 			if (this.InvokeRequired)
 			{
 				DataSourceDel del2 = new DataSourceDel(this.AddDataSource);
-				this.Invoke(del2);
+				this.BeginInvoke(del2);
 			}
 		}
 

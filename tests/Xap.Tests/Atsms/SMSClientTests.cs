@@ -155,5 +155,46 @@ namespace Xap.Tests.Atsms
 				Assert.Equal(new[] { "01", "02", "03" }, grid.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Select(r => ((ATSMSMessage)r.DataBoundItem).PhoneNumber));
 			}
 		}
+
+		[Fact]
+		public void QueueControl_TakesAWorkersChangesWhileItsUIThreadReadsTheCount()
+		{
+			var msg = Msg("01", "XiLog", 1);
+			int reRequests = 0;
+			Assert.Equal(1, CountWhileAWorkerChangesTheQueue(msg, control =>
+			{
+				control.ReRequestPage += () => reRequests++;
+				msg.Status = ATSMSMessage.MessageStatus.Processed;
+				control.ProcessIndividual(msg, null, 1);
+			}));
+			Assert.Equal(0, reRequests);
+			Assert.Equal(2, CountWhileAWorkerChangesTheQueue(Msg("01", "XiLog", 1), control => control.ProcessAll(new List<ATSMSMessage> { Msg("02", "XiLog", 2) })));
+		}
+
+		/// <summary>
+		/// The control lives on its own UI thread, which reads Count while a worker changes the
+		/// queue; the count once the UI thread has caught up, or null when it has not come back.
+		/// </summary>
+		static int? CountWhileAWorkerChangesTheQueue(ATSMSMessage shown, Action<SMSMessagesQueCtrl> change)
+		{
+			int? count = null;
+			var ui = new Thread(() =>
+			{
+				using (var control = new SMSMessagesQueCtrl())
+				{
+					control.ProcessAll(new List<ATSMSMessage> { shown });
+					System.Windows.Forms.Application.DoEvents();
+					new Thread(() => change(control)) { IsBackground = true }.Start();
+					Thread.Sleep(300);
+					count = control.Count;
+					System.Windows.Forms.Application.DoEvents();
+					count = control.Count;
+				}
+			}) { IsBackground = true };
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.Start();
+			ui.Join(10000);
+			return count;
+		}
 	}
 }
