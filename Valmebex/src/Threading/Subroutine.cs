@@ -31,7 +31,16 @@ namespace Valmebex.Threading
         /// </summary>
         public void Execute()
         {
-            m_Action();
+            try
+            {
+                m_Action();
+            }
+            catch (Exception)
+            {
+                // A coroutine runs this on a thread-pool thread, where an escaping exception would
+                // end the process; the chain stops here instead.
+                return;
+            }
 
             // Notify of completion.
             if (Completed != null)

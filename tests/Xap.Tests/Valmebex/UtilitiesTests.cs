@@ -45,6 +45,17 @@ namespace Xap.Tests.ValmebexLibrary
             Assert.Equal(new[] { 1, 2, 3 }, order);
         }
 
+        [Fact]
+        public void StepThatThrowsStopsTheCoroutineWithoutAnEscapingException()
+        {
+            // A coroutine runs each step on a thread-pool thread, where an escaping exception ends the program.
+            ISubroutine step = Coroutine.Get(() => { throw new InvalidOperationException("step 1"); });
+            bool completed = false;
+            step.Completed += (s, e) => completed = true;
+            step.Execute();
+            Assert.False(completed);
+        }
+
         private static IEnumerator<ISubroutine> Steps(List<int> order, ManualResetEvent done)
         {
             yield return Coroutine.Get(() => { Thread.Sleep(50); order.Add(1); });
