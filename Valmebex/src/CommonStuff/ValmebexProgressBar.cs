@@ -256,13 +256,14 @@ namespace Valmebex.CommonStuff
         private void Draw()
         {
             // Once the fill has reached the target while closing, the timer stops and Closing
-            // fires instead of drawing a frame.
+            // fires instead of drawing a frame. Nor is a frame drawn while a minimized form
+            // leaves no client area.
             if (Math.Abs(m_AnimatedPosition - CurrentPosition) <= .1 && m_IsClosing)
             {
                 TimerStop();
                 Closing();
             }
-            else
+            else if (this.ClientRectangle.Width > 0 && this.ClientRectangle.Height > 0)
             {
                 lock (this)
                 {
@@ -660,7 +661,8 @@ namespace Valmebex.CommonStuff
         private void ValmebexProgressBar_Resize(object sender, System.EventArgs e)
         {
             // A new buffer matches the new client size. It is drawn at once and invalidated so
-            // OnPaint copies it.
+            // OnPaint copies it. A minimized form leaves no client area to make a buffer for.
+            if (this.ClientRectangle.Width <= 0 || this.ClientRectangle.Height <= 0) return;
             m_BufferImage = new Bitmap(this.ClientRectangle.Width, this.ClientRectangle.Height);
             Draw();
             this.Invalidate();

@@ -69,6 +69,35 @@ namespace Xap.Tests.ValmebexLibrary
         }
 
         [Fact]
+        public void ProgressBarSurvivesItsFormBeingMinimized()
+        {
+            Exception thrown = null;
+            ThreadExceptionEventHandler seen = (s, e) => thrown = e.Exception;
+            System.Windows.Forms.Application.ThreadException += seen;
+            try
+            {
+                using (var form = new Form())
+                {
+                    // A minimized form lays its docked controls out to a client size of zero.
+                    var area = new Panel { Dock = DockStyle.Fill };
+                    area.Controls.Add(new ValmebexProgressBar { Dock = DockStyle.Fill, BorderStyle = BorderStyle.None, CurrentValue = 60 });
+                    form.Controls.Add(area);
+                    form.Show();
+                    System.Windows.Forms.Application.DoEvents();
+                    area.Dock = DockStyle.None;
+                    area.Size = System.Drawing.Size.Empty;
+                    area.Dock = DockStyle.Fill;
+                    form.Close();
+                }
+            }
+            finally
+            {
+                System.Windows.Forms.Application.ThreadException -= seen;
+            }
+            Assert.Null(thrown);
+        }
+
+        [Fact]
         public void NumericEntryFieldRefusesAValueOutOfRange()
         {
             using (var field = new ValmebexNumericEntryField())
