@@ -96,11 +96,11 @@ namespace Valmebex.Collections
         /// </summary>
         public static void Move<T>(this IList<T> list, int startIndex, int destinationIndex)
         {
-            // Moving forward inserts before removing, so the item lands one place before
-            // destinationIndex. For example, moving from 0 to 3 in [a,b,c,d] gives [b,c,a,d].
+            // Moving forward inserts before removing, so the item goes in one place after
+            // destinationIndex. For example, moving from 0 to 3 in [a,b,c,d] gives [b,c,d,a].
             if (startIndex < destinationIndex)
             {
-                list.Insert(destinationIndex, list[startIndex]);
+                list.Insert(destinationIndex + 1, list[startIndex]);
                 list.RemoveAt(startIndex);
             }
             else if (startIndex > destinationIndex)

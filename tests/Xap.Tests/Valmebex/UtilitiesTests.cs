@@ -32,6 +32,7 @@ namespace Xap.Tests.ValmebexLibrary
             observable.Move(3, 0);
             observable.RemoveAt(1);
             observable[0] = "z";
+            observable.Move(0, 2);
             Assert.Equal(observable, mirror);
         }
 
