@@ -67,11 +67,10 @@ namespace Valmebex.Collections
                     {
                         for (int i = 0; i < newItems.Length; i++)
                         {
-                            // The new item is inserted before the old one is removed. Remove
-                            // deletes the first item equal to the old one, so duplicates earlier
-                            // in the list would be hit first.
+                            // The new item is inserted before the old one, which the insert
+                            // moves one place on, is removed.
                             destination.Insert(e.OldStartingIndex + i, newItems[i]);
-                            destination.Remove(oldItems[i]);
+                            destination.RemoveAt(e.OldStartingIndex + i + 1);
                         }
                     }
 

@@ -33,6 +33,8 @@ namespace Xap.Tests.ValmebexLibrary
             observable.RemoveAt(1);
             observable[0] = "z";
             observable.Move(0, 2);
+            observable.Add("x");
+            observable[3] = "w";
             Assert.Equal(observable, mirror);
         }
 
