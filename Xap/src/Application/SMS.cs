@@ -163,10 +163,18 @@ namespace Xap.Application
         "",
         ATSMSMessage.MessageStatus.Received); ;
 
+      try
+      {
       var messages = Client.GetMessagesSync(pageInfo, xPath);
       if (messages != null)
       {
         ProcessMessages(messages);
+      }
+      }
+      catch (Exception ex)
+      {
+        Log.Error(TAG, "Failed to get SMS messages.");
+        Log.Error(TAG, ex);
       }
     }
 

@@ -104,12 +104,17 @@ namespace Xap.Tests.App
             });
             gateway.StandardOutput.ReadLine();
 
-            using (var db = new FakeDatabase().Install())
+            using (var db = new FakeDatabase())
             {
                 try
                 {
                     Settings.Current.SMS.Host = "localhost";
                     SMS.Restart();
+                    // With no database to be had the batch fails on the pool thread without an
+                    // escaping exception, and the messages stay Received for the next fetch.
+                    Xap.Foundation.Database.UseRemoteDatabase = true;
+                    Call(typeof(SMS), "GetMessages", new object());
+                    db.Install();
                     Call(typeof(SMS), "GetMessages", new object());
 
                     var functions = db.Saved.OfType<LoggingFunction>().ToList();
