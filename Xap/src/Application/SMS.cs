@@ -31,6 +31,8 @@ namespace Xap.Application
       get
       { 
         padlock.EnterUpgradeableReadLock();
+        try
+        {
         if (client == null)
         {
           try
@@ -45,7 +47,11 @@ namespace Xap.Application
             padlock.ExitWriteLock();
           }
         }
-        padlock.ExitUpgradeableReadLock();
+        }
+        finally
+        {
+          padlock.ExitUpgradeableReadLock();
+        }
         return client; }
     }
 

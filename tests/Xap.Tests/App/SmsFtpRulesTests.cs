@@ -141,5 +141,22 @@ namespace Xap.Tests.App
                 }
             }
         }
+
+        [Fact]
+        public void AClientThatCannotBeBuiltLeavesSMSToTheNextCaller()
+        {
+            var details = Settings.Current.SMS;
+            try
+            {
+                Settings.Current.SMS = null;
+                SMS.Restart();
+                SMS.Stop();
+            }
+            finally
+            {
+                Settings.Current.SMS = details;
+            }
+            Assert.True(System.Threading.Tasks.Task.Run(() => SMS.Stop()).Wait(10000));
+        }
     }
 }
