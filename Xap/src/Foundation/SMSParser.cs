@@ -371,7 +371,7 @@ namespace Xap.Foundation
                         // and the hour's five bits span bytes 1 and 2.
                         int day = ((arbHeader[0] & 0x03) << 3) + ((arbHeader[1] & 0xe0) >> 5);
                         int month = (arbHeader[1] & 0x1E) >> 1;
-                        int hour = ((arbHeader[1] & 0x01) << 5) + ((arbHeader[2] & 0xF0) >> 4);
+                        int hour = ((arbHeader[1] & 0x01) << 4) + ((arbHeader[2] & 0xF0) >> 4);
 
                         // The year is not in the message and the current year is assumed; an
                         // out-of-range day, month or hour throws and the header decode returns

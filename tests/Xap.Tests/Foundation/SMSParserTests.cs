@@ -49,8 +49,8 @@ namespace Xap.Tests.Foundation
         {
             var sms = new byte[140];
             sms[0] = (byte)SMSParser.MessageCodes.FC;
-            sms[1] = (5 << 5) | (3 << 1);        // day 5, month 3
-            sms[2] = 0xA4;                        // hour 10; flow maximum 512/512
+            sms[1] = (5 << 5) | (3 << 1) | 1;    // day 5, month 3, hour's top bit
+            sms[2] = 0x24;                        // hour 18; flow maximum 512/512
             sms[5] = 0x14;                        // flow scale 2^2; pressure maximum 128/128
             sms[7] = 0x01;                        // pressure scale 2^1, minima 0
             sms[8] = 126 << 1;                    // first flow reading at the top of the range
@@ -59,7 +59,7 @@ namespace Xap.Tests.Foundation
             var messages = SMSParser.DecodeSMS(sms);
 
             Assert.Equal(2, messages.Count);
-            Assert.Equal(new DateTime(DateTime.Now.Year, 3, 5, 10, 15, 0), messages[0].TimeStamp);
+            Assert.Equal(new DateTime(DateTime.Now.Year, 3, 5, 18, 15, 0), messages[0].TimeStamp);
             Assert.Equal(4.0, messages[0].DataValues[0], 3);
             Assert.Equal(0.0, messages[0].DataValues[1], 3);
             Assert.Equal(2.0, messages[1].DataValues[0], 3);
