@@ -367,13 +367,15 @@ namespace Xap.Foundation
                     // If the last packet was exactly full, no terminator has been sent yet, so an
                     // all-zero packet follows. For example, 128 bytes of content go out as 3
                     // packets.
-                    if (lastByte != (byte)0)
+                    if (success && lastByte != (byte)0)
                     {
                         //write bonus buffer just to be sure
                         success = m_Device.WriteToDefaultPipe(new byte[64], ref placeHolder);
                     }
-                    // This message is echoed even after a chunk failed and the loop stopped early.
-                    // Only the Log.Error entry reflects the failure.
+                    // A failed packet stops the write and is thrown, so the caller knows the file is
+                    // incomplete.
+                    if (!success)
+                        throw new XapCommandException(String.Format("Failed to write file {0}", filepath));
                     m_Device.SimulateEcho(String.Format("+++ Successfully wrote {0} +++", filepath));
 
                 }

@@ -62,6 +62,20 @@ namespace Xap.Tests.Device
         }
 
         [Fact]
+        public void WriteFile_ThrowsWhenAPacketOfTheFileFailsToGoOut()
+        {
+            ScriptedUSB pipe = null;
+            pipe = ScriptedUSB.Terminal(cmd =>
+            {
+                pipe.FailWrites = cmd == "#FWR=cfg.txt";
+                return null;
+            });
+            var logger = new XapDevice(new USBDevice(pipe));
+
+            Assert.Throws<XapCommandException>(() => logger.WriteFile("cfg.txt", "NAME=Reservoir 3"));
+        }
+
+        [Fact]
         public void SendCommand_OnAGoneDeviceReportsItDisconnected()
         {
             var pipe = ScriptedUSB.Terminal(cmd => null);
