@@ -1198,11 +1198,14 @@ namespace XapDatabase {
             }
             if (newLogFunc.DataViews != null)
             {
-                // Every view on the function is staged as a new child; the caller's SaveChanges
-                // writes them.
+                // A view not yet stored is staged as a new child and a stored one takes the
+                // values given, as readings are; the caller's SaveChanges writes them.
                 newLogFunc.DataViews.ForEach(dv =>
                 {
-                    SaveDataView(dv, newLogFunc.ID);
+                    if (this.dataviews.FirstOrDefault(d => d.id == dv.ID) == null)
+                        SaveDataView(dv, newLogFunc.ID);
+                    else
+                        this.dataviews.ApplyCurrentValues((dataview)dv);
                 });
             }
         }

@@ -1651,9 +1651,13 @@ namespace XapDatabase.Sqlite
 
             if (newLogFunc.DataViews != null)
             {
+                // A stored view takes the values given instead of being added again.
                 newLogFunc.DataViews.ForEach(dv =>
                     {
-                        SaveDataView(dv, newLogFunc.ID);
+                        if (this.dataviews.FirstOrDefault(d => d.id == dv.ID) == null)
+                            SaveDataView(dv, newLogFunc.ID);
+                        else
+                            this.dataviews.ApplyCurrentValues((dataview)dv);
                     });
             }
         }
