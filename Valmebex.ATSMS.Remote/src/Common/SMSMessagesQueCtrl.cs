@@ -398,10 +398,11 @@ namespace Valmebex.ATSMS.Remote.Common
 						if (msg.Status == ATSMSMessage.MessageStatus.Delete)
 						{
 							// Contains and Remove depend on ATSMSMessage equality, while updates
-							// below look items up by ID.
+							// below look items up by ID. The removal is queued to the UI thread, as
+							// the grid is bound to the list.
 							if (m_Messages.Contains(msg))
 							{
-								m_Messages.Remove(msg);
+								this.BeginInvoke(new MethodInvoker(() => { lock (m_Messages) m_Messages.Remove(msg); }));
 							}
 						}
 						else if (!m_Messages.Contains(msg))

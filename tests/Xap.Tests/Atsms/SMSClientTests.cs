@@ -169,6 +169,15 @@ namespace Xap.Tests.Atsms
 			}));
 			Assert.Equal(0, reRequests);
 			Assert.Equal(2, CountWhileAWorkerChangesTheQueue(Msg("01", "XiLog", 1), control => control.ProcessAll(new List<ATSMSMessage> { Msg("02", "XiLog", 2) })));
+			var gone = Msg("01", "XiLog", 1);
+			bool? removedOnTheUIThread = null;
+			Assert.Equal(0, CountWhileAWorkerChangesTheQueue(gone, control =>
+			{
+				control.CountChanged += count => removedOnTheUIThread = !control.InvokeRequired;
+				gone.Status = ATSMSMessage.MessageStatus.Delete;
+				control.ProcessAll(new List<ATSMSMessage> { gone });
+			}));
+			Assert.True(removedOnTheUIThread);
 		}
 
 		/// <summary>
