@@ -156,6 +156,13 @@ namespace Xap.Tests.ViewModels
             Assert.True(probe.MaxFreqEnabled);
             Assert.Equal(150, data.PipeDiameter);
             Assert.Equal(47, data.MaximumFrequency);
+
+            // A velocity entered in ft/s is programmed in m/s, and the flow follows it.
+            probe.VelocityUnitsSelector.SelectedUnits = UnitsEnum.FeetPerSecond;
+            probe.Velocity = 2 / 0.3048;
+            probe.GetCurrentPrimeProbeData(out data);
+            Assert.Equal(2.0, data.Velocity, 6);
+            Assert.Equal(Math.PI * 0.075 * 0.075 * 2 * 1000, probe.Flow, 6);
         }
 
         // The insertion point given in the probe data is selected, and the one chosen goes back

@@ -158,6 +158,10 @@ namespace Xap.Application.ViewModels
             set
             {
                 m_Velocity = value;
+                // The velocity is entered in the selected units; the m/s copy is what is sent.
+                m_VelocityInMetresPerSec = Unit.ConvertUnits(m_Velocity, m_VelocityUnitsSelector.SelectedUnits, UnitsEnum.MetresPerSecond);
+                if (m_IsVelocity)
+                    ConvertVelocityToFlow();
                 OnPropertyChanged<double>(() => this.Velocity);
             }
         }
@@ -568,7 +572,9 @@ namespace Xap.Application.ViewModels
         void VelocityUnitsSelector_SelectedUnitChanged(object sender, System.EventArgs e)
         {
             var senderObject = (UnitsViewModel)sender;
-            Velocity = Unit.ConvertUnits(m_VelocityInMetresPerSec, UnitsEnum.MetresPerSecond, senderObject.SelectedUnits);
+            // Only the display changes; the m/s value, and so the flow, stay as they are.
+            m_Velocity = Unit.ConvertUnits(m_VelocityInMetresPerSec, UnitsEnum.MetresPerSecond, senderObject.SelectedUnits);
+            OnPropertyChanged<double>(() => this.Velocity);
         }
         
         void VelocityUnitsSelector_FilterUnits(object sender, FilterEventArgs<UnitsEnum> e)
