@@ -474,9 +474,9 @@ namespace Xap.Application.ViewModels {
 						itm.ValueB = Convert.ToSingle(Math.Round((double)(DigitalChannel.SubChannelValue), 3));
 					}
 
-					// Only B's units can be edited, and only when A has a value and B does not. In
+					// Only B's units can be edited, and only when B has a value and A does not. In
 					// every other case A's units are editable.
-					itm.AllowValueBUnitEdit = itm.HasValueA && !itm.HasValueB;
+					itm.AllowValueBUnitEdit = !itm.HasValueA && itm.HasValueB;
 					itm.AllowValueAUnitEdit = !itm.AllowValueBUnitEdit;
 
 					// A failed totaliser query is logged and leaves the previous meter readings on
